@@ -1,0 +1,673 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+using System;
+using System.Linq;
+
+public partial class GameHandler : MonoBehaviour
+{
+	#region : MEMBER METHODS
+
+	#region : UTILITY METHODS
+		//CHECK FOR ROYAL FLUSH
+		private List<int> GetCardIndxForRoyalFlush(string cards) {
+			string[] temp = cards.Split(char.Parse(","));
+			if (temp.Length < 5)
+				return null;
+			List<int> tempInd = new List<int>();
+			List<int> tempIndSpade = new List<int>();
+			List<int> tempIndClub = new List<int>();
+			List<int> tempIndDiamond = new List<int>();
+			List<int> retVal = new List<int>();
+			string isSpade = string.Empty;
+			List<string> cardValues = new List<string>{null, null, null, null, null, null, null};
+			List<string> cardValuesSpade = new List<string>{null, null, null, null, null, null, null};
+			List<string> cardValuesClub = new List<string>{null, null, null, null, null, null, null};
+			List<string> cardValuesDiamond = new List<string>{null, null, null, null, null, null, null};
+			for(int i = 0; i < temp.Length; i++)
+			{
+				isSpade = temp[i].Split(char.Parse("-"))[1];
+				if(isSpade.Equals("0") || isSpade.Equals("4") || isSpade.Equals("8")) {
+					tempInd.Add(i);
+					cardValues[i] = temp[i].Split(char.Parse("-"))[0];
+				} else if(isSpade.Equals("1") || isSpade.Equals("5") || isSpade.Equals("9")) {
+					tempIndSpade.Add(i);	
+					cardValuesSpade[i] = temp[i].Split(char.Parse("-"))[0];
+				} else if(isSpade.Equals("2") || isSpade.Equals("6") || isSpade.Equals("10")) {
+					tempIndClub.Add(i);	
+					cardValuesClub[i] = temp[i].Split(char.Parse("-"))[0];
+				} else if(isSpade.Equals("3") || isSpade.Equals("7") || isSpade.Equals("11")) {
+					tempIndDiamond.Add(i);	
+					cardValuesDiamond[i] = temp[i].Split(char.Parse("-"))[0];
+				}
+			}		
+			if(tempInd.Count >= 5) {
+				if(cardValues.IndexOf("A") > -1) {
+					retVal.Add(cardValues.IndexOf("A"));
+				} else if(cardValues.IndexOf("K") > -1) {
+					retVal.Add(cardValues.IndexOf("K"));
+				} else if(cardValues.IndexOf("Q") > -1) {
+					retVal.Add(cardValues.IndexOf("Q"));
+				} else if(cardValues.IndexOf("J") > -1) {
+					retVal.Add(cardValues.IndexOf("J"));
+				} else if(cardValues.IndexOf("10") > -1) {
+					retVal.Add(cardValues.IndexOf("10"));
+				} 			
+			} else if(tempIndSpade.Count >= 5) {
+				if(cardValuesSpade.IndexOf("A") > -1) {
+					retVal.Add(cardValuesSpade.IndexOf("A"));
+				} else if(cardValuesSpade.IndexOf("K") > -1) {
+					retVal.Add(cardValuesSpade.IndexOf("K"));
+				} else if(cardValuesSpade.IndexOf("Q") > -1) {
+					retVal.Add(cardValuesSpade.IndexOf("Q"));
+				} else if(cardValuesSpade.IndexOf("J") > -1) {
+					retVal.Add(cardValuesSpade.IndexOf("J"));
+				} else if(cardValuesSpade.IndexOf("10") > -1) {
+					retVal.Add(cardValuesSpade.IndexOf("10"));
+				} 		
+			} else if(tempIndClub.Count >= 5) {
+				if(cardValuesClub.IndexOf("A") > -1) {
+					retVal.Add(cardValuesClub.IndexOf("A"));
+				} else if(cardValuesClub.IndexOf("K") > -1) {
+					retVal.Add(cardValuesClub.IndexOf("K"));
+				} else if(cardValuesClub.IndexOf("Q") > -1) {
+					retVal.Add(cardValuesClub.IndexOf("Q"));
+				} else if(cardValuesClub.IndexOf("J") > -1) {
+					retVal.Add(cardValuesClub.IndexOf("J"));
+				} else if(cardValuesClub.IndexOf("10") > -1) {
+					retVal.Add(cardValuesClub.IndexOf("10"));
+				} 			
+			} else if(tempIndDiamond.Count >= 5) {
+				if(cardValuesDiamond.IndexOf("A") > -1) {
+					retVal.Add(cardValuesDiamond.IndexOf("A"));
+				} else if(cardValuesDiamond.IndexOf("K") > -1) {
+					retVal.Add(cardValuesDiamond.IndexOf("K"));
+				} else if(cardValuesDiamond.IndexOf("Q") > -1) {
+					retVal.Add(cardValuesDiamond.IndexOf("Q"));
+				} else if(cardValuesDiamond.IndexOf("J") > -1) {
+					retVal.Add(cardValuesDiamond.IndexOf("J"));
+				} else if(cardValuesDiamond.IndexOf("10") > -1) {
+					retVal.Add(cardValuesDiamond.IndexOf("10"));
+				} 		
+			}
+			if(retVal.Count == 5)
+				return retVal;			
+			return null;
+		}
+
+		//CHECK FOR STRAIGHT FLUSH
+		private List<int> GetCardIndxForStraightFlush(string cards) {
+			string[] temp = cards.Split(char.Parse(","));
+			if (temp.Length < 5)
+				return null;
+			List<int> tempInd = new List<int>();
+			List<int> tempIndSpade = new List<int>();
+			List<int> tempIndClub = new List<int>();
+			List<int> tempIndDiamond = new List<int>();
+			string isSpade = string.Empty;
+			List<string> cardValues = new List<string>();
+			List<string> cardValuesSpade = new List<string>();
+			List<string> cardValuesClub = new List<string>();
+			List<string> cardValuesDiamond = new List<string>();
+			List<int> retVal = new List<int>();
+			for(int i = 0; i < temp.Length; i++)
+			{
+				isSpade = temp[i].Split(char.Parse("-"))[1];
+				if(isSpade.Equals("0") || isSpade.Equals("4") || isSpade.Equals("8")) {
+					tempInd.Add(i);
+					cardValues.Add(temp[i].Split(char.Parse("-"))[0]);
+				} else if(isSpade.Equals("1") || isSpade.Equals("5") || isSpade.Equals("9")) {
+					tempIndSpade.Add(i);	
+					cardValuesSpade.Add(temp[i].Split(char.Parse("-"))[0]);
+				} else if(isSpade.Equals("2") || isSpade.Equals("6") || isSpade.Equals("10")) {
+					tempIndClub.Add(i);	
+					cardValuesClub.Add(temp[i].Split(char.Parse("-"))[0]);
+				} else if(isSpade.Equals("3") || isSpade.Equals("7") || isSpade.Equals("11")) {
+					tempIndDiamond.Add(i);	
+					cardValuesDiamond.Add(temp[i].Split(char.Parse("-"))[0]);
+				}
+			}
+
+			string[] tempArray = {"A", "2", "3", "4", "5", "6", "7", "8", "9", "10", "J", "Q", "K"};
+		
+			if(tempInd.Count >= 5) {
+				for(int i = 0; i < tempArray.Length; i++)
+				{
+					if(cardValues.IndexOf(tempArray[i]) > -1) {
+						retVal.Add(cardValues.IndexOf(tempArray[i]));
+					} else
+						retVal = new List<int>();
+					if(retVal.Count == 5)
+						return retVal;
+				}
+			} else if(tempIndSpade.Count >= 5) {
+				for(int i = 0; i < tempArray.Length; i++)
+				{
+					if(cardValuesSpade.IndexOf(tempArray[i]) > -1) {
+						retVal.Add(cardValuesSpade.IndexOf(tempArray[i]));
+					} else
+						retVal = new List<int>();
+					if(retVal.Count == 5)
+						return retVal;
+				}
+			} else if(tempIndClub.Count >= 5) {
+				for(int i = 0; i < tempArray.Length; i++)
+				{
+					if(cardValuesClub.IndexOf(tempArray[i]) > -1) {
+						retVal.Add(cardValuesClub.IndexOf(tempArray[i]));
+					} else
+						retVal = new List<int>();
+					if(retVal.Count == 5)
+						return retVal;
+				}
+			} else if(tempIndDiamond.Count >= 5) {
+				for(int i = 0; i < tempArray.Length; i++)
+				{
+					if(cardValuesDiamond.IndexOf(tempArray[i]) > -1) {
+						retVal.Add(cardValuesDiamond.IndexOf(tempArray[i]));
+					} else
+						retVal = new List<int>();
+					if(retVal.Count == 5)
+						return retVal;
+				}
+			}
+			return null;
+		}
+
+		//CHECK FOR 4 OF A KIND
+		private List<int> GetCardIndxForFourOfAKind(string cards) {
+			string[] cardArr = cards.Split(char.Parse(","));
+			if (cardArr.Length < 5)
+				return null;
+			List<string> cardVal = new List<string>();
+			for(int i = 0; i < cardArr.Length; i++)
+			{
+				cardVal.Add(cardArr[i].Split(char.Parse("-"))[0]);
+			}
+
+			string[] deckCards = {"A", "2", "3", "4", "5", "6", "7", "8", "9", "10", "J", "Q", "K"};
+			for(int deckIdx = 0; deckIdx < deckCards.Length; deckIdx++) {
+				if(cardVal.Where(temp => temp.Equals(deckCards[deckIdx])).Count() >= 4) {				
+					return Enumerable.Range(0, cardVal.Count).Where(i => cardVal[i] == cardVal.Where(temp => temp.Equals(deckCards[deckIdx])).First()).ToList();			
+				}
+			}
+			return null;
+		}
+
+		//CHECK FOR FULL HOUSE
+		private List<int> GetCardIndxForFullHouse(string cards) {
+			string[] cardArr = cards.Split(char.Parse(","));
+			if (cardArr.Length < 5)
+				return null;
+			List<string> cardVal = new List<string>();
+			for(int i = 0; i < cardArr.Length; i++)
+			{
+				cardVal.Add(cardArr[i].Split(char.Parse("-"))[0]);
+			}
+
+			string[] deckCards = {"A", "2", "3", "4", "5", "6", "7", "8", "9", "10", "J", "Q", "K"};
+			List<int> temp1 = new List<int>();
+			for(int deckIdx = 0; deckIdx < deckCards.Length; deckIdx++) {
+				if(cardVal.Where(temp => temp.Equals(deckCards[deckIdx])).Count() >= 3) {	
+					temp1.AddRange(Enumerable.Range(0, cardVal.Count).Where(i => cardVal[i] == cardVal.Where(temp => temp.Equals(deckCards[deckIdx])).First()).ToList());						
+				} else if(cardVal.Where(temp => temp.Equals(deckCards[deckIdx])).Count() >= 2) {
+					temp1.AddRange(Enumerable.Range(0, cardVal.Count).Where(i => cardVal[i] == cardVal.Where(temp => temp.Equals(deckCards[deckIdx])).First()).ToList());
+				}
+				while(temp1.Count > 5)
+					temp1.RemoveAt(temp1.Count - 1);
+				if(temp1.Count == 5)
+					return temp1;	
+			}
+			return null;
+		}
+
+		//CHECK FOR FLUSH
+		private List<int> GetCardIndxForFlush(string cards) {
+			string[] temp = cards.Split(char.Parse(","));
+			if (temp.Length < 5)
+				return null;
+			List<int> tempInd = new List<int>();
+			List<int> tempIndSpade = new List<int>();
+			List<int> tempIndClub = new List<int>();
+			List<int> tempIndDiamond = new List<int>();
+			string isSpade = string.Empty;
+			for(int i = 0; i < temp.Length; i++)
+			{
+				isSpade = temp[i].Split(char.Parse("-"))[1];
+				if(isSpade.Equals("0") || isSpade.Equals("4") || isSpade.Equals("8")) {
+					tempInd.Add(i);
+				} else if(isSpade.Equals("1") || isSpade.Equals("5") || isSpade.Equals("9")) {
+					tempIndSpade.Add(i);	
+				} else if(isSpade.Equals("2") || isSpade.Equals("6") || isSpade.Equals("10")) {
+					tempIndClub.Add(i);	
+				} else if(isSpade.Equals("3") || isSpade.Equals("7") || isSpade.Equals("11")) {
+					tempIndDiamond.Add(i);	
+				}		
+				if(tempInd.Count == 5)
+					return tempInd;
+				if(tempIndSpade.Count == 5)
+					return tempIndSpade;
+				if(tempIndClub.Count == 5)
+					return tempIndClub;
+				if(tempIndDiamond.Count == 5)
+					return tempIndDiamond;	
+			}
+			
+			return null;
+		}
+
+		//CHECK FOR STRAIGHT
+		private List<int> GetCardIndxForStraight(string cards) {
+			string[] temp = cards.Split(char.Parse(","));
+			if (temp.Length < 5)
+				return null;
+			List<int> retVal = new List<int>();
+			List<string> cardValues = new List<string>();
+			for(int i = 0; i < temp.Length; i++)
+			{
+				cardValues.Add(temp[i].Split(char.Parse("-"))[0]);
+			}
+
+			string[] tempArray = {"A", "2", "3", "4", "5", "6", "7", "8", "9", "10", "J", "Q", "K"};
+		
+			for(int i = 0; i < tempArray.Length; i++)
+			{
+				if(cardValues.IndexOf(tempArray[i]) >= 0) {
+					retVal.Add(cardValues.IndexOf(tempArray[i]));
+				} else
+					retVal = new List<int>();
+				if(retVal.Count == 5)
+					return retVal;
+			}
+			return null;
+		}
+
+		//CHECK FOR 3 OF A KIND
+		private List<int> GetCardIndxForThreeOfAKind(string cards) {
+			string[] cardArr = cards.Split(char.Parse(","));
+			if (cardArr.Length < 5)
+				return null;
+			List<string> cardVal = new List<string>();
+			for(int i = 0; i < cardArr.Length; i++)
+			{
+				cardVal.Add(cardArr[i].Split(char.Parse("-"))[0]);
+			}
+
+			string[] deckCards = {"A", "2", "3", "4", "5", "6", "7", "8", "9", "10", "J", "Q", "K"};
+			for(int deckIdx = 0; deckIdx < deckCards.Length; deckIdx++) {
+				if(cardVal.Where(temp => temp.Equals(deckCards[deckIdx])).Count() >= 3) {				
+					return Enumerable.Range(0, cardVal.Count).Where(i => cardVal[i] == cardVal.Where(temp => temp.Equals(deckCards[deckIdx])).First()).ToList();
+				}
+			}
+			return null;
+		}
+
+		//CHECK FOR 2 PAIRS
+		private List<int> GetCardIndxForTwoPair(string cards) {
+			string[] cardArr = cards.Split(char.Parse(","));
+			if (cardArr.Length < 5)
+				return null;
+			List<string> cardVal = new List<string>();
+			for(int i = 0; i < cardArr.Length; i++)
+			{
+				cardVal.Add(cardArr[i].Split(char.Parse("-"))[0]);
+			}
+
+			string[] deckCards = {"A", "2", "3", "4", "5", "6", "7", "8", "9", "10", "J", "Q", "K"};
+			List<int> temp1 = new List<int>();
+			for(int deckIdx = 0; deckIdx < deckCards.Length; deckIdx++) {
+				if(cardVal.Where(temp => temp.Equals(deckCards[deckIdx])).Count() == 2) {	
+					temp1.AddRange(Enumerable.Range(0, cardVal.Count).Where(i => cardVal[i] == cardVal.Where(temp => temp.Equals(deckCards[deckIdx])).First()).ToList());		
+					if(temp1.Count == 4) {
+						return temp1;
+					}	
+				}
+			}
+			return null;
+		}
+
+		//CHECK FOR 1 PAIR
+		private List<int> GetCardIndxForOnePair(string cards) {
+			string[] cardArr = cards.Split(char.Parse(","));
+			List<string> cardVal = new List<string>();
+			for(int i = 0; i < cardArr.Length; i++)
+			{
+				cardVal.Add(cardArr[i].Split(char.Parse("-"))[0]);
+			}
+
+			string[] deckCards = {"A", "2", "3", "4", "5", "6", "7", "8", "9", "10", "J", "Q", "K"};
+			for(int deckIdx = 0; deckIdx < deckCards.Length; deckIdx++) {
+				if(cardVal.Where(temp => temp.Equals(deckCards[deckIdx])).Count() == 2) {				
+					return Enumerable.Range(0, cardVal.Count).Where(i => cardVal[i] == cardVal.Where(temp => temp.Equals(deckCards[deckIdx])).First()).ToList();
+				}
+			}
+			return null;
+		}
+
+		//GET HIGH CARD
+		private List<int> GetCardIndxForHighCard(string cards) {
+			string[] temp = cards.Split(char.Parse(","));
+			List<string> cardVal = new List<string>();
+			for(int i = 0; i < temp.Length; i++)
+			{
+				cardVal.Add(temp[i].Split(char.Parse("-"))[0]);
+			}
+
+			string[] deckCards = {"A", "K", "Q", "J", "10", "9", "8", "7", "6", "5", "4", "3", "2"};
+			for(int i = 0; i < deckCards.Length; i++) {
+				if(cardVal.IndexOf(deckCards[i]) > -1) {
+					List<int> tempInd = new List<int>();
+					tempInd.Add(cardVal.IndexOf(deckCards[i]));
+					return tempInd;
+				}
+			}
+			return null;
+		}
+
+		private void MakeBtnActive(bool active) {
+			if (m_gameLogoAnim != null && m_gameLogoAnim.GetComponent<ButtonHandler>() != null)
+			{
+				if (active == false)
+				{                
+					m_gameLogoAnim.GetComponent<ButtonHandler>().DisableBtn();
+				} else
+					m_gameLogoAnim.GetComponent<ButtonHandler>().EnableBtn();
+			}
+
+			if (m_chips != null)
+			{
+				if (active == false)
+				{
+					m_chips.GetComponent<ButtonHandler>().DisableBtn();
+				} else
+					m_chips.GetComponent<ButtonHandler>().EnableBtn();
+            }
+
+			if (m_helpBtn != null)
+			{
+				if (active == false)
+				{
+					m_helpBtn.GetComponent<ButtonHandler>().DisableBtn();
+				} else
+					m_helpBtn.GetComponent<ButtonHandler>().EnableBtn();
+			}
+
+			if (m_storeBtn != null)
+			{
+				if (active == false)
+				{
+					m_storeBtn.GetComponent<ButtonHandler>().DisableBtn();
+				} else
+					m_storeBtn.GetComponent<ButtonHandler>().EnableBtn();
+			}
+
+			if (m_settingsBtn != null)
+			{
+				if (active == false)
+				{
+					m_settingsBtn.GetComponent<ButtonHandler>().DisableBtn();
+				} else
+					m_settingsBtn.GetComponent<ButtonHandler>().EnableBtn();
+			}
+
+			if (m_soundBtn != null)
+			{
+				if (active == false)
+				{
+					m_soundBtn.GetComponent<ButtonHandler>().DisableBtn();
+				} else
+					m_soundBtn.GetComponent<ButtonHandler>().EnableBtn();
+			}
+
+            if (m_musicBtn != null)
+			{
+				if (active == false)
+				{
+					m_musicBtn.GetComponent<ButtonHandler>().DisableBtn();
+				} else
+					m_musicBtn.GetComponent<ButtonHandler>().EnableBtn();
+			}
+
+			if (m_texasHoldBtn != null)
+			{
+				if (active == false)
+				{
+					m_texasHoldBtn.GetComponent<ButtonHandler>().DisableBtn();
+				} else {
+					if (Global.gameType.Equals("omaha"))
+					{
+						m_texasHoldBtn.GetComponent<ButtonHandler>().EnableBtn();
+					}
+				}
+			}
+
+			if (m_omahaBtn != null)
+			{
+				if (active == false)
+				{
+					m_omahaBtn.GetComponent<ButtonHandler>().DisableBtn();
+				} else {
+					if(Global.gameType.Equals("texas"))
+					{
+						m_omahaBtn.GetComponent<ButtonHandler>().EnableBtn();
+					}
+				}
+			}
+
+			if (m_fbLoginBtn != null)
+			{
+				if (active == false)
+				{
+					m_fbLoginBtn.GetComponent<ButtonHandler>().DisableBtn();
+				} else
+					m_fbLoginBtn.GetComponent<ButtonHandler>().EnableBtn();
+			}
+
+			if (m_inviteFrndBtn != null)
+			{
+				if (active == false)
+				{
+					m_inviteFrndBtn.GetComponent<ButtonHandler>().DisableBtn();
+				} else
+					m_inviteFrndBtn.GetComponent<ButtonHandler>().EnableBtn();
+			}
+
+			if (m_specialSaleBtn != null)
+			{
+				if (active == false) {
+					m_specialSaleBtn.GetComponent<ButtonHandler>().DisableBtn();
+				} else
+					m_specialSaleBtn.GetComponent<ButtonHandler>().EnableBtn();
+			}
+
+			if (m_prevBtn != null)
+			{
+				if (active == false)
+				{
+					m_prevBtn.GetComponent<ButtonHandler>().DisableBtn();
+				} else
+					m_prevBtn.GetComponent<ButtonHandler>().EnableBtn();
+			}
+
+			if (m_nxtBtn != null)
+			{
+				if (active == false)
+				{
+					m_nxtBtn.GetComponent<ButtonHandler>().DisableBtn();
+				} else
+					m_nxtBtn.GetComponent<ButtonHandler>().EnableBtn();
+			}
+
+			if (m_playNowBtn != null)
+			{
+				if (active == false)
+				{
+					m_playNowBtn.GetComponent<ButtonHandler>().DisableBtn();
+				} else
+					m_playNowBtn.GetComponent<ButtonHandler>().EnableBtn();
+			}
+
+			if (m_spinWheelBtn != null)
+			{
+				if (active == false)
+				{
+					m_spinWheelBtn.GetComponent<ButtonHandler>().DisableBtn();
+				} else
+					m_spinWheelBtn.GetComponent<ButtonHandler>().EnableBtn();
+			}
+
+			if (m_roomIcons != null)
+			{
+				for(int i = 0; i < m_roomIcons.Count; i++)
+				{
+					if (active == false) {
+						m_roomIcons[i].GetComponent<ButtonHandler>().DisableBtn();							
+					} else	{
+						m_roomIcons[i].GetComponent<ButtonHandler>().EnableBtn();
+					}
+				}
+			}
+
+			if (m_lockedRoomChipsBtn != null)
+            {
+                for (int i = 0; i < m_roomIcons.Count; i++)
+                {
+                    if (active == false)
+                    {
+                        if (m_lockedRoomChipsBtn[i] != null)
+                        {
+                            m_lockedRoomChipsBtn[i].GetComponent<ButtonHandler>().DisableBtn();
+                            m_lockedRoomPurchaseBtn[i].GetComponent<ButtonHandler>().DisableBtn();
+                        }
+                    }
+                    else
+                    {
+                        if (m_lockedRoomChipsBtn[i] != null)
+                        {
+                            m_lockedRoomChipsBtn[i].GetComponent<ButtonHandler>().EnableBtn();
+                            m_lockedRoomPurchaseBtn[i].GetComponent<ButtonHandler>().EnableBtn();
+                        }
+                    }
+                }
+            }
+		}
+
+		public void PurchaseSuccess(string recpt, string category) {
+			IDictionary<string, object> m_receipt = (IDictionary<string, object>)JsonOwn.Deserialize(recpt);		
+			string purchaseStore = m_receipt["Store"].ToString();
+			IDictionary<string, object> m_payLoad = (IDictionary<string, object>)JsonOwn.Deserialize(m_receipt["Payload"].ToString());		
+			IDictionary<string, object> m_payLoadJson = (IDictionary<string, object>)JsonOwn.Deserialize(m_payLoad["json"].ToString());
+			m_phpCallQueue.Add("purchase");
+            if (m_storeBtnId == -1 && m_specialSaleBtnId == -1)
+            {
+                m_phpCallQueueParam.Add(
+				Global.appUrl + "processPurchase.php?pltfm=" + Global.platform + 
+				"&uid=" + Global.userId +
+				"&store=" + EscapeQueryValue(purchaseStore) +
+				"&pkgName=" + EscapeQueryValue(m_payLoadJson["packageName"]) +
+				"&sku=" + EscapeQueryValue(m_payLoadJson["productId"]) +
+				"&pTime=" + EscapeQueryValue(m_payLoadJson["purchaseTime"]) +
+				"&pState=" + EscapeQueryValue(m_payLoadJson["purchaseState"]) +
+				"&pToken=" + EscapeQueryValue(m_payLoadJson["purchaseToken"]) +
+				"&sig=" + EscapeQueryValue(m_payLoad["signature"]) + 
+				"&cat=" + EscapeQueryValue(category) +
+				"&roomName=" + WWW.EscapeURL(m_roomUnlockName)
+			);
+            }
+            else
+            {
+                m_phpCallQueueParam.Add(
+                Global.appUrl + "processPurchase.php?pltfm=" + Global.platform +
+                "&uid=" + Global.userId +
+                "&store=" + EscapeQueryValue(purchaseStore) +
+                "&pkgName=" + EscapeQueryValue(m_payLoadJson["packageName"]) +
+                "&sku=" + EscapeQueryValue(m_payLoadJson["productId"]) +
+                "&pTime=" + EscapeQueryValue(m_payLoadJson["purchaseTime"]) +
+                "&pState=" + EscapeQueryValue(m_payLoadJson["purchaseState"]) +
+                "&pToken=" + EscapeQueryValue(m_payLoadJson["purchaseToken"]) +
+                "&sig=" + EscapeQueryValue(m_payLoad["signature"]) +
+                "&cat=" + EscapeQueryValue(category)
+            );
+            }
+			
+			StartCoroutine("VerifyPurchase");
+		}
+
+		private static string EscapeQueryValue(object value) {
+			return WWW.EscapeURL(Convert.ToString(value));
+		}
+
+		IEnumerator VerifyPurchase() {
+			while(!m_phpCallQueue[0].Equals("purchase"))	{
+				yield return null;
+			}
+			WWW urlAccess = new WWW(m_phpCallQueueParam[0]);
+			yield return urlAccess;
+			m_phpCallQueue.RemoveAt(0);
+			m_phpCallQueueParam.RemoveAt(0);
+			if(m_phpCallQueue.ToArray().Length == 0) {
+				HideLoadingPopup();
+			}
+			if(urlAccess.text.IndexOf("Error") > -1 || urlAccess.text == string.Empty) {
+				//PURCHASE FAILED
+				PurchaseFailed();
+			} else {
+				//PURCHASE SUCCESSFUL
+				if(m_storeBtnId == -1 && m_specialSaleBtnId == -1) {
+					long chipBalance = GameSettings.GetInstance.GetRoomUnlockRwdByName(m_roomUnlockName);
+					Global.chipBalance += chipBalance;
+					Global.userUnlockedRooms.Add(m_roomUnlockName);										
+					int buttonId = GameSettings.GetInstance.GetRoomIdByName(m_roomUnlockName);
+					m_roomIcons[buttonId].GetComponent<ButtonHandler>().SetBtn(m_roomIconsSpr[buttonId], false, ShowBuyInPopup);
+					GameObject.Destroy(m_lockedRoomChipsBtn[buttonId]);
+					m_lockedRoomChipsBtn[buttonId] = null;
+					GameObject.Destroy(m_lockedRoomPurchaseBtn[buttonId]);
+					m_lockedRoomPurchaseBtn[buttonId] = null;
+					ShowInfoPopup(MsgSettings.GetInstance.GetMsgById("74").Replace("%r%", m_roomUnlockName).Replace("%n%", chipBalance.ToString()), CloseInfoPopup, MsgSettings.GetInstance.GetMsgById("52"), true);
+                    LogAnalytics(Global.ANALYTICS_UNLOCK_ROOM, "room", Global.userUnlockedRooms[Global.userUnlockedRooms.Count - 1] + "_Purchase");
+				} else if (m_storeBtnId > -1){
+					Global.chipBalance += int.Parse(m_storeRwds[m_storeBtnId]);				
+					ShowInfoPopup(MsgSettings.GetInstance.GetMsgById("64").Replace("%n%", m_storeRwds[m_storeBtnId]), CloseInfoPopup, MsgSettings.GetInstance.GetMsgById("52"), true);
+                    LogAnalytics(Global.ANALYTICS_PURCHASE_SUCCESS, "purchase", "success_store_" + m_storeRwds[m_storeBtnId]);
+				} else {
+					Global.chipBalance += int.Parse(m_specialSaleRwds[m_specialSaleBtnId]);				
+					ShowInfoPopup(MsgSettings.GetInstance.GetMsgById("64").Replace("%n%", m_specialSaleRwds[m_specialSaleBtnId]), CloseInfoPopup, MsgSettings.GetInstance.GetMsgById("52"), true);
+                    LogAnalytics(Global.ANALYTICS_PURCHASE_SUCCESS, "purchase", "success_special_" + m_specialSaleRwds[m_specialSaleBtnId]);
+				}
+			}
+            m_storeBtnId = -1;
+            m_specialSaleBtnId = -1;
+			m_roomUnlockName = string.Empty;
+            StopCoroutine("VerifyPurchase");
+			urlAccess.Dispose();         
+		}
+
+		public void PurchaseFailed() {
+			m_storeBtnId = -1;
+            m_specialSaleBtnId = -1;
+			m_roomUnlockName = string.Empty;
+			if(m_phpCallQueue.ToArray().Length == 0) {
+				HideLoadingPopup();
+			}
+			ShowInfoPopup(MsgSettings.GetInstance.GetMsgById("65"), CloseInfoPopup, MsgSettings.GetInstance.GetMsgById("52"), true);				
+            LogAnalytics(Global.ANALYTICS_PURCHASE_FAILED, "purchase", "failed");
+		}
+
+		IEnumerator UpdateDailyBonusToServer() {
+			while(!m_phpCallQueue[0].Equals("bonus"))	{
+				yield return null;
+			}
+			WWW urlAccess = new WWW(m_phpCallQueueParam[0]);
+			yield return urlAccess;
+            StopCoroutine("UpdateDailyBonusToServer");
+			urlAccess.Dispose();
+			m_phpCallQueue.RemoveAt(0);
+			m_phpCallQueueParam.RemoveAt(0);
+			if(m_phpCallQueue.ToArray().Length == 0 && m_loadingPopup.activeSelf) {
+				HideLoadingPopup();
+			}
+		}
+
+	#endregion
+	#endregion
+}

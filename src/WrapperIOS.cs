@@ -1,0 +1,7 @@
+/// <summary>
+/// iOS variant that adds nothing beyond WrapperBase.
+/// </summary>
+public class WrapperIOS : WrapperBase
+{
+
+}
