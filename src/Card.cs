@@ -62,7 +62,7 @@ public class Card : MonoBehaviour
 		gameObject.transform.GetChild(0).transform.localPosition = pos;
 	}
 
-	public void FlipCard(Action cb, float newFlipScale=-1)
+	public void FlipCard(Action cb = null, float newFlipScale=-1)
 	{
 		// -1 means keep the scale given to SetCard.
 		if(newFlipScale!=-1)

@@ -28,6 +28,269 @@ using UnityEngine.Purchasing;
 
 public partial class GameHandler : MonoBehaviour
 {
+	#region Fields
+	// Scene references set in the inspector.
+	public GameObject m_animPrefab;
+	public GameObject m_avatarPopupPrefab;
+	public Image m_betBarNavSpr;
+	public Image m_betBarSpr;
+	public GameObject[] m_betChipsAnim;
+	public Slider m_betSlider;
+	public GameObject m_btnPrefab;
+	public Image m_buyInBarBGSpr;
+	public Image m_buyInBarFillSpr;
+	public Image m_buyInNavSpr;
+	public GameObject m_buyInPopupPrefab;
+	public Slider m_buyInSlider;
+	public GameObject m_cardPrefab;
+	public Image m_chat;
+	public GameObject m_chatIndicator;
+	public InputField m_chatInputTxtField;
+	public ScrollRect m_chatScroll;
+	public GameObject m_chatTextPrefab;
+	public AudioClip m_chipsToPotSnd;
+	public Font m_font;
+	public Material m_fontMat;
+	public Image m_gameLogo;
+	public RuntimeAnimatorController m_gameLogoAnimCntrl;
+	public Image m_gameLogoBG;
+	public Image m_gameLogoLoader;
+	public Sprite m_gameLogoSpr;
+	public GameObject m_helpPopupPrefab;
+	public GameObject m_levelUpAnim;
+	public GameObject m_loadingPopup;
+	public Image m_lobbyProfPic;
+	public RuntimeAnimatorController m_loseAnimCntrl;
+	public GameObject m_playerPrefab;
+	public GameObject m_profilePopupPrefab;
+	public Image m_profileProfPic;
+	public GameObject m_specialSalePopupPrefab;
+	public GameObject m_spinWheelPrefab;
+	public GameObject m_storePopupPrefab;
+	public GameObject m_transitionPatch1;
+	public GameObject m_transitionPatch2;
+	public GameObject m_uiElementPrefab;
+	public GameObject m_vfx;
+	public RuntimeAnimatorController m_winAnimCntrl;
+	public AudioClip m_winSnd;
+	public GameObject m_infoPopupPrefab;
+	public GameObject m_quitPopupPrefab;
+
+	// Lists, queues and sizes created in Start.
+	private List<Sprite> m_lockedRoomChipsBtnSpr;
+	private List<Sprite> m_lockedRoomIconsSpr;
+	private List<Sprite> m_lockedRoomPurchaseBtnSpr;
+	private ShowOptions m_options;
+	private List<string> m_phpCallQueue;
+	private List<string> m_phpCallQueueParam;
+	private List<GameObject> m_playersInRoom;
+	private List<Action> m_popupQueue;
+	private List<Sprite> m_roomIconsSpr;
+	private Vector3 m_stageDimensions;
+
+	// Session state.
+	private bool m_canShowAd;
+	private bool m_canShowRoomUnlockInfoPopup;
+	private bool m_canStartGame;
+	private InterstitialAd m_gad;
+	private string m_gameCards;
+	private int m_gameEndWinAnimCnt;
+	private bool m_isInLobby;
+	private int m_popupOpenCnt;
+	private bool m_potChipsSndPlayed;
+	private long m_potValue;
+	private int m_profPicId;
+	private string m_roomUnlockName;
+	public int m_specialSaleBtnId;
+	private Vector3[] m_specialSaleBuyBtnPos;
+	private Vector3 m_specialSaleCloseBtnPos;
+	private string[] m_specialSaleProductId;
+	private string[] m_specialSaleRwds;
+	public int m_storeBtnId;
+	private string[] m_storeRwds;
+
+	// Objects created at run time.
+	private GameObject m_avatarPopup;
+	private GameObject m_bet;
+	private GameObject m_bigBlind;
+	private GameObject m_buyInPopup;
+	private GameObject m_callBtn;
+	private List<GameObject> m_cards;
+	private GameObject m_chatBtn;
+	private List<GameObject> m_chatTexts;
+	private GameObject m_checkBtn;
+	private GameObject m_chips;
+	private GameObject m_dealer;
+	private GameObject m_fbLoginBtn;
+	private GameObject m_foldBtn;
+	private GameObject m_gameLogoAnim;
+	private GameObject m_gameWinningHand;
+	private GameObject m_gsBGBottomPatch;
+	private GameObject m_gsBtnsBottomPatch;
+	private GameObject m_gsTable;
+	private GameObject m_helpBtn;
+	private GameObject m_helpHand;
+	private GameObject m_helpMeterBarBG;
+	private GameObject m_helpMeterBarFG;
+	private GameObject m_helpMeterBtn;
+	private GameObject m_helpPopup;
+	private GameObject m_homeBtn;
+	private GameObject m_inviteFrndBtn;
+	private GameObject m_levelUpRwdTxt;
+	private GameObject m_levelUpTxt;
+	private GameObject m_lobbyCharacter;
+	private GameObject m_lobbyLevelBar;
+	private GameObject m_lobbyLevelTxt;
+	private GameObject m_lobbyPlayerStatsBG;
+	private GameObject m_lobbyTable;
+	private GameObject m_lobbyTopBar;
+	private List<GameObject> m_lockedRoomChipsBtn;
+	private List<GameObject> m_lockedRoomPurchaseBtn;
+	private GameObject m_loseAnim;
+	private GameObject m_moreInBtn;
+	private GameObject m_musicBtn;
+	private GameObject m_nxtBtn;
+	private GameObject m_omahaBtn;
+	private GameObject m_playNowBtn;
+	private GameObject m_potChips;
+	private GameObject m_prevBtn;
+	private GameObject m_profilePopup;
+	private GameObject m_raiseBtn;
+	private List<GameObject> m_roomIcons;
+	private GameObject m_settingsBtn;
+	private GameObject m_smallBlind;
+	private GameObject m_soundBtn;
+	private GameObject m_specialSaleBtn;
+	private GameObject m_specialSaleChipAnim;
+	private GameObject m_specialSalePopup;
+	private GameObject m_spinWheel;
+	private GameObject m_spinWheelBtn;
+	private GameObject m_storeBtn;
+	private GameObject m_storePopup;
+	private GameObject m_texasHoldBtn;
+	private GameObject m_tournamentBtn;
+	private GameObject m_winAnim;
+	private GameObject m_infoPopup;
+	private bool m_infoPopupCanClear;
+	private GameObject m_quitPopup;
+
+	// Art loaded from bundles and downloads; a null popup sprite means its bundle is not loaded yet.
+	private Sprite m_avatarPopupCloseBtnSpr;
+	private Sprite m_avatarPopupPicBorderSpr;
+	private Sprite m_avatarPopupSpr;
+	private Sprite m_betSpr;
+	private Sprite[] m_bgSpr;
+	private Sprite m_bigBlindSpr;
+	private Sprite m_buyInBGSpr;
+	private Sprite m_buyInCloseBtnSpr;
+	private Sprite m_buyInMinusBtnSpr;
+	private Sprite m_buyInPlayBtnSpr;
+	private Sprite m_buyInPlusBtnSpr;
+	private Sprite m_callBtnDisSpr;
+	private Sprite m_callBtnSpr;
+	private Sprite m_cardBackSpr;
+	private Sprite m_cardClubSpr;
+	private Sprite m_cardClubSprOmaha;
+	private Sprite m_cardDiamondSpr;
+	private Sprite m_cardDiamondSprOmaha;
+	private Sprite m_cardHeartSpr;
+	private Sprite m_cardHeartSprOmaha;
+	private Sprite m_cardSpadeSpr;
+	private Sprite m_cardSpadeSprOmaha;
+	private Sprite m_chatBtnDisabledSpr;
+	private Sprite m_chatBtnSpr;
+	private Sprite m_chatSpr;
+	private Sprite m_checkBtnDisSpr;
+	private Sprite m_checkBtnSpr;
+	private Sprite m_chipBalSpr;
+	private Sprite m_dayIndDoneSpr;
+	private Sprite m_dayIndSpr;
+	private Sprite m_dealerSpr;
+	private Sprite m_editAvatarBtnSpr;
+	private Sprite m_fbLoginBtnSpr;
+	private Sprite m_foldBtnDisSpr;
+	private Sprite m_foldBtnSpr;
+	private Sprite m_giftSpr;
+	private Sprite m_gsBGBottomPatchSpr;
+	private Sprite m_gsBtnsBottomPatchDisSpr;
+	private Sprite m_gsBtnsBottomPatchSpr;
+	private Sprite[] m_guestProfPics;
+	private Sprite m_helpBtnSpr;
+	private Sprite m_helpMeterBarBGSpr;
+	private Sprite m_helpMeterBarFGSpr;
+	private Sprite m_helpMeterBtnBGSpr;
+	private Sprite m_helpMeterBtnSpr;
+	private Sprite m_helpMeterInfoCloseBtnSpr;
+	private Sprite m_helpMeterInfoSpr;
+	private Sprite m_helpMeterOffBtnSpr;
+	private Sprite m_helpMeterOnBtnSpr;
+	private Sprite m_helpPopupCloseBtnSpr;
+	private Sprite m_helpPopupSpr;
+	private Sprite m_homeBtnSpr;
+	private Sprite m_inviteFrndBtnSpr;
+	private Sprite m_lobbyCharacterSpr;
+	private Sprite m_lobbyLevelBarSpr;
+	private Sprite m_lobbyPlayerStatsBGSpr;
+	private Sprite m_lobbyTableSpr;
+	private Sprite m_lobbyTopBarSpr;
+	private Sprite[] m_loseAnimSpr;
+	private Sprite m_moreInSpr;
+	private Sprite m_musicBtnDisSpr;
+	private Sprite m_musicBtnSpr;
+	private Sprite m_nxtBtnSpr;
+	private Sprite m_omahaBtnNotSelctdSpr;
+	private Sprite m_omahaBtnSelctdSpr;
+	private Sprite m_otherPlayerSlotBgSpr;
+	private Sprite m_otherPlayerSlotBgSprOmaha;
+	private Sprite m_otherPlayerSlotSpr;
+	private Sprite m_otherPlayerSlotSprOmaha;
+	private Sprite m_playerSlotBgSpr;
+	private Sprite m_playerSlotBgSprOmaha;
+	private Sprite m_playerSlotSpr;
+	private Sprite m_playerSlotSprOmaha;
+	private Sprite m_playNowBtnSpr;
+	private Sprite m_potChipsSpr;
+	private Sprite m_prevBtnSpr;
+	private Sprite m_profilePopupCloseBtnSpr;
+	private Sprite m_profilePopupLevelBarBGSpr;
+	private Sprite m_profilePopupLevelBarFGSpr;
+	private Sprite m_profilePopupSpr;
+	private Sprite m_profileTitleBtnDisSpr;
+	private Sprite m_profileTitleBtnSpr;
+	private Sprite m_raiseBtnDisSpr;
+	private Sprite m_raiseBtnSpr;
+	private Sprite[] m_rwdTxts;
+	private Sprite m_settingsBtnSpr;
+	private Sprite m_smallBlindSpr;
+	private Sprite m_soundBtnDisSpr;
+	private Sprite m_soundBtnSpr;
+	private Sprite m_specialSaleBtnSpr;
+	private Sprite[] m_specialSaleBuyBtnSpr;
+	private Sprite[] m_specialSaleChipAnimSpr;
+	private Sprite m_specialSaleCloseBtnSpr;
+	private Sprite m_specialSaleSpr;
+	private Sprite m_spinBtnSpr;
+	private Sprite m_spinCounterSpr;
+	private Sprite m_spinWheelBtnSpr;
+	private Sprite m_spinWheelCrossBtnSpr;
+	private Sprite m_spinWheelSpr;
+	private Sprite m_storeBtnSpr;
+	private Sprite m_storePopupBuyBtnSpr;
+	private Sprite m_storePopupCloseBtnSpr;
+	private Sprite m_storePopupSpr;
+	private Sprite m_supportBtnSpr;
+	private Sprite m_supportTitleBtnDisSpr;
+	private Sprite m_supportTitleBtnSpr;
+	private Sprite[] m_tableSpr;
+	private Sprite m_texasHoldBtnNotSelctdSpr;
+	private Sprite m_texasHoldBtnSelctdSpr;
+	private Sprite m_timerSpr;
+	private Sprite m_tournamentBtnSpr;
+	private Sprite m_wheelPinSpr;
+	private Sprite m_wheelSpr;
+	private Sprite[] m_winAnimSpr;
+	#endregion
+
 	/// <summary>
 	/// Startup loader, run as a coroutine. Steps run in order: server sign-in data, SmartFox init,
 	/// then art bundles, then the lobby. Progress is shown by raising the logo loader fill from 0.3
@@ -482,4 +745,235 @@ public partial class GameHandler : MonoBehaviour
 		}
 		m_canShowAd = false;
 	}
+
+	#region Start, Update and popups
+	void Start()
+	{
+		Global.sfxMute = PlayerPrefs.GetInt("sfx_mute");
+		Global.bgMute = PlayerPrefs.GetInt("bg_mute");
+		Global.ratingPopupPref = PlayerPrefs.GetInt("ratingP");
+		Global.deviceId = SystemInfo.deviceUniqueIdentifier;
+		Global.macId = GetMacId();
+		// Global.platform keeps the value the app is built for.
+
+		// Seven seats, all empty.
+		m_playersInRoom = new List<GameObject>{null, null, null, null, null, null, null};
+		m_phpCallQueue = new List<string>();
+		m_phpCallQueueParam = new List<string>();
+		m_popupQueue = new List<Action>();
+		m_roomIconsSpr = new List<Sprite>();
+		m_lockedRoomIconsSpr = new List<Sprite>();
+		m_lockedRoomChipsBtnSpr = new List<Sprite>();
+		m_lockedRoomPurchaseBtnSpr = new List<Sprite>();
+
+		// The GUI camera is centred on the origin, so its top-right corner is half the stage size.
+		m_stageDimensions = Camera.allCameras[1].ScreenToWorldPoint(new Vector3(Screen.width, Screen.height, 0f));
+
+		m_profPicId = -1;
+		m_storeBtnId = -1;
+		m_specialSaleBtnId = -1;
+		m_gameCards = string.Empty;
+		m_roomUnlockName = string.Empty;
+
+		m_options = new ShowOptions { resultCallback = AdsCallBack };
+		Chartboost.didCompleteRewardedVideo += OnAdsSuccessCB;
+		Vungle.onAdFinishedEvent += OnAdsSuccessV;
+		m_levelUpAnim.GetComponent<GAFMovieClip>().on_stop_play += OnLevelUpAnimStop;
+
+		// The settings load registers the room-unlock products, so PurchaseHandler must exist first.
+		PurchaseHandler purchaseHandler = PurchaseHandler.GetInstance;
+		MsgSettings.GetInstance.LoadXml();
+		GameSettings.GetInstance.LoadXml();
+		StartCoroutine(WaitForSettings());
+	}
+
+	void OnDestroy()
+	{
+		Chartboost.didCompleteRewardedVideo -= OnAdsSuccessCB;
+		Vungle.onAdFinishedEvent -= OnAdsSuccessV;
+	}
+
+	private IEnumerator WaitForSettings()
+	{
+		while (!MsgSettings.GetInstance.IsLoaded || !GameSettings.GetInstance.IsLoaded)
+		{
+			yield return null;
+		}
+		// By name, because LoadInit stops itself by name.
+		StartCoroutine("LoadInit");
+	}
+
+	private static string GetMacId()
+	{
+		foreach (System.Net.NetworkInformation.NetworkInterface nic in System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces())
+		{
+			string mac = nic.GetPhysicalAddress().ToString();
+			if (nic.NetworkInterfaceType != System.Net.NetworkInformation.NetworkInterfaceType.Loopback && mac != string.Empty)
+			{
+				return mac;
+			}
+		}
+		return string.Empty;
+	}
+
+	void Update()
+	{
+		// Queued popups open one at a time, in order, once none is open and nothing is loading.
+		// The entry is removed before it runs; a Show that still cannot open queues itself again.
+		if (m_popupOpenCnt == 0 && m_popupQueue.Count > 0 && !m_loadingPopup.activeSelf)
+		{
+			Action nextPopup = m_popupQueue[0];
+			m_popupQueue.RemoveAt(0);
+			nextPopup();
+		}
+
+		Global.serverTime = Global.serverTime.AddSeconds(Time.deltaTime);
+
+		UpdateDailyBonusBtn();
+
+		// The lobby's chip label follows the balance (bonus, spin, store, ads and unlocks change it).
+		if (m_chips != null)
+		{
+			UpdateChipBalance(Global.chipBalance);
+		}
+
+		if (Global.canShowSpinWheel && Global.spinRem > 0 && m_spinWheel == null && !m_loadingPopup.activeSelf)
+		{
+			ShowSpinWheel();
+		}
+
+		// XP counts within the level: reaching the requirement moves the rest on to the next level.
+		if (GameSettings.GetInstance.IsLoaded && Global.xp >= GameSettings.GetInstance.GetReqXPForLevel(Global.level))
+		{
+			Global.xp -= (int)GameSettings.GetInstance.GetReqXPForLevel(Global.level);
+			Global.level++;
+			UpdateXP(Global.xp, true);
+			UpdateLevel(Global.level);
+		}
+
+		if (Input.GetKeyDown(KeyCode.Escape))
+		{
+			ShowQuitPopup();
+		}
+	}
+
+	/// <summary>
+	/// In the lobby the daily-bonus button counts down to the bonus and is enabled once it is due
+	/// and no popup or loading is showing.
+	/// </summary>
+	private void UpdateDailyBonusBtn()
+	{
+		if (!m_isInLobby || m_moreInBtn == null)
+		{
+			return;
+		}
+		ButtonHandler moreIn = m_moreInBtn.GetComponent<ButtonHandler>();
+		TimeSpan left = Global.remainingTimeForLoginBonus - Global.serverTime;
+		if (left.TotalSeconds > 0)
+		{
+			moreIn.UpdateTxt(string.Format("{0:00}:{1:00}:{2:00}", (int)left.TotalHours, left.Minutes, left.Seconds));
+		}
+		else
+		{
+			moreIn.UpdateTxt(" ");
+			if (moreIn.IsDisabled && m_popupOpenCnt == 0 && !m_loadingPopup.activeSelf)
+			{
+				moreIn.EnableBtn();
+			}
+		}
+	}
+
+	private void OnLevelUpAnimStop(GAF.Core.IGAFMovieClip clip)
+	{
+		m_levelUpAnim.SetActive(false);
+		if (m_levelUpTxt != null)
+		{
+			Destroy(m_levelUpTxt);
+			m_levelUpTxt = null;
+		}
+		if (m_levelUpRwdTxt != null)
+		{
+			Destroy(m_levelUpRwdTxt);
+			m_levelUpRwdTxt = null;
+		}
+	}
+
+	public void ShowLoadingPopup()
+	{
+		m_loadingPopup.SetActive(true);
+		MakeBtnActive(false);
+	}
+
+	private void HideLoadingPopup()
+	{
+		m_loadingPopup.SetActive(false);
+		MakeBtnActive(true);
+	}
+
+	/// <summary>
+	/// One counted popup at a time: while another is open the message is queued. canClear: the
+	/// popup removes its own buttons when OK is pressed; otherwise CloseInfoPopup does.
+	/// </summary>
+	private void ShowInfoPopup(string msg, Action okCallback, string btnTxt, bool canClear = false, Action noCallback = null)
+	{
+		if (m_popupOpenCnt > 0)
+		{
+			m_popupQueue.Add(() => {
+				ShowInfoPopup(msg, okCallback, btnTxt, canClear, noCallback);
+			});
+			return;
+		}
+		m_popupOpenCnt++;
+		m_infoPopupCanClear = canClear;
+		m_infoPopup = Instantiate(m_infoPopupPrefab, Vector3.zero, Quaternion.identity);
+		m_infoPopup.GetComponent<InfoPopupHandler>().Init(m_uiElementPrefab, msg, m_btnPrefab, okCallback, btnTxt, m_font, m_fontMat, canClear, noCallback);
+	}
+
+	private void CloseInfoPopup()
+	{
+		if (m_infoPopup == null)
+		{
+			return;
+		}
+		if (!m_infoPopupCanClear)
+		{
+			m_infoPopup.GetComponent<InfoPopupHandler>().Kill();
+		}
+		Destroy(m_infoPopup);
+		m_infoPopup = null;
+		m_popupOpenCnt--;
+	}
+
+	private void ShowQuitPopup()
+	{
+		if (m_quitPopup != null || m_popupQueue.Contains(ShowQuitPopup))
+		{
+			return;
+		}
+		if (m_popupOpenCnt > 0)
+		{
+			m_popupQueue.Add(ShowQuitPopup);
+			return;
+		}
+		m_popupOpenCnt++;
+		m_quitPopup = Instantiate(m_quitPopupPrefab, Vector3.zero, Quaternion.identity);
+		m_quitPopup.GetComponent<QuitPopupHandler>().Init(CloseQuitPopup, m_uiElementPrefab, m_btnPrefab, m_font, m_fontMat);
+	}
+
+	private void CloseQuitPopup()
+	{
+		Destroy(m_quitPopup);
+		m_quitPopup = null;
+		m_popupOpenCnt--;
+	}
+
+	private void GetDetailsOfUserFromFB(IGraphResult res)
+	{
+		Global.playerName = res.ResultDictionary["name"].ToString();
+		Global.userId = res.ResultDictionary["id"].ToString();
+		// E-mail is only there when the user granted it.
+		Global.playerEmail = res.ResultDictionary.ContainsKey("email") ? res.ResultDictionary["email"].ToString() : string.Empty;
+		StartCoroutine("LoadData");
+	}
+	#endregion
 }

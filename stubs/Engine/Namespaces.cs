@@ -1,0 +1,16 @@
+// Stand-in for plug-in namespaces that src imports but uses nothing from (declared empty so the usings resolve).
+namespace SimpleJSON { }
+namespace GameDevWare.Serialization { }
+namespace UnityEngine.EventSystems { }
+namespace UnityEngine.SceneManagement { }
+namespace UnityEngine.SocialPlatforms { }
+namespace Purchasing { }
+namespace DG { }
+namespace DG.Tweening.Plugins.Options { }
+namespace GAF.Unity { }
+namespace GAF.Scripts.CustomEvents { }
+namespace GAF.Object { }
+namespace GAF.Core.Base.Objects { }
+namespace GAFInternal.Core { }
+namespace Facebook { }
+namespace Facebook.MiniJSON { }
