@@ -11,6 +11,8 @@ namespace UnityEngine
 		internal static readonly List<Object> s_pendingDestroy = new List<Object>();
 		static readonly HashSet<KeyCode> s_keysNext = new HashSet<KeyCode>();
 		internal static readonly HashSet<KeyCode> s_keysDown = new HashSet<KeyCode>();
+		// Exceptions the scripts threw (printed too); tests check it stays empty.
+		public static readonly List<Exception> Errors = new List<Exception>();
 
 		// One frame: pending Starts, Updates, coroutines, tweens, then the destroys.
 		public static void Step(float seconds)
@@ -49,6 +51,9 @@ namespace UnityEngine
 				}
 		}
 
+		// Waits (up to the time-out) for the downloads in flight, so a test need not step while the network works.
+		public static bool WaitForDownloads(int timeoutMs) { return WWW.WaitAll(timeoutMs); }
+
 		// Input.GetKeyDown(key) is true during the next Step.
 		public static void PressKey(KeyCode key) { s_keysNext.Add(key); }
 
@@ -69,6 +74,7 @@ namespace UnityEngine
 			s_keysDown.Clear();
 			Application.OpenedUrls.Clear();
 			Application.QuitRequested = false;
+			Errors.Clear();
 		}
 	}
 

@@ -50,18 +50,15 @@ namespace UnityEngine
 
 	public static class SystemInfo
 	{
-		// Stable per machine and user.
-		public static string deviceUniqueIdentifier
-		{
-			get { return Convert.ToHexString(SHA1.HashData(Encoding.UTF8.GetBytes(Environment.MachineName + "/" + Environment.UserName))).ToLowerInvariant(); }
-		}
+		// Stable per machine and user; tests may set another device.
+		public static string deviceUniqueIdentifier { get; set; } = Convert.ToHexString(SHA1.HashData(Encoding.UTF8.GetBytes(Environment.MachineName + "/" + Environment.UserName))).ToLowerInvariant();
 	}
 
 	public static class Debug
 	{
 		public static void Log(object message) { Console.WriteLine(message); }
 		public static void LogError(object message) { Console.Error.WriteLine(message); }
-		public static void LogException(Exception exception) { Console.Error.WriteLine(exception); }
+		public static void LogException(Exception exception) { Engine.Errors.Add(exception); Console.Error.WriteLine(exception); }
 	}
 
 	public sealed class AudioClip : Object

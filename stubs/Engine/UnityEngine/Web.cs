@@ -19,7 +19,17 @@ namespace UnityEngine
 		public WWW(string url)
 		{
 			m_url = url;
-			Task.Run(Download);
+			Task t = Task.Run(Download);
+			lock (s_inFlight) s_inFlight.Add(t);
+		}
+
+		static readonly List<Task> s_inFlight = new List<Task>();
+
+		internal static bool WaitAll(int timeoutMs)
+		{
+			Task[] tasks;
+			lock (s_inFlight) { s_inFlight.RemoveAll(t => t.IsCompleted); tasks = s_inFlight.ToArray(); }
+			return Task.WaitAll(tasks, timeoutMs);
 		}
 
 		async Task Download()

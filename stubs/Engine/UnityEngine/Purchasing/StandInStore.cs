@@ -13,7 +13,7 @@ namespace UnityEngine.Purchasing
         public static bool Paid;
 
         private const string SigningKey = "billing-stand-in";
-        private const string PackageName = "com.nordavik.belbedex";
+        private const string PackageName = "com.example.poker";
         private static readonly JsonSerializerOptions s_json = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
         // Lowercase hex HMAC-SHA256 of "productId|purchaseToken" with the stand-in's key.
