@@ -44,49 +44,49 @@ public partial class GameHandler : MonoBehaviour
 			if(tempInd.Count >= 5) {
 				if(cardValues.IndexOf("A") > -1) {
 					retVal.Add(cardValues.IndexOf("A"));
-				} else if(cardValues.IndexOf("K") > -1) {
+				} if(cardValues.IndexOf("K") > -1) {
 					retVal.Add(cardValues.IndexOf("K"));
-				} else if(cardValues.IndexOf("Q") > -1) {
+				} if(cardValues.IndexOf("Q") > -1) {
 					retVal.Add(cardValues.IndexOf("Q"));
-				} else if(cardValues.IndexOf("J") > -1) {
+				} if(cardValues.IndexOf("J") > -1) {
 					retVal.Add(cardValues.IndexOf("J"));
-				} else if(cardValues.IndexOf("10") > -1) {
+				} if(cardValues.IndexOf("10") > -1) {
 					retVal.Add(cardValues.IndexOf("10"));
 				} 			
 			} else if(tempIndSpade.Count >= 5) {
 				if(cardValuesSpade.IndexOf("A") > -1) {
 					retVal.Add(cardValuesSpade.IndexOf("A"));
-				} else if(cardValuesSpade.IndexOf("K") > -1) {
+				} if(cardValuesSpade.IndexOf("K") > -1) {
 					retVal.Add(cardValuesSpade.IndexOf("K"));
-				} else if(cardValuesSpade.IndexOf("Q") > -1) {
+				} if(cardValuesSpade.IndexOf("Q") > -1) {
 					retVal.Add(cardValuesSpade.IndexOf("Q"));
-				} else if(cardValuesSpade.IndexOf("J") > -1) {
+				} if(cardValuesSpade.IndexOf("J") > -1) {
 					retVal.Add(cardValuesSpade.IndexOf("J"));
-				} else if(cardValuesSpade.IndexOf("10") > -1) {
+				} if(cardValuesSpade.IndexOf("10") > -1) {
 					retVal.Add(cardValuesSpade.IndexOf("10"));
 				} 		
 			} else if(tempIndClub.Count >= 5) {
 				if(cardValuesClub.IndexOf("A") > -1) {
 					retVal.Add(cardValuesClub.IndexOf("A"));
-				} else if(cardValuesClub.IndexOf("K") > -1) {
+				} if(cardValuesClub.IndexOf("K") > -1) {
 					retVal.Add(cardValuesClub.IndexOf("K"));
-				} else if(cardValuesClub.IndexOf("Q") > -1) {
+				} if(cardValuesClub.IndexOf("Q") > -1) {
 					retVal.Add(cardValuesClub.IndexOf("Q"));
-				} else if(cardValuesClub.IndexOf("J") > -1) {
+				} if(cardValuesClub.IndexOf("J") > -1) {
 					retVal.Add(cardValuesClub.IndexOf("J"));
-				} else if(cardValuesClub.IndexOf("10") > -1) {
+				} if(cardValuesClub.IndexOf("10") > -1) {
 					retVal.Add(cardValuesClub.IndexOf("10"));
 				} 			
 			} else if(tempIndDiamond.Count >= 5) {
 				if(cardValuesDiamond.IndexOf("A") > -1) {
 					retVal.Add(cardValuesDiamond.IndexOf("A"));
-				} else if(cardValuesDiamond.IndexOf("K") > -1) {
+				} if(cardValuesDiamond.IndexOf("K") > -1) {
 					retVal.Add(cardValuesDiamond.IndexOf("K"));
-				} else if(cardValuesDiamond.IndexOf("Q") > -1) {
+				} if(cardValuesDiamond.IndexOf("Q") > -1) {
 					retVal.Add(cardValuesDiamond.IndexOf("Q"));
-				} else if(cardValuesDiamond.IndexOf("J") > -1) {
+				} if(cardValuesDiamond.IndexOf("J") > -1) {
 					retVal.Add(cardValuesDiamond.IndexOf("J"));
-				} else if(cardValuesDiamond.IndexOf("10") > -1) {
+				} if(cardValuesDiamond.IndexOf("10") > -1) {
 					retVal.Add(cardValuesDiamond.IndexOf("10"));
 				} 		
 			}
@@ -268,7 +268,7 @@ public partial class GameHandler : MonoBehaviour
 				cardValues.Add(temp[i].Split(char.Parse("-"))[0]);
 			}
 
-			string[] tempArray = {"A", "2", "3", "4", "5", "6", "7", "8", "9", "10", "J", "Q", "K"};
+			string[] tempArray = {"A", "2", "3", "4", "5", "6", "7", "8", "9", "10", "J", "Q", "K", "A"};
 		
 			for(int i = 0; i < tempArray.Length; i++)
 			{

@@ -349,9 +349,9 @@ public partial class GameHandler : MonoBehaviour
         {
             numbers.Add(cardsArr[i].Split(char.Parse("-"))[0]);
         }
-        string[] deckCards = new string[] { "A", "2", "3", "4", "5", "6", "7", "8", "9", "10", "J", "Q", "K" };
+        string[] deckCards = new string[] { "A", "2", "3", "4", "5", "6", "7", "8", "9", "10", "J", "Q", "K", "A" };
 
-        // As in isStraightFlush, A sits only below 2. A-2-3-4-5 is found here; 10-J-Q-K-A is not.
+        // A sits below 2 and above K, so A-2-3-4-5 and 10-J-Q-K-A are both found here.
         for (int i = 0; i < deckCards.Length; i++)
         {
             if (numbers.IndexOf(deckCards[i]) >= 0)
@@ -626,6 +626,7 @@ public partial class GameHandler : MonoBehaviour
             m_chatTexts = null;
         }
         m_chat.gameObject.SetActive(false);
+        m_chatIndicator.SetActive(false);
         if (m_callBtn != null)
         {
             Destroy(m_callBtn);
@@ -702,6 +703,7 @@ public partial class GameHandler : MonoBehaviour
         {
             Destroy(m_helpMeterBarBG);
             m_helpMeterBarBG = null;
+            Destroy(m_helpMeterBtn);
         }
         if (m_helpMeterBarFG != null)
         {

@@ -837,7 +837,9 @@ public partial class GameHandler : MonoBehaviour
 			UpdateChipBalance(Global.chipBalance);
 		}
 
-		if (Global.canShowSpinWheel && Global.spinRem > 0 && m_spinWheel == null && !m_loadingPopup.activeSelf)
+		// On the lobby only: its room menu is up (ClearLobby drops it on the way into a room, while
+		// m_isInLobby stays true until the table is built).
+		if (Global.canShowSpinWheel && Global.spinRem > 0 && m_spinWheel == null && !m_loadingPopup.activeSelf && m_isInLobby && m_roomIcons != null)
 		{
 			ShowSpinWheel();
 		}

@@ -241,8 +241,10 @@ namespace Servers
 
 		static PlayerRecord NewRecord(string id, string dev, DateTime now)
 		{
+			// A guest has no picture URL, so it starts with avatar 0 (the client indexes its avatars with
+			// it and the avatar picker opens on it); a Facebook user keeps -1, its Facebook picture.
 			PlayerRecord r = new PlayerRecord {
-				Id = id, DeviceId = dev, Chips = StartChips, Level = 1, AvatarId = -1, BestHand = -1,
+				Id = id, DeviceId = dev, Chips = StartChips, Level = 1, AvatarId = dev != null ? 0 : -1, BestHand = -1,
 				LoginBonusAt = now, SpinBonusAt = now.AddHours(24), SpinRem = 1, SpinDays = 1 };
 			r = Store.Add(r);
 			if (dev != null)

@@ -11,6 +11,12 @@ namespace Servers
         // A card is rank * 4 + suit: ranks 2..A are 0..12, suits 0..3 are heart, diamond, spade, club.
         private static readonly string[] RANKS = { "2", "3", "4", "5", "6", "7", "8", "9", "10", "J", "Q", "K", "A" };
 
+        /// <summary>
+        /// For tests: when set, each deal puts these cards ("rank-suit") on top of the shuffled deck, in the
+        /// order they are dealt: each player's hole cards from the lowest seat up, then flop, turn and river.
+        /// </summary>
+        public Func<List<string>> Deck;
+
         private static bool CanAct(Seat p) { return p.InHand && p.Status != 3 && p.Chips > 0; }
         private static IEnumerable<Seat> InHand(Room r) { return r.Taken.Where(p => p.InHand && p.Status != 3); }
         private bool NeedsToAct(Room r, Seat p) { return CanAct(p) && (!p.Acted || p.Bet < r.MaxBet); }
@@ -77,6 +83,8 @@ namespace Servers
                 p.Hole = new List<int>();
             }
             r.Deck = Enumerable.Range(0, 52).OrderBy(c => m_random.Next()).ToList();
+            List<int> top = Deck == null ? new List<int>() : Deck().Select(c => Array.IndexOf(RANKS, c.Split('-')[0]) * 4 + int.Parse(c.Split('-')[1])).ToList();
+            r.Deck = top.Concat(r.Deck.Except(top)).ToList();
             foreach (Seat p in dealt)
             {
                 p.Hole = Draw(r, r.Type == "omaha" ? 4 : 2);

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using Servers;
@@ -17,6 +18,9 @@ public static class Harness
 	static int s_httpPort;
 	static GameServer s_gameServer;
 	static int s_device;
+	// Global's starting values, put back for each new game (a type initializer runs only once).
+	static readonly (FieldInfo field, object value)[] s_globalStart = typeof(Global).GetFields(BindingFlags.Public | BindingFlags.Static)
+		.Select(f => (f, f.GetValue(null))).ToArray();
 
 	public static string DataDir { get { return Path.Combine(AppContext.BaseDirectory, "data"); } }
 
@@ -34,7 +38,8 @@ public static class Harness
 		int gamePort = s_gameServer.Start(0);
 
 		Engine.Reset();
-		typeof(Global).TypeInitializer.Invoke(null, null);
+		foreach ((FieldInfo field, object value) in s_globalStart)
+			field.SetValue(null, value is List<string> list ? new List<string>(list) : value);
 		Global.appUrl = "http://127.0.0.1:" + s_httpPort + "/";
 		Global.assetsUrl = Global.appUrl + "assets/";
 		Global.assetBundlesUrl = Global.appUrl + "bundles/";
@@ -53,10 +58,11 @@ public static class Harness
 	public static GameServer GameServer { get { return s_gameServer; } }
 
 	// Steps frames until the condition holds; downloads in flight are waited for between frames.
-	// Fails after maxSeconds of game time, or as soon as a script threw.
-	public static void StepUntil(Func<bool> condition, float maxSeconds = 600f, string what = null)
+	// Fails after timeoutSeconds of waiting (the servers answer on their own threads), or as soon as a script threw.
+	public static void StepUntil(Func<bool> condition, float timeoutSeconds = 60f, string what = null)
 	{
-		for (float t = 0; t < maxSeconds; t += Frame)
+		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+		while (clock.Elapsed.TotalSeconds < timeoutSeconds)
 		{
 			Engine.Step(Frame);
 			Assert.True(Engine.Errors.Count == 0, "script error: " + (Engine.Errors.Count > 0 ? Engine.Errors[0].ToString() : ""));

@@ -72,7 +72,9 @@ namespace DG.Tweening
 			foreach (Tweener t in s_tweens.ToArray()) {
 				if (t.m_killed) continue;
 				if (t.TargetDestroyed) { Remove(t); continue; }
-				t.Step(dt);
+				// A callback that throws is logged like a script error and its tween dropped; the frame goes on.
+				try { t.Step(dt); }
+				catch (Exception e) { Remove(t); Debug.LogException(e); }
 			}
 		}
 

@@ -56,8 +56,9 @@ namespace GAF.Core
 			ShowFrame();
 		}
 
-		public void play() { m_playing = true; }
-		public void stop() { m_playing = false; }
+		// play() after the end starts the sequence over; stop() while playing ends the play as the end of the sequence does.
+		public void play() { if (m_time >= Length) m_time = 0f; m_playing = true; }
+		public void stop() { bool was = m_playing; m_playing = false; if (was && on_stop_play != null) on_stop_play(this); }
 		public void gotoAndPlay(uint frame) { Goto(frame); m_playing = true; }
 		public void gotoAndStop(uint frame) { Goto(frame); m_playing = false; }
 

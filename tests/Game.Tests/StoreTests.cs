@@ -1,0 +1,172 @@
+// Jobs 12, 13 and the purchase half of 14: store packs, watch-ad, special sale, room unlock by purchase.
+using System;
+using System.Text.Json;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+public class StoreTests
+{
+	// Harness.NewGame's re-run of Global's type initializer leaves the fields as they are (the runtime
+	// runs a type initializer once), so the player and room fields are set back to their starts here.
+	static GameHandler NewGame()
+	{
+		GameHandler gh = Harness.NewGame();
+		Global.userId = "0";
+		Global.playerName = "Guest";
+		Global.playerEmail = string.Empty;
+		Global.userUnlockedRooms = new System.Collections.Generic.List<string>();
+		Global.currentRoomIndx = 0;
+		Global.mySeatNo = -1;
+		Global.gameType = "texas";
+		return gh;
+	}
+
+	// The lobby with the special sale and the spin wheel (which opens after it) closed.
+	static GameHandler ClearLobby(string settingsFile = null)
+	{
+		GameHandler gh = NewGame();
+		if (settingsFile != null)
+			Global.gameSettingsUrl = Global.appUrl + "data/" + settingsFile;
+		Harness.StepUntil(() => Harness.Shown("m_specialSaleCloseBtnSpr"), what: "the lobby");
+		Harness.Click("m_specialSaleCloseBtnSpr");
+		Harness.StepUntil(() => Harness.Shown("m_spinWheelCrossBtnSpr"), what: "the spin wheel");
+		Harness.Run(1);   // its opening tweens end first (a close during them breaks their callbacks)
+		Harness.Click("m_spinWheelCrossBtnSpr");
+		Harness.StepUntil(() => !Harness.Shown("m_spinWheelSpr"), what: "the spin wheel to close");
+		return gh;
+	}
+
+	static void OpenStore()
+	{
+		Harness.Click("m_storeBtnSpr");
+		Harness.StepUntil(() => Harness.Shown("Watch Video"), what: "the store");
+	}
+
+	static bool Clickable(string sprite)
+	{
+		return Array.Exists(Harness.Show().Split('\n'), l => l.Contains("sprite " + sprite + "  ") && l.EndsWith("[button]"));
+	}
+
+	static void Notice(string part)
+	{
+		Harness.StepUntil(() => Harness.Show().Contains(part), what: "the notice \"" + part + "\"");
+		Harness.Click("OK");
+		Harness.StepUntil(() => !Harness.Show().Contains(part), what: "the notice to close");
+	}
+
+	[Fact]
+	public void StorePackIsBoughtOnlyWhenTheBillingPaysAndTheBackendAcceptsTheReceipt()
+	{
+		GameHandler gh = ClearLobby();
+		OpenStore();
+		Assert.Equal(5, Harness.Show().Split("\"Buy\"").Length - 1);
+		Harness.Click("Buy");
+		Notice("The purchase could not be completed.");
+		Assert.Equal(5000, Harness.Record.Chips);
+
+		// A receipt the billing stand-in did not sign: the backend answers Error, no chips.
+		string json = JsonSerializer.Serialize(new { packageName = "com.example.poker", productId = "chips_pack_1",
+			purchaseTime = 1, purchaseState = 0, purchaseToken = "forged" });
+		string payload = JsonSerializer.Serialize(new { json = json, signature = "00" });
+		gh.m_storeBtnId = 0;
+		gh.PurchaseSuccess(JsonSerializer.Serialize(new { Store = "GooglePlay", TransactionID = "t1", Payload = payload }), "store");
+		Notice("The purchase could not be completed.");
+		Assert.Equal(5000, Harness.Record.Chips);
+		Assert.Equal(5000, Global.chipBalance);
+
+		BillingStandIn.Paid = true;
+		OpenStore();
+		Harness.Click("Buy", 2);
+		Notice("25000 chips have been added.");
+		Assert.Equal(30000, Harness.Record.Chips);
+		Assert.Equal(30000, Global.chipBalance);
+		Assert.True(Harness.Shown("30K"));
+		Assert.Single(Harness.Record.Purchases);
+	}
+
+	[Fact]
+	public void WatchingAnAdAddsTheLevelsAdReward()
+	{
+		ClearLobby();
+		OpenStore();
+		Harness.Click("Watch Video");
+		Notice("You earned 200 chips.");
+		Assert.Equal(5200, Harness.Record.Chips);
+		Assert.Equal(5200, Global.chipBalance);
+	}
+
+	[Fact]
+	public void SpecialSaleBuyAddsTheSaleChipsAndShowsNoAd()
+	{
+		NewGame();
+		Harness.StepUntil(() => Harness.Shown("m_specialSaleCloseBtnSpr"), what: "the lobby");
+		int shown = GoogleMobileAds.Api.InterstitialAd.ShownCount;
+		BillingStandIn.Paid = true;
+		Harness.Click("m_specialSaleBuyBtnSpr_1");
+		Notice("80000 chips have been added.");
+		Assert.Equal(85000, Harness.Record.Chips);
+		Assert.Equal(85000, Global.chipBalance);
+		Assert.True(Harness.Shown("85K"));
+		Assert.Equal(shown, GoogleMobileAds.Api.InterstitialAd.ShownCount);
+	}
+
+	[Fact]
+	public void RoomIsUnlockedByPurchase()
+	{
+		ClearLobby();
+		for (int i = 0; i < 2; i++)
+		{
+			Harness.Click("m_prevBtnSpr");
+			Harness.StepUntil(() => Clickable("m_prevBtnSpr"), what: "the arrows back after the slide");
+		}
+		Assert.True(Harness.Shown("room_vegas_locked"));
+		BillingStandIn.Paid = true;
+		Harness.Click("btn_unlock_buy");
+		Notice("You unlocked the Vegas room");
+		Assert.True(Harness.Shown("room_vegas") && !Harness.Shown("btn_unlock_buy") && !Harness.Shown("btn_unlock_chips"));
+		Assert.Contains("Vegas", Harness.Record.UnlockedRooms);
+		Assert.Contains("Vegas", Global.userUnlockedRooms);
+		Assert.Equal(55000, Harness.Record.Chips);
+		Assert.Equal(55000, Global.chipBalance);
+	}
+
+	// The first close only readies the ads (CloseSpecialSalePopup loads AdMob and caches Chartboost
+	// when neither is there); the sale shown on coming back from a table, closed, shows the AdMob ad.
+	[Fact]
+	public void ClosingTheSaleWithoutPurchaseShowsAnInterstitial()
+	{
+		ClearLobby();
+		int shown = GoogleMobileAds.Api.InterstitialAd.ShownCount;
+		Harness.Click("room_rookie");
+		Harness.StepUntil(() => Harness.Shown("m_buyInPlayBtnSpr"), what: "the buy-in popup");
+		Harness.Click("m_buyInPlayBtnSpr");
+		// Left on the player's turn, while no new hand can start.
+		Harness.StepUntil(() => Harness.Shown("m_foldBtnSpr"), what: "the player's turn at the table");
+		Harness.Click("m_homeBtnSpr");
+		Harness.StepUntil(() => Harness.Shown("Yes") || Harness.Shown("m_specialSaleCloseBtnSpr"), what: "the way back to the lobby");
+		if (Harness.Shown("Yes"))
+			Harness.Click("Yes");
+		Harness.StepUntil(() => Harness.Shown("m_specialSaleCloseBtnSpr"), what: "the special sale in the lobby");
+		Assert.Equal(shown, GoogleMobileAds.Api.InterstitialAd.ShownCount);
+		Harness.Click("m_specialSaleCloseBtnSpr");
+		Harness.StepUntil(() => !Harness.Shown("m_specialSaleSpr"), what: "the special sale to close");
+		Assert.Equal(shown + 1, GoogleMobileAds.Api.InterstitialAd.ShownCount);
+	}
+
+	// Settings where only Chartboost and Supersonic are active: neither has a video ready.
+	[Fact]
+	public void WithNoAdReadyTheFailureNoticeShows()
+	{
+		string file = "gamesettings-noads.xml";
+		string xml = System.IO.File.ReadAllText(System.IO.Path.Combine(Harness.DataDir, "gamesettings.xml"));
+		System.IO.File.WriteAllText(System.IO.Path.Combine(Harness.DataDir, file),
+			xml.Replace("<ad name=\"unity\" active=\"1\"/>", "<ad name=\"unity\" active=\"0\"/>").Replace("<ad name=\"vungle\" active=\"1\"/>", "<ad name=\"vungle\" active=\"0\"/>"));
+		ClearLobby(file);
+		System.IO.File.Delete(System.IO.Path.Combine(Harness.DataDir, file));
+		OpenStore();
+		Harness.Click("Watch Video");
+		Notice("No video is available right now.");
+		Assert.Equal(5000, Harness.Record.Chips);
+	}
+}
