@@ -16,6 +16,9 @@ public static class Program
 
 	public static int Main(string[] args)
 	{
+		// `--device NAME` plays as another device (another guest), e.g. a second player on this machine.
+		if (args.Length == 2 && args[0] == "--device")
+			SystemInfo.deviceUniqueIdentifier = args[1];
 		SceneBuilder.Build();
 		// Commands are read on their own thread and applied between frames on this one.
 		BlockingCollection<string> lines = new BlockingCollection<string>();

@@ -115,7 +115,7 @@ namespace UnityEngine
 			{
 				c.m_destroyed = true;
 				MonoBehaviour mb = c as MonoBehaviour;
-				if ((object)mb != null) mb.StopAllCoroutines();
+				if ((object)mb != null) { mb.StopAllCoroutines(); if (mb.m_awoken) mb.SendMessage("OnDestroy"); }
 			}
 			m_destroyed = true;
 			s_all.Remove(this);
