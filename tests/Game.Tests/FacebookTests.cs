@@ -6,37 +6,10 @@ using Xunit;
 
 public class FacebookTests
 {
-	// The lobby with the special sale and the spin wheel closed. Harness.NewGame's re-run of Global's
-	// type initializer leaves the fields as they are, so the player's fields are set back here.
-	static void ClearLobby()
-	{
-		Harness.NewGame();
-		Global.userId = "0";
-		Global.playerName = "Guest";
-		Global.playerEmail = string.Empty;
-		Global.userUnlockedRooms = new System.Collections.Generic.List<string>();
-		Global.currentRoomIndx = 0;
-		Global.mySeatNo = -1;
-		Global.gameType = "texas";
-		Harness.StepUntil(() => Harness.Shown("m_specialSaleCloseBtnSpr"), what: "the lobby");
-		Harness.Click("m_specialSaleCloseBtnSpr");
-		Harness.StepUntil(() => Harness.Shown("m_spinWheelCrossBtnSpr"), what: "the spin wheel");
-		Harness.Run(1);   // its opening tweens end first (a close during them breaks their callbacks)
-		Harness.Click("m_spinWheelCrossBtnSpr");
-		Harness.StepUntil(() => !Harness.Shown("m_spinWheelSpr"), what: "the spin wheel to close");
-	}
-
-	static void Notice(string part)
-	{
-		Harness.StepUntil(() => Harness.Show().Contains(part), what: "the notice \"" + part + "\"");
-		Harness.Click("OK");
-		Harness.StepUntil(() => !Harness.Show().Contains(part), what: "the notice to close");
-	}
-
 	[Fact]
 	public void SignsInWithFacebookAndOutAgain()
 	{
-		ClearLobby();
+		Harness.ToClearLobby();
 		string guestId = Global.userId;
 		string guestName = Global.playerName;
 		Assert.True(Harness.Shown("Login"));
@@ -63,13 +36,13 @@ public class FacebookTests
 	[Fact]
 	public void InvitesFriendsOnlyWhenSignedIn()
 	{
-		ClearLobby();
+		Harness.ToClearLobby();
 		Harness.Click("m_inviteFrndBtnSpr");
-		Notice("Please login with Facebook");
+		Harness.CloseNotice("Please login with Facebook");
 
 		Harness.Click("Login");
 		Harness.StepUntil(() => Harness.Shown("Logout"), what: "the Facebook sign-in");
 		Harness.Click("m_inviteFrndBtnSpr");
-		Notice("Your invitations have been sent!");
+		Harness.CloseNotice("Your invitations have been sent!");
 	}
 }

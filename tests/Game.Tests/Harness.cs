@@ -83,12 +83,38 @@ public static class Harness
 		}
 	}
 
-	// From a new start to the built lobby (the special-sale popup open).
-	public static GameHandler ToLobby()
+	// From a new start to the built lobby (the special-sale popup open); with a settings file, the game
+	// loads that file of the backend's data folder in place of gamesettings.xml.
+	public static GameHandler ToLobby(string settingsFile = null)
 	{
 		GameHandler gh = NewGame();
+		if (settingsFile != null)
+			Global.gameSettingsUrl = Global.appUrl + "data/" + settingsFile;
 		StepUntil(() => Shown("m_playNowBtnSpr") && Shown("m_specialSaleCloseBtnSpr"), what: "the lobby");
 		return gh;
+	}
+
+	// From a new start to the lobby with the special sale and the spin wheel (which opens after it) closed;
+	// with a game type, its tab is chosen and checked.
+	public static GameHandler ToClearLobby(string gameType = null, string settingsFile = null)
+	{
+		GameHandler gh = ToLobby(settingsFile);
+		CloseSpecialSaleAndSpinWheel();
+		if (gameType == "omaha")
+			Click("m_omahaBtnNotSelctdSpr");
+		if (gameType != null)
+			Assert.Equal(gameType, Global.gameType);
+		return gh;
+	}
+
+	// In the lobby with the special sale open: closes it and the spin wheel that opens after it.
+	public static void CloseSpecialSaleAndSpinWheel()
+	{
+		Click("m_specialSaleCloseBtnSpr");
+		StepUntil(() => Shown("m_spinWheelCrossBtnSpr"), what: "the spin wheel after the sale");
+		Run(1);   // its opening tweens end first (closing within 0.3 s throws in SpinWheelHandler's day tween)
+		Click("m_spinWheelCrossBtnSpr");
+		StepUntil(() => !Shown("m_spinWheelSpr") && !Shown("m_spinWheelCrossBtnSpr"), what: "the spin wheel to close");
 	}
 
 	// What the example's `show` prints; whether it lists a sprite name or a text.
@@ -107,6 +133,55 @@ public static class Harness
 		Assert.True(r.StartsWith("clicked") && !r.Contains("(disabled)"), r);
 	}
 
+	// Whether any part of what `show` prints holds the text (a notice's words, part of a line).
+	public static bool Showing(string part) { return Show().Contains(part); }
+
+	// The `show` line of the object with this sprite name or text (null when not on screen).
+	public static string Line(string label)
+	{
+		return Show().Split('\n').FirstOrDefault(l => l.Contains("sprite " + label + "  ") || l.Contains("\"" + label + "\""));
+	}
+
+	// Whether the object with this sprite name or text is on screen as an enabled button.
+	public static bool Enabled(string label) { string l = Line(label); return l != null && l.EndsWith("[button]"); }
+
+	// Waits for the notice holding the part, clicks its OK and waits for it to close.
+	public static void CloseNotice(string part)
+	{
+		StepUntil(() => Showing(part), what: "the notice \"" + part + "\"");
+		Click("OK");
+		StepUntil(() => !Showing(part), what: "the notice to close");
+	}
+
+	// A click on a room arrow of the lobby, then the wait until both arrows are back after the slide.
+	public static void ClickRoomArrow(string arrow)
+	{
+		Click(arrow);
+		StepUntil(() => Enabled("m_prevBtnSpr") && Enabled("m_nxtBtnSpr"), what: "the room arrows after " + arrow);
+	}
+
+	// A click on the Rookie room in the lobby, then the wait for its buy-in popup.
+	public static void OpenRookieBuyIn()
+	{
+		Click("room_rookie");
+		StepUntil(() => Shown("m_buyInPlayBtnSpr"), what: "the buy-in popup");
+	}
+
+	// The seat object at the table that the condition picks (Player.Init puts them under GameHandler), or null.
+	public static Player Seat(Func<Player, bool> which)
+	{
+		Transform t = GameObject.Find("GameHandler").transform;
+		for (int i = 0; i < t.childCount; i++)
+		{
+			Player p = t.GetChild(i).GetComponent<Player>();
+			if (p != null && t.GetChild(i).gameObject.activeInHierarchy && which(p))
+				return p;
+		}
+		return null;
+	}
+
 	// The backend's record of this game's player.
 	public static PlayerRecord Record { get { return Store.Get(Global.userId); } }
+
+	public static void SetRecordChips(long chips) { lock (Store.Lock) Record.Chips = chips; }
 }

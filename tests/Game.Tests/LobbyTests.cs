@@ -1,69 +1,36 @@
 // Lobby jobs (design §6: 2, 3, 10, 11, 14, 15, 16, 17, 20) and the rules they rest on: the buy-in amount, the popup queue.
 using System;
-using System.Linq;
 using System.Reflection;
 using UnityEngine;
-using Servers;
 using Xunit;
 
 public class LobbyTests
 {
-	// The lobby with the special sale and the spin wheel (which opens after it) closed.
-	static GameHandler Lobby()
-	{
-		GameHandler gh = Harness.ToLobby();
-		Harness.Click("m_specialSaleCloseBtnSpr");
-		Harness.StepUntil(() => Harness.Shown("m_spinWheelCrossBtnSpr"), 10, "the spin wheel after the sale");
-		Harness.Run(0.5f);
-		Harness.Click("m_spinWheelCrossBtnSpr");
-		Harness.StepUntil(() => !Harness.Shown("m_spinWheelSpr"), 5, "the spin wheel to close");
-		return gh;
-	}
-
-	// The `show` line of the object with this sprite name or text (null when not on screen).
-	static string Line(string label)
-	{
-		return Harness.Show().Split('\n').FirstOrDefault(l => l.Contains("sprite " + label + "  ") || l.Contains("\"" + label + "\""));
-	}
-
-	static bool Enabled(string label) { string l = Line(label); return l != null && l.EndsWith("[button]"); }
-
-	static bool Showing(string text) { return Harness.Show().Contains(text); }
-
-	static void SetRecordChips(long chips) { lock (Store.Lock) Harness.Record.Chips = chips; }
-
-	static void Pass(string label, float seconds = 5)
-	{
-		Harness.Click(label);
-		Harness.StepUntil(() => Enabled("m_prevBtnSpr") && Enabled("m_nxtBtnSpr"), seconds, "the room arrows after " + label);
-	}
-
 	[Fact]
 	public void ArrowsBrowseTheRoomsWrappingAndTexasOrOmahaIsChosen()
 	{
-		Lobby();
-		Pass("m_prevBtnSpr");
+		Harness.ToClearLobby();
+		Harness.ClickRoomArrow("m_prevBtnSpr");
 		Assert.Equal(4, Global.currentRoomIndx);
 		Assert.True(Harness.Shown("room_macau_locked") && !Harness.Shown("room_rookie"));
-		Pass("m_nxtBtnSpr");
-		Pass("m_nxtBtnSpr");
+		Harness.ClickRoomArrow("m_nxtBtnSpr");
+		Harness.ClickRoomArrow("m_nxtBtnSpr");
 		Assert.Equal(1, Global.currentRoomIndx);
 		Assert.True(Harness.Shown("room_amateur") && !Harness.Shown("room_rookie") && !Harness.Shown("room_macau_locked"));
 
 		Harness.Click("m_omahaBtnNotSelctdSpr");
 		Assert.Equal("omaha", Global.gameType);
-		Assert.True(Enabled("m_texasHoldBtnNotSelctdSpr") && Line("m_omahaBtnSelctdSpr").EndsWith("[disabled]"));
+		Assert.True(Harness.Enabled("m_texasHoldBtnNotSelctdSpr") && Harness.Line("m_omahaBtnSelctdSpr").EndsWith("[disabled]"));
 		Harness.Click("m_texasHoldBtnNotSelctdSpr");
 		Assert.Equal("texas", Global.gameType);
-		Assert.True(Enabled("m_omahaBtnNotSelctdSpr") && Line("m_texasHoldBtnSelctdSpr").EndsWith("[disabled]"));
+		Assert.True(Harness.Enabled("m_omahaBtnNotSelctdSpr") && Harness.Line("m_texasHoldBtnSelctdSpr").EndsWith("[disabled]"));
 	}
 
 	[Fact]
 	public void RoomIconOpensTheBuyInPopupAndTheStoreWhenChipsAreShort()
 	{
-		Lobby();
-		Harness.Click("room_rookie");
-		Harness.StepUntil(() => Harness.Shown("m_buyInPlayBtnSpr"), 10, "the buy-in popup");
+		Harness.ToClearLobby();
+		Harness.OpenRookieBuyIn();
 		foreach (string label in new[] { "$200", "Buy-In: $200 / $2000", "Min Bet: 20", "m_buyInBGSpr", "m_buyInNavSpr" })
 			Assert.True(Harness.Shown(label), label);
 		Harness.Click("m_buyInPlusBtnSpr");
@@ -87,9 +54,8 @@ public class LobbyTests
 	[Fact]
 	public void BuyInAmountFollowsTheSliderInBetStepsUpToTheMaximumOrTheBalance()
 	{
-		Lobby();
-		Harness.Click("room_rookie");
-		Harness.StepUntil(() => Harness.Shown("m_buyInPlayBtnSpr"), 10, "the buy-in popup");
+		Harness.ToClearLobby();
+		Harness.OpenRookieBuyIn();
 		string[] slides = { "1", "0.25", "0.5" };
 		string[] rich = { "$2000", "$640", "$1100" };
 		string[] poor = { "$1000", "$400", "$600" };
@@ -109,17 +75,17 @@ public class LobbyTests
 	[Fact]
 	public void DailyBonusIsCollectedAndCountsDownToTheNext()
 	{
-		Lobby();
-		Assert.True(Enabled("m_moreInSpr"), "a new player's bonus is due");
+		Harness.ToClearLobby();
+		Assert.True(Harness.Enabled("m_moreInSpr"), "a new player's bonus is due");
 		Harness.Click("m_moreInSpr");
 		Harness.StepUntil(() => Harness.Record.Chips == 6000 && !Harness.Shown("LoadingPopup"), 10, "the bonus on the backend");
 		Assert.Equal(6000, Global.chipBalance);
 		Assert.True(Harness.Shown("6000"));
-		Assert.Matches("\"23:59:5\\d\".*\\[disabled\\]$", Line("m_moreInSpr"));
+		Assert.Matches("\"23:59:5\\d\".*\\[disabled\\]$", Harness.Line("m_moreInSpr"));
 
 		Global.remainingTimeForLoginBonus = Global.serverTime.AddSeconds(2);
-		Harness.StepUntil(() => Line("m_moreInSpr").Contains("\"00:00:01\""), 5, "the countdown");
-		Harness.StepUntil(() => Enabled("m_moreInSpr") && Line("m_moreInSpr").Contains("\" \""), 5, "the bonus to be due again");
+		Harness.StepUntil(() => Harness.Line("m_moreInSpr").Contains("\"00:00:01\""), 5, "the countdown");
+		Harness.StepUntil(() => Harness.Enabled("m_moreInSpr") && Harness.Line("m_moreInSpr").Contains("\" \""), 5, "the bonus to be due again");
 	}
 
 	[Fact]
@@ -131,41 +97,39 @@ public class LobbyTests
 		Assert.True(Harness.Shown("01"));
 		Harness.Run(0.5f);
 		Harness.Click("m_spinBtnSpr");
-		Assert.False(Enabled("m_spinWheelCrossBtnSpr"));
-		Harness.StepUntil(() => Enabled("m_spinWheelCrossBtnSpr") && Harness.Record.SpinRem == 0, 30, "the spin to end");
+		Assert.False(Harness.Enabled("m_spinWheelCrossBtnSpr"));
+		Harness.StepUntil(() => Harness.Enabled("m_spinWheelCrossBtnSpr") && Harness.Record.SpinRem == 0, 30, "the spin to end");
 		long won = Global.chipBalance - 5000;
 		Assert.Contains(won, new long[] { 500, 1000, 1500, 2000, 2500, 3000, 3500, 4000, 4500, 5000 });
 		Assert.Equal(Global.chipBalance, Harness.Record.Chips);
 		Assert.True(Harness.Shown(Global.chipBalance < 10000 ? Global.chipBalance.ToString() : "10K"));
-		Assert.True(Line("m_spinBtnSpr").EndsWith("[disabled]"));
+		Assert.True(Harness.Line("m_spinBtnSpr").EndsWith("[disabled]"));
 		Harness.Click("m_spinWheelCrossBtnSpr");
 		Harness.StepUntil(() => !Harness.Shown("m_spinWheelSpr"), 5, "the wheel to close");
 
 		Harness.Click("m_spinWheelBtnSpr");
 		Harness.StepUntil(() => Harness.Shown("m_spinBtnSpr"), 5, "the wheel from its button");
-		Assert.True(Line("m_spinBtnSpr").EndsWith("[disabled]"));
+		Assert.True(Harness.Line("m_spinBtnSpr").EndsWith("[disabled]"));
 	}
 
 	[Fact]
 	public void LockedRoomIsUnlockedWithChipsUnlessTheBackendRefuses()
 	{
-		Lobby();
+		Harness.ToClearLobby();
 		Global.chipBalance = 13000;
-		SetRecordChips(100);
-		Pass("m_prevBtnSpr");
-		Pass("m_prevBtnSpr");
+		Harness.SetRecordChips(100);
+		Harness.ClickRoomArrow("m_prevBtnSpr");
+		Harness.ClickRoomArrow("m_prevBtnSpr");
 		Assert.True(Harness.Shown("room_vegas_locked"));
 
 		Harness.Click("btn_unlock_chips");
-		Harness.StepUntil(() => Showing("could not be unlocked"), 10, "the error notice");
-		Harness.Click("OK");
-		Harness.StepUntil(() => !Showing("could not be unlocked"), 5, "the notice to close");
+		Harness.CloseNotice("could not be unlocked");
 		Assert.True(Harness.Shown("room_vegas_locked"));
 		Assert.Equal(13000, Global.chipBalance);
 
-		SetRecordChips(13000);
+		Harness.SetRecordChips(13000);
 		Harness.Click("btn_unlock_chips");
-		Harness.StepUntil(() => Showing("You unlocked the Vegas room"), 10, "the unlock notice");
+		Harness.StepUntil(() => Harness.Showing("You unlocked the Vegas room"), 10, "the unlock notice");
 		Assert.Equal(10000, Harness.Record.Chips);
 		Assert.Equal(10000, Global.chipBalance);
 		Assert.Contains("Vegas", Harness.Record.UnlockedRooms);
@@ -178,7 +142,7 @@ public class LobbyTests
 	[Fact]
 	public void ProfileShowsTheStatsTheSupportTabAndTheAvatarPicker()
 	{
-		Lobby();
+		Harness.ToClearLobby();
 		Global.bestHand = 2;
 		int rated = MobileNativeRateUs.ShownCount;
 		Harness.Click("GameLogoBtn");
@@ -201,7 +165,7 @@ public class LobbyTests
 		Harness.Click("m_editAvatarBtnSpr");
 		Harness.StepUntil(() => Harness.Shown("m_avatarPopupSpr"), 5, "the avatar picker");
 		Harness.Click("m_guestProfPics_3");
-		Assert.True(Showing("Pic  sprite m_guestProfPics_3"), "the pick shows at once");
+		Assert.True(Harness.Showing("Pic  sprite m_guestProfPics_3"), "the pick shows at once");
 		Assert.Equal(0, Harness.Record.AvatarId);
 		Harness.Click("m_avatarPopupCloseBtnSpr");
 		Harness.StepUntil(() => Harness.Record.AvatarId == 3, 10, "the avatar on the backend");
@@ -212,7 +176,7 @@ public class LobbyTests
 	[Fact]
 	public void HelpOpensAndCloses()
 	{
-		Lobby();
+		Harness.ToClearLobby();
 		Harness.Click("m_helpBtnSpr");
 		Harness.StepUntil(() => Harness.Shown("m_helpPopupSpr"), 10, "the help");
 		Harness.Click("m_helpPopupCloseBtnSpr");
@@ -222,7 +186,7 @@ public class LobbyTests
 	[Fact]
 	public void MusicAndSoundTogglesAreKeptAcrossStarts()
 	{
-		GameHandler gh = Lobby();
+		GameHandler gh = Harness.ToClearLobby();
 		Assert.True(gh.GetComponent<AudioSource>().isPlaying);
 		Harness.Click("m_settingsBtnSpr");
 		Harness.Click("m_musicBtnSpr");
@@ -248,7 +212,7 @@ public class LobbyTests
 	[Fact]
 	public void EscapeOpensTheQuitPopupNoClosesItYesQuits()
 	{
-		Lobby();
+		Harness.ToClearLobby();
 		Program.Run("key escape");
 		Harness.StepUntil(() => Harness.Shown("Do you really want to quit?"), 5, "the quit popup");
 		Harness.Click("No");
@@ -263,7 +227,7 @@ public class LobbyTests
 	[Fact]
 	public void PopupsOpenOneAtATimeAndQueuedOnesFollow()
 	{
-		GameHandler gh = Lobby();
+		GameHandler gh = Harness.ToClearLobby();
 		Harness.Click("m_helpBtnSpr");
 		Harness.StepUntil(() => Harness.Shown("m_helpPopupSpr"), 10, "the help");
 		Program.Run("key escape");

@@ -1,5 +1,4 @@
 // Jobs 12, 13 and the purchase half of 14: store packs, watch-ad, special sale, room unlock by purchase.
-using System;
 using System.Text.Json;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -7,62 +6,20 @@ using Xunit;
 
 public class StoreTests
 {
-	// Harness.NewGame's re-run of Global's type initializer leaves the fields as they are (the runtime
-	// runs a type initializer once), so the player and room fields are set back to their starts here.
-	static GameHandler NewGame()
-	{
-		GameHandler gh = Harness.NewGame();
-		Global.userId = "0";
-		Global.playerName = "Guest";
-		Global.playerEmail = string.Empty;
-		Global.userUnlockedRooms = new System.Collections.Generic.List<string>();
-		Global.currentRoomIndx = 0;
-		Global.mySeatNo = -1;
-		Global.gameType = "texas";
-		return gh;
-	}
-
-	// The lobby with the special sale and the spin wheel (which opens after it) closed.
-	static GameHandler ClearLobby(string settingsFile = null)
-	{
-		GameHandler gh = NewGame();
-		if (settingsFile != null)
-			Global.gameSettingsUrl = Global.appUrl + "data/" + settingsFile;
-		Harness.StepUntil(() => Harness.Shown("m_specialSaleCloseBtnSpr"), what: "the lobby");
-		Harness.Click("m_specialSaleCloseBtnSpr");
-		Harness.StepUntil(() => Harness.Shown("m_spinWheelCrossBtnSpr"), what: "the spin wheel");
-		Harness.Run(1);   // its opening tweens end first (a close during them breaks their callbacks)
-		Harness.Click("m_spinWheelCrossBtnSpr");
-		Harness.StepUntil(() => !Harness.Shown("m_spinWheelSpr"), what: "the spin wheel to close");
-		return gh;
-	}
-
 	static void OpenStore()
 	{
 		Harness.Click("m_storeBtnSpr");
 		Harness.StepUntil(() => Harness.Shown("Watch Video"), what: "the store");
 	}
 
-	static bool Clickable(string sprite)
-	{
-		return Array.Exists(Harness.Show().Split('\n'), l => l.Contains("sprite " + sprite + "  ") && l.EndsWith("[button]"));
-	}
-
-	static void Notice(string part)
-	{
-		Harness.StepUntil(() => Harness.Show().Contains(part), what: "the notice \"" + part + "\"");
-		Harness.Click("OK");
-		Harness.StepUntil(() => !Harness.Show().Contains(part), what: "the notice to close");
-	}
-
 	[Fact]
 	public void StorePackIsBoughtOnlyWhenTheBillingPaysAndTheBackendAcceptsTheReceipt()
 	{
-		GameHandler gh = ClearLobby();
+		GameHandler gh = Harness.ToClearLobby();
 		OpenStore();
 		Assert.Equal(5, Harness.Show().Split("\"Buy\"").Length - 1);
 		Harness.Click("Buy");
-		Notice("The purchase could not be completed.");
+		Harness.CloseNotice("The purchase could not be completed.");
 		Assert.Equal(5000, Harness.Record.Chips);
 
 		// A receipt the billing stand-in did not sign: the backend answers Error, no chips.
@@ -71,14 +28,14 @@ public class StoreTests
 		string payload = JsonSerializer.Serialize(new { json = json, signature = "00" });
 		gh.m_storeBtnId = 0;
 		gh.PurchaseSuccess(JsonSerializer.Serialize(new { Store = "GooglePlay", TransactionID = "t1", Payload = payload }), "store");
-		Notice("The purchase could not be completed.");
+		Harness.CloseNotice("The purchase could not be completed.");
 		Assert.Equal(5000, Harness.Record.Chips);
 		Assert.Equal(5000, Global.chipBalance);
 
 		BillingStandIn.Paid = true;
 		OpenStore();
 		Harness.Click("Buy", 2);
-		Notice("25000 chips have been added.");
+		Harness.CloseNotice("25000 chips have been added.");
 		Assert.Equal(30000, Harness.Record.Chips);
 		Assert.Equal(30000, Global.chipBalance);
 		Assert.True(Harness.Shown("30K"));
@@ -88,10 +45,10 @@ public class StoreTests
 	[Fact]
 	public void WatchingAnAdAddsTheLevelsAdReward()
 	{
-		ClearLobby();
+		Harness.ToClearLobby();
 		OpenStore();
 		Harness.Click("Watch Video");
-		Notice("You earned 200 chips.");
+		Harness.CloseNotice("You earned 200 chips.");
 		Assert.Equal(5200, Harness.Record.Chips);
 		Assert.Equal(5200, Global.chipBalance);
 	}
@@ -99,12 +56,11 @@ public class StoreTests
 	[Fact]
 	public void SpecialSaleBuyAddsTheSaleChipsAndShowsNoAd()
 	{
-		NewGame();
-		Harness.StepUntil(() => Harness.Shown("m_specialSaleCloseBtnSpr"), what: "the lobby");
+		Harness.ToLobby();
 		int shown = GoogleMobileAds.Api.InterstitialAd.ShownCount;
 		BillingStandIn.Paid = true;
 		Harness.Click("m_specialSaleBuyBtnSpr_1");
-		Notice("80000 chips have been added.");
+		Harness.CloseNotice("80000 chips have been added.");
 		Assert.Equal(85000, Harness.Record.Chips);
 		Assert.Equal(85000, Global.chipBalance);
 		Assert.True(Harness.Shown("85K"));
@@ -114,16 +70,13 @@ public class StoreTests
 	[Fact]
 	public void RoomIsUnlockedByPurchase()
 	{
-		ClearLobby();
-		for (int i = 0; i < 2; i++)
-		{
-			Harness.Click("m_prevBtnSpr");
-			Harness.StepUntil(() => Clickable("m_prevBtnSpr"), what: "the arrows back after the slide");
-		}
+		Harness.ToClearLobby();
+		Harness.ClickRoomArrow("m_prevBtnSpr");
+		Harness.ClickRoomArrow("m_prevBtnSpr");
 		Assert.True(Harness.Shown("room_vegas_locked"));
 		BillingStandIn.Paid = true;
 		Harness.Click("btn_unlock_buy");
-		Notice("You unlocked the Vegas room");
+		Harness.CloseNotice("You unlocked the Vegas room");
 		Assert.True(Harness.Shown("room_vegas") && !Harness.Shown("btn_unlock_buy") && !Harness.Shown("btn_unlock_chips"));
 		Assert.Contains("Vegas", Harness.Record.UnlockedRooms);
 		Assert.Contains("Vegas", Global.userUnlockedRooms);
@@ -136,10 +89,9 @@ public class StoreTests
 	[Fact]
 	public void ClosingTheSaleWithoutPurchaseShowsAnInterstitial()
 	{
-		ClearLobby();
+		Harness.ToClearLobby();
 		int shown = GoogleMobileAds.Api.InterstitialAd.ShownCount;
-		Harness.Click("room_rookie");
-		Harness.StepUntil(() => Harness.Shown("m_buyInPlayBtnSpr"), what: "the buy-in popup");
+		Harness.OpenRookieBuyIn();
 		Harness.Click("m_buyInPlayBtnSpr");
 		// Left on the player's turn, while no new hand can start.
 		Harness.StepUntil(() => Harness.Shown("m_foldBtnSpr"), what: "the player's turn at the table");
@@ -162,11 +114,11 @@ public class StoreTests
 		string xml = System.IO.File.ReadAllText(System.IO.Path.Combine(Harness.DataDir, "gamesettings.xml"));
 		System.IO.File.WriteAllText(System.IO.Path.Combine(Harness.DataDir, file),
 			xml.Replace("<ad name=\"unity\" active=\"1\"/>", "<ad name=\"unity\" active=\"0\"/>").Replace("<ad name=\"vungle\" active=\"1\"/>", "<ad name=\"vungle\" active=\"0\"/>"));
-		ClearLobby(file);
+		Harness.ToClearLobby(settingsFile: file);
 		System.IO.File.Delete(System.IO.Path.Combine(Harness.DataDir, file));
 		OpenStore();
 		Harness.Click("Watch Video");
-		Notice("No video is available right now.");
+		Harness.CloseNotice("No video is available right now.");
 		Assert.Equal(5000, Harness.Record.Chips);
 	}
 }

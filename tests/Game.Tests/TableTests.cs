@@ -2,14 +2,7 @@
 // and the rules they rest on: hand names, raise amounts, Play Now's room choice, a split pot.
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
-using UnityEngine;
-using Servers;
-using Sfs2X;
-using Sfs2X.Core;
-using Sfs2X.Entities.Data;
-using Sfs2X.Requests;
 using Xunit;
 
 public class TableTests
@@ -17,135 +10,53 @@ public class TableTests
 	// Where the winning hand's name (under the pot) and the help meter's hand name are shown.
 	const string WinLabel = "at (0, 69)", HelpLabel = "at (-330, -315)";
 
-	// Another player on his own connection, run by the engine's frames: he checks or calls at his turns
-	// while Plays is set.
-	class Other : MonoBehaviour
-	{
-		SmartFox m_sfs;
-		string m_name;
-		int m_seat = -1;
-		public bool Ready, Plays = true;
-		public bool Seated { get { return m_seat >= 0; } }
-
-		public static Other Connect(string name)
-		{
-			Other o = new GameObject(name).AddComponent<Other>();
-			PlayerRecord r = Store.Add(new PlayerRecord { DeviceId = "table-test-" + Guid.NewGuid().ToString("N"), Chips = 5000, Level = 1, BestHand = -1 });
-			r.Name = o.m_name = name;
-			o.m_sfs = new SmartFox();
-			o.m_sfs.AddEventListener(SFSEvent.CONNECTION, e => o.m_sfs.Send(new LoginRequest(name, string.Empty, "Poker")));
-			o.m_sfs.AddEventListener(SFSEvent.LOGIN, e => o.Send(SFSConstants.CMD_CREATE_USER, "id", r.Id, "name", name));
-			o.m_sfs.AddEventListener(SFSEvent.EXTENSION_RESPONSE, e => o.OnReply((string)e.Params["cmd"], (ISFSObject)e.Params["params"]));
-			o.m_sfs.Connect(Global.sfsHost, Global.sfsPort);
-			Until(() => o.Ready, name + "'s login");
-			return o;
-		}
-
-		void Update() { m_sfs.ProcessEvents(); }
-
-		public void Send(string cmd, params object[] kv)
-		{
-			SFSObject o = new SFSObject();
-			for (int i = 0; i < kv.Length; i += 2)
-			{
-				if (kv[i + 1] is string) o.PutUtfString((string)kv[i], (string)kv[i + 1]);
-				else o.PutLong((string)kv[i], Convert.ToInt64(kv[i + 1]));
-			}
-			m_sfs.Send(new ExtensionRequest(cmd, o));
-		}
-
-		public void Join() { Send(SFSConstants.CMD_JOIN_ROOM, "room", "Rookie", "type", "texas", "buyIn", 1000); }
-
-		void OnReply(string cmd, ISFSObject d)
-		{
-			if (cmd == SFSConstants.CMD_CREATE_USER)
-				Ready = true;
-			else if (cmd == SFSConstants.CMD_JOIN_ROOM)
-			{
-				ISFSArray players = d.GetSFSArray("players");
-				for (int i = 0; i < players.Size(); i++)
-					if (players.GetSFSArray(i).GetUtfString(1) == m_name)
-						m_seat = players.GetSFSArray(i).GetSFSArray(4).GetSFSArray(4).GetInt(2);
-			}
-			else if (Plays && m_seat >= 0 && (cmd == SFSConstants.CMD_GAME_START && d.GetInt("startSeat") == m_seat
-				|| cmd == SFSConstants.CMD_GAME_CHANGE_PLAYER_TURN && d.GetInt("seat") == m_seat))
-				Send(SFSConstants.CMD_CHECK);
-		}
-	}
-
-	static void Until(Func<bool> condition, string what) { Harness.StepUntil(condition, 30, what); }
-
 	// A deal "first seat | second seat | board": hole cards in seat order, then flop, turn and river.
 	static void Deal(string cards)
 	{
 		Harness.GameServer.Deck = () => cards.Split(' ').Where(c => c != "|").ToList();
 	}
 
-	// From a new start to the lobby of the game type, the special sale and the spin wheel closed.
-	static void Lobby(string type = "texas")
-	{
-		Harness.ToLobby();
-		Harness.Click("m_specialSaleCloseBtnSpr");
-		Until(() => Harness.Shown("m_spinWheelCrossBtnSpr"), "the spin wheel");
-		Harness.Run(1f);
-		Harness.Click("m_spinWheelCrossBtnSpr");
-		Until(() => !Harness.Shown("m_spinWheelCrossBtnSpr"), "the spin wheel to close");
-		if (type == "omaha")
-			Harness.Click("m_omahaBtnNotSelctdSpr");
-		Assert.Equal(type, Global.gameType);
-	}
-
 	static void ToTable(string button)
 	{
 		Harness.Click(button);
-		Until(() => Me() != null && Seat(p => p.seatNo != Global.mySeatNo) != null, "the table with another player");
+		Harness.StepUntil(() => Me() != null && Harness.Seat(p => p.seatNo != Global.mySeatNo) != null, 30, "the table with another player");
 	}
 
 	// Play in the Rookie room's buy-in popup, until the table shows me and another player.
 	static void Join()
 	{
-		Harness.Click("room_rookie");
-		Until(() => Harness.Shown("m_buyInPlayBtnSpr"), "the buy-in popup");
+		Harness.OpenRookieBuyIn();
 		ToTable("m_buyInPlayBtnSpr");
 	}
 
-	static Player Seat(Func<Player, bool> which)
-	{
-		Transform t = GameObject.Find("GameHandler").transform;
-		for (int i = 0; i < t.childCount; i++)
-		{
-			Player p = t.GetChild(i).GetComponent<Player>();
-			if (p != null && t.GetChild(i).gameObject.activeInHierarchy && which(p))
-				return p;
-		}
-		return null;
-	}
-
-	static Player Me() { return Global.mySeatNo < 0 ? null : Seat(p => p.seatNo == Global.mySeatNo); }
-	static Player Bot() { return Seat(p => p.id == "0"); }
+	static Player Me() { return Global.mySeatNo < 0 ? null : Harness.Seat(p => p.seatNo == Global.mySeatNo); }
+	static Player Bot() { return Harness.Seat(p => p.id == "0"); }
 
 	static string[] ShowLines(string part) { return Harness.Show().Split('\n').Where(l => l.Contains(part)).ToArray(); }
 
-	// The text of the first object shown at the place (or with the sprite), or null.
+	// The text of a `show` line (between its first and last quote).
+	static string QuotedText(string line) { return line.Substring(line.IndexOf('"') + 1, line.LastIndexOf('"') - line.IndexOf('"') - 1); }
+
+	// The text of the first object shown at the place, or null.
 	static string TextAt(string at)
 	{
 		foreach (string line in ShowLines("\"  " + at))
-			return line.Substring(line.IndexOf('"') + 1, line.LastIndexOf('"') - line.IndexOf('"') - 1);
+			return QuotedText(line);
 		return null;
 	}
 
 	static bool Named(string at) { string s = TextAt(at); return s != null && s.Trim() != string.Empty; }
 
-	static string BetText() { string l = ShowLines("sprite m_betSpr  ").Single(); return l.Substring(l.IndexOf('"') + 1, l.LastIndexOf('"') - l.IndexOf('"') - 1); }
+	static string BetText() { return QuotedText(ShowLines("sprite m_betSpr  ").Single()); }
 
-	static void MyTurn() { Until(() => Harness.Shown("m_foldBtnSpr"), "my turn"); }
+	static void MyTurn() { Harness.StepUntil(() => Harness.Shown("m_foldBtnSpr"), 30, "my turn"); }
 
 	// At each of my turns: check when I may, else call; until done.
 	static void CallOrCheckUntil(Func<bool> done, string what)
 	{
 		for (;;)
 		{
-			Until(() => done() || Harness.Shown("m_callBtnSpr") || Harness.Shown("m_checkBtnSpr"), what);
+			Harness.StepUntil(() => done() || Harness.Shown("m_callBtnSpr") || Harness.Shown("m_checkBtnSpr"), 30, what);
 			if (done())
 				return;
 			Harness.Click(Harness.Shown("m_checkBtnSpr") ? "m_checkBtnSpr" : "m_callBtnSpr");
@@ -155,15 +66,14 @@ public class TableTests
 	static void SetChips(long chips)
 	{
 		Global.chipBalance = chips;
-		lock (Store.Lock) Harness.Record.Chips = chips;
+		Harness.SetRecordChips(chips);
 	}
 
 	[Fact]
 	public void PlayInTheBuyInPopupSeatsMeWithTheChosenChips()
 	{
-		Lobby();
-		Harness.Click("room_rookie");
-		Until(() => Harness.Shown("m_buyInPlayBtnSpr"), "the buy-in popup");
+		Harness.ToClearLobby("texas");
+		Harness.OpenRookieBuyIn();
 		Program.Run("slide buyin 0.5");
 		Assert.True(Harness.Shown("$1100"));
 		Harness.GameServer.HandPause = 3600;
@@ -179,7 +89,7 @@ public class TableTests
 	[Fact]
 	public void PlayNowJoinsTheRichestRoomTheChipsAfford()
 	{
-		Lobby();
+		Harness.ToClearLobby("texas");
 		Harness.GameServer.HandPause = 3600;
 		ToTable("m_playNowBtnSpr");
 		Assert.Equal(2, Global.currentRoomIndx);
@@ -190,12 +100,12 @@ public class TableTests
 	[Fact]
 	public void PlayNowSkipsLockedRoomsAndSendsThePoorToTheStore()
 	{
-		Lobby();
+		Harness.ToClearLobby("texas");
 		SetChips(150);
 		Harness.Click("m_playNowBtnSpr");
-		Until(() => Harness.Shown("m_storePopupSpr"), "the store");
+		Harness.StepUntil(() => Harness.Shown("m_storePopupSpr"), 30, "the store");
 		Harness.Click("m_storePopupCloseBtnSpr");
-		Until(() => !Harness.Shown("m_storePopupSpr"), "the store to close");
+		Harness.StepUntil(() => !Harness.Shown("m_storePopupSpr"), 30, "the store to close");
 
 		// Macau (20000) is locked; Vegas (10000, bet 1000) is unlocked: 25500 chips buy in for 25000 there.
 		SetChips(25500);
@@ -210,7 +120,7 @@ public class TableTests
 	[Fact]
 	public void AHandCalledAndCheckedToTheShowdownPaysTheWinner()
 	{
-		Lobby();
+		Harness.ToClearLobby("texas");
 		Deal("K-0 J-1 | 2-1 4-3 | K-2 J-3 7-0 9-1 3-2");
 		Join();
 		Harness.GameServer.HandPause = 3600;
@@ -226,13 +136,13 @@ public class TableTests
 		Assert.Equal(5020, Global.chipBalance);
 		Assert.Equal(5020, Harness.Record.Chips);
 		Assert.Equal(new long[] { 1, 1, 7, 40, 20, 5 }, new long[] { Global.totalHands, Global.totalWins, Global.bestHand, Global.bestWin, Global.bestBet, Global.xp });
-		Until(() => Me().cards == string.Empty && ShowLines("GameCard").Length == 0 && !Named(WinLabel), "the table to clear");
+		Harness.StepUntil(() => Me().cards == string.Empty && ShowLines("GameCard").Length == 0 && !Named(WinLabel), 30, "the table to clear");
 	}
 
 	[Fact]
 	public void ARaiseWithTheBetSliderThenAFold()
 	{
-		Lobby();
+		Harness.ToClearLobby("texas");
 		Deal("2-1 7-3 | A-0 A-1 | K-2 J-3 9-0 5-1 3-2");
 		Join();
 		Harness.GameServer.HandPause = 3600;
@@ -240,11 +150,11 @@ public class TableTests
 		Program.Run("slide bet 0.5");
 		Assert.Equal("80", BetText());
 		Harness.Click("m_raiseBtnSpr");
-		Until(() => ShowLines("GameCard").Length == 3 && Harness.Shown("m_foldBtnSpr"), "my turn on the flop");
+		Harness.StepUntil(() => ShowLines("GameCard").Length == 3 && Harness.Shown("m_foldBtnSpr"), 30, "my turn on the flop");
 		Assert.Equal(new long[] { 110, 1910 }, new[] { Me().chips, Bot().chips });
 		Assert.True(Harness.Shown("Pot Value $180"));
 		Harness.Click("m_foldBtnSpr");
-		Until(() => Named(WinLabel), "the bot's winning hand");
+		Harness.StepUntil(() => Named(WinLabel), 30, "the bot's winning hand");
 		Assert.Equal("One Pair", TextAt(WinLabel));
 		Assert.True(Harness.Shown("FOLD"));
 		Assert.Equal(2090, Bot().chips);
@@ -257,7 +167,7 @@ public class TableTests
 	public void RaiseAmountsFollowTheStackInTexasAndThePotInOmaha()
 	{
 		// No-limit: the stack (190 after my small blind) times the slider, down to a whole min bet (20).
-		Lobby();
+		Harness.ToClearLobby("texas");
 		Join();
 		MyTurn();
 		Program.Run("slide bet 1");
@@ -269,7 +179,7 @@ public class TableTests
 
 		// Omaha, pot limit in steps of half the min bet: before the flop twice the raise plus the pot
 		// less my bet (40 + 30 - 10); after it the pot shown (40) less my bet this round.
-		Lobby("omaha");
+		Harness.ToClearLobby("omaha");
 		Join();
 		MyTurn();
 		Program.Run("slide bet 1");
@@ -277,7 +187,7 @@ public class TableTests
 		Program.Run("slide bet 0.5");
 		Assert.Equal("30", BetText());
 		Harness.Click("m_callBtnSpr");
-		Until(() => ShowLines("GameCard").Length == 3 && Harness.Shown("m_foldBtnSpr") && Me().CurrentRoundBet == 0, "my turn on the flop, my bet in the pot");
+		Harness.StepUntil(() => ShowLines("GameCard").Length == 3 && Harness.Shown("m_foldBtnSpr") && Me().CurrentRoundBet == 0, 30, "my turn on the flop, my bet in the pot");
 		Program.Run("slide bet 1");
 		Assert.Equal("40", BetText());
 	}
@@ -288,11 +198,11 @@ public class TableTests
 		List<string> seen = new List<string>();
 		foreach (string[] hand in hands)
 		{
-			Lobby(type);
+			Harness.ToClearLobby(type);
 			Deal(hand[1]);
 			Join();
 			Harness.GameServer.HandPause = 3600;
-			Until(() => Global.gameId > 0, "the deal");
+			Harness.StepUntil(() => Global.gameId > 0, 30, "the deal");
 			CallOrCheckUntil(() => Named(WinLabel) || Global.gameId == 0, "the end of the hand");
 			seen.Add(TextAt(HelpLabel) + " / " + (Named(WinLabel) ? TextAt(WinLabel) : "no label") + "  (" + hand[1] + ")");
 		}
@@ -340,15 +250,14 @@ public class TableTests
 	{
 		// Bob sits first (seat 3, the bot 4) and waits; I sit at 5; Bob leaves, his hand is called off and
 		// the bot and I play. The board's straight ties: I am the second winner.
-		Lobby();
+		Harness.ToClearLobby("texas");
 		Deal("2-1 3-2 | 2-3 3-0 | 5-0 6-1 7-2 8-3 9-0");
-		Other bob = Other.Connect("Bob");
-		bob.Plays = false;
-		bob.Join();
-		Until(() => bob.Seated, "Bob seated");
+		OtherPlayer bob = OtherPlayer.Connect("Bob");
+		bob.Join(1000);
+		Harness.StepUntil(() => bob.Seated, 30, "Bob seated");
 		Join();
 		bob.Send(SFSConstants.CMD_JOIN_LOBBY);
-		Until(() => Seat(p => p.name == "Bob") == null && Me().cards != string.Empty, "my hand with the bot");
+		Harness.StepUntil(() => Harness.Seat(p => p.name == "Bob") == null && Me().cards != string.Empty, 30, "my hand with the bot");
 		Harness.GameServer.HandPause = 3600;
 		CallOrCheckUntil(() => Named(WinLabel), "the winning hand");
 		Assert.Equal(5, Global.mySeatNo);
@@ -359,18 +268,19 @@ public class TableTests
 	[Fact]
 	public void AHandCalledOffByTheServerClearsTheTable()
 	{
-		Lobby();
+		Harness.ToClearLobby("texas");
 		Deal("A-0 A-1 | 2-1 7-3 | K-2 J-3 9-0 5-1 3-2");
 		Join();
-		Other bob = Other.Connect("Bob");
-		bob.Join();
-		Until(() => Seat(p => p.name == "Bob") != null, "Bob at the table");
+		OtherPlayer bob = OtherPlayer.Connect("Bob");
+		bob.Plays = true;
+		bob.Join(1000);
+		Harness.StepUntil(() => Harness.Seat(p => p.name == "Bob") != null, 30, "Bob at the table");
 		// I win this hand against the bot; the next is mine and Bob's: after its flop he leaves, so it cannot go on.
 		CallOrCheckUntil(() => Bot() == null && ShowLines("GameCard").Length == 3 && Harness.Shown("m_foldBtnSpr"), "my turn on the flop with Bob");
 		Harness.GameServer.HandPause = 3600;
 		Assert.Equal(200, Me().chips);
 		bob.Send(SFSConstants.CMD_JOIN_LOBBY);
-		Until(() => Seat(p => p.name == "Bob") == null && Me().cards == string.Empty, "the cleanup");
+		Harness.StepUntil(() => Harness.Seat(p => p.name == "Bob") == null && Me().cards == string.Empty, 30, "the cleanup");
 		Assert.Empty(ShowLines("GameCard"));
 		Assert.Empty(ShowLines("Card" + Global.mySeatNo + " "));
 		Assert.Equal(0, Me().bet);
