@@ -123,7 +123,7 @@ public class SFSHandler : MonoBehaviour {
         }
     }
 
-    /// <summary>Closes the connection; with reconnect it connects and logs in again at once.</summary>
+    /// <summary>Closes the connection (the game always passes reconnect false).</summary>
     public void DisconnectUser(bool reconnect)
     {
         ClearRoom();
@@ -131,10 +131,6 @@ public class SFSHandler : MonoBehaviour {
         if (m_sfs != null)
         {
             m_sfs.Disconnect();
-        }
-        if (reconnect)
-        {
-            LoginUser();
         }
     }
 

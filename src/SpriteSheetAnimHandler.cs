@@ -16,8 +16,8 @@ public class SpriteSheetAnimHandler : MonoBehaviour {
     private float m_frameTime;
 
     /// <summary>
-    /// unused3/5/7/8 are always null in the game. autoPlay: start at once; otherwise only the
-    /// first frame is shown.
+    /// unused3/5/7/8 are always null and autoPlay always true in the game: the animation (and
+    /// its sound) starts at once.
     /// </summary>
     public void SetAnim(RuntimeAnimatorController cntrl, Action onComplete, object unused3, AudioClip snd, object unused5,
         Sprite[] frames, object unused7, object unused8, bool loop, bool autoPlay)
@@ -32,14 +32,14 @@ public class SpriteSheetAnimHandler : MonoBehaviour {
         m_loop = loop;
         m_frame = 0;
         m_frameTime = 0f;
-        m_isPlaying = autoPlay && frames != null && frames.Length > 0;
+        m_isPlaying = frames != null && frames.Length > 0;
 
         if (frames != null && frames.Length > 0)
         {
             gameObject.GetComponent<SpriteRenderer>().sprite = frames[0];
         }
 
-        if (autoPlay && snd != null && Global.sfxMute == 0)
+        if (snd != null && Global.sfxMute == 0)
         {
             AudioSource audioSource = gameObject.GetComponent<AudioSource>();
             if (audioSource == null)

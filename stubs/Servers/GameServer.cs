@@ -155,6 +155,11 @@ namespace Servers
                 {
                     return;
                 }
+                catch (InvalidOperationException)
+                {
+                    // Stop came before this thread started accepting.
+                    return;
+                }
                 Session s = new Session();
                 s.Client = client;
                 s.Writer = new StreamWriter(client.GetStream(), new UTF8Encoding(false));

@@ -1,13 +1,9 @@
-// Stand-in for the Amplitude analytics SDK (global Amplitude): keeps the logged events in a list instead of sending them.
+// Stand-in for the Amplitude analytics SDK (global Amplitude): events are neither sent nor kept (nothing reads them).
 using System.Collections.Generic;
 
 public class Amplitude
 {
     private static Amplitude s_instance;
-
-    // The events logged so far, in order: name and properties (stand-in only).
-    public readonly List<KeyValuePair<string, IDictionary<string, object>>> Events =
-        new List<KeyValuePair<string, IDictionary<string, object>>>();
 
     public static Amplitude Instance
     {
@@ -20,6 +16,5 @@ public class Amplitude
 
     public void logEvent(string eventName, IDictionary<string, object> properties)
     {
-        Events.Add(new KeyValuePair<string, IDictionary<string, object>>(eventName, properties));
     }
 }

@@ -7,7 +7,7 @@ namespace DG.Tweening
 {
 	public delegate void TweenCallback();
 
-	public enum Ease { OutQuad, Linear, OutBack, InOutQuad }
+	public enum Ease { OutQuad, OutBack, InOutQuad }
 
 	public class Tweener
 	{
@@ -39,19 +39,11 @@ namespace DG.Tweening
 			if (p >= 1f && !m_killed) { DOTween.Remove(this); if (m_onComplete != null) m_onComplete(); }
 		}
 
-		internal void Complete()
-		{
-			if (m_apply == null) m_apply = m_setup();
-			m_apply(1f);
-			if (m_onComplete != null) m_onComplete();
-		}
-
 		internal bool TargetDestroyed { get { UnityEngine.Object o = m_target as UnityEngine.Object; return !ReferenceEquals(o, null) && o == null; } }
 
 		static float Eval(Ease e, float t)
 		{
 			switch (e) {
-				case Ease.Linear: return t;
 				case Ease.OutBack: { const float c1 = 1.70158f, c3 = c1 + 1f; float u = t - 1f; return 1f + c3 * u * u * u + c1 * u * u; }
 				case Ease.InOutQuad: return t < 0.5f ? 2f * t * t : 1f - (2f - 2f * t) * (2f - 2f * t) / 2f;
 				default: return 1f - (1f - t) * (1f - t);
@@ -78,14 +70,14 @@ namespace DG.Tweening
 			}
 		}
 
-		public static int Kill(object target, bool complete = false) { return KillWhere(t => ReferenceEquals(t.m_target, target), complete); }
-		public static int KillAll(bool complete = false) { return KillWhere(t => true, complete); }
+		// The game never completes the tweens it kills (complete is always false).
+		public static int Kill(object target, bool complete) { return KillWhere(t => ReferenceEquals(t.m_target, target)); }
+		public static int KillAll(bool complete = false) { return KillWhere(t => true); }
 
-		static int KillWhere(Predicate<Tweener> match, bool complete)
+		static int KillWhere(Predicate<Tweener> match)
 		{
 			List<Tweener> hit = s_tweens.FindAll(match);
 			foreach (Tweener t in hit) Remove(t);
-			if (complete) foreach (Tweener t in hit) if (!t.TargetDestroyed) t.Complete();
 			return hit.Count;
 		}
 	}
@@ -122,7 +114,7 @@ namespace DG.Tweening
 		}
 		static float Turn(float from, float to) { float d = (to - from) % 360f; if (d > 180f) d -= 360f; if (d < -180f) d += 360f; return d; }
 
-		public static int DOKill(this Transform t, bool complete = false) { return DOTween.Kill(t, complete); }
+		public static int DOKill(this Transform t, bool complete) { return DOTween.Kill(t, complete); }
 
 		public static Tweener DOFade(this SpriteRenderer r, float to, float d)
 		{

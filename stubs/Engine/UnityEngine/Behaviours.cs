@@ -49,36 +49,35 @@ namespace UnityEngine
 			return s_methods[(type, name)] = m;
 		}
 
-		public Coroutine StartCoroutine(IEnumerator routine) { return Run(routine, null); }
+		public void StartCoroutine(IEnumerator routine) { Run(routine, null); }
 
 		// The method is found by name, private included; StopCoroutine(name) stops it.
-		public Coroutine StartCoroutine(string methodName)
+		public void StartCoroutine(string methodName)
 		{
 			MethodInfo m = FindMethod(GetType(), methodName);
 			if (m == null || m.GetParameters().Length != 0 || !typeof(IEnumerator).IsAssignableFrom(m.ReturnType))
 			{
 				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
-				return null;
+				return;
 			}
 			IEnumerator e;
 			try { e = (IEnumerator)m.Invoke(this, null); }
-			catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException); return null; }
-			return Run(e, methodName);
+			catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException); return; }
+			Run(e, methodName);
 		}
 
-		Coroutine Run(IEnumerator routine, string name)
+		void Run(IEnumerator routine, string name)
 		{
 			if (routine == null) throw new NullReferenceException("routine is null");
 			if (!m_gameObject.activeInHierarchy)
 			{
 				Debug.LogError("Coroutine couldn't be started because the game object '" + m_gameObject.name + "' is inactive!");
-				return null;
+				return;
 			}
 			Coroutine c = new Coroutine(this, name, routine);
 			m_routines.Add(c);
 			Coroutine.s_running.Add(c);
 			c.Advance();
-			return c;
 		}
 
 		public void StopCoroutine(string methodName)
@@ -126,7 +125,6 @@ namespace UnityEngine
 			if (Engine.s_frame <= m_yieldFrame) return false;
 			if (m_wait is WaitForSeconds) return Engine.s_time >= m_resumeAt - 1e-6;
 			if (m_wait is WWW) return ((WWW)m_wait).isDone;
-			if (m_wait is Coroutine) return ((Coroutine)m_wait).m_done;
 			return true;
 		}
 

@@ -81,7 +81,6 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float deltaTime { get; internal set; }
-		public static float time { get { return (float)Engine.s_time; } }
 	}
 
 	public static class Input
@@ -89,5 +88,5 @@ namespace UnityEngine
 		public static bool GetKeyDown(KeyCode key) { return Engine.s_keysDown.Contains(key); }
 	}
 
-	public enum KeyCode { None = 0, Escape = 27 }
+	public enum KeyCode { Escape = 27 }
 }

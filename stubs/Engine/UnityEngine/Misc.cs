@@ -31,11 +31,7 @@ namespace UnityEngine
 		}
 
 		public static void SetInt(string key, int value) { Values[key] = value.ToString(); Save(); }
-		public static void SetString(string key, string value) { Values[key] = value; Save(); }
-		public static int GetInt(string key, int defaultValue = 0) { string v; int i; return Values.TryGetValue(key, out v) && int.TryParse(v, out i) ? i : defaultValue; }
-		public static string GetString(string key, string defaultValue = "") { string v; return Values.TryGetValue(key, out v) ? v : defaultValue; }
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteAll() { Values.Clear(); Save(); }
+		public static int GetInt(string key) { string v; int i; return Values.TryGetValue(key, out v) && int.TryParse(v, out i) ? i : 0; }
 		public static void Save() { File.WriteAllText(FilePath, JsonSerializer.Serialize(Values)); }
 	}
 
@@ -56,7 +52,6 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static void Log(object message) { Console.WriteLine(message); }
 		public static void LogError(object message) { Console.Error.WriteLine(message); }
 		public static void LogException(Exception exception) { Engine.Errors.Add(exception); Console.Error.WriteLine(exception); }
 	}
@@ -72,8 +67,6 @@ namespace UnityEngine
 		public AudioClip clip { get; set; }
 		public bool playOnAwake { get; set; } = true;
 		public bool loop { get; set; }
-		public bool mute { get; set; }
-		public float volume { get; set; } = 1f;
 		public bool isPlaying { get; private set; }
 		public void Play() { isPlaying = true; }
 		public void Pause() { isPlaying = false; }

@@ -17,8 +17,7 @@ namespace UnityEngine
 
 	public sealed class Sprite : Object
 	{
-		public Texture2D texture { get; private set; }
-		public Rect rect { get; private set; }
+		Rect m_rect;
 		Vector2 m_pivot;
 		float m_pixelsPerUnit = 100f;
 
@@ -26,8 +25,7 @@ namespace UnityEngine
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
 		{
 			Sprite s = new Sprite();
-			s.texture = texture;
-			s.rect = rect;
+			s.m_rect = rect;
 			s.m_pivot = pivot;
 			s.m_pixelsPerUnit = pixelsPerUnit;
 			s.name = texture.name;
@@ -38,7 +36,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				Vector3 size = new Vector3(rect.width / m_pixelsPerUnit, rect.height / m_pixelsPerUnit, 0);
+				Vector3 size = new Vector3(m_rect.width / m_pixelsPerUnit, m_rect.height / m_pixelsPerUnit, 0);
 				return new Bounds(new Vector3(size.x * (0.5f - m_pivot.x), size.y * (0.5f - m_pivot.y), 0), size);
 			}
 		}
@@ -52,12 +50,11 @@ namespace UnityEngine
 
 	public class Material : Object
 	{
-		readonly Dictionary<string, float> m_floats = new Dictionary<string, float>();
 		internal Material() { }
 		public Material(Shader shader) { name = shader.name; }
-		public Material(Material source) { name = source.name; foreach (KeyValuePair<string, float> p in source.m_floats) m_floats[p.Key] = p.Value; }
-		public void SetFloat(string propertyName, float value) { m_floats[propertyName] = value; }
-		public float GetFloat(string propertyName) { float v; return m_floats.TryGetValue(propertyName, out v) ? v : 0f; }
+		public Material(Material source) { name = source.name; }
+		// Nothing is drawn and nothing reads shader values back, so they are not kept.
+		public void SetFloat(string propertyName, float value) { }
 	}
 
 	public class Font : Object
@@ -211,6 +208,6 @@ namespace UnityEngine
 
 namespace UnityEngine.Rendering
 {
-	public enum ShadowCastingMode { Off, On }
-	public enum ReflectionProbeUsage { Off, BlendProbes }
+	public enum ShadowCastingMode { Off }
+	public enum ReflectionProbeUsage { Off }
 }

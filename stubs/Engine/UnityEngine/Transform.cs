@@ -15,7 +15,6 @@ namespace UnityEngine
 		public Vector3 localPosition { get { return m_localPosition; } set { m_localPosition = value; } }
 		public Vector3 localScale { get { return m_localScale; } set { m_localScale = value; } }
 		public Quaternion rotation { get { return m_rotation; } set { m_rotation = value; } }
-		public Vector3 eulerAngles { get { return m_rotation.eulerAngles; } set { m_rotation = Quaternion.Euler(value.x, value.y, value.z); } }
 
 		public Vector3 position
 		{
@@ -33,7 +32,7 @@ namespace UnityEngine
 			}
 		}
 
-		public Transform parent { get { return m_parent; } set { SetParent(value); } }
+		public Transform parent { set { SetParent(value); } }
 		public int childCount { get { return m_children.Count; } }
 		public Transform GetChild(int index) { return m_children[index]; }
 
@@ -56,7 +55,7 @@ namespace UnityEngine
 		}
 
 		public void Rotate(Vector3 eulers) { Rotate(eulers.x, eulers.y, eulers.z); }
-		public void Rotate(float x, float y, float z) { eulerAngles = m_rotation.eulerAngles + new Vector3(x, y, z); }
+		public void Rotate(float x, float y, float z) { m_rotation.eulerAngles = m_rotation.eulerAngles + new Vector3(x, y, z); }
 
 		// Swaps this transform for another (a RectTransform) in place: same values, parent slot and children.
 		internal void ReplaceWith(Transform t)
@@ -72,10 +71,10 @@ namespace UnityEngine
 		}
 	}
 
-	// A UI element's transform; its size is sizeDelta and its rect is centred on the pivot (0.5, 0.5).
+	// A UI element's transform; its rect's size is sizeDelta.
 	public sealed class RectTransform : Transform
 	{
 		public Vector2 sizeDelta { get; set; }
-		public Rect rect { get { return new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y); } }
+		public Rect rect { get { return new Rect(0, 0, sizeDelta.x, sizeDelta.y); } }
 	}
 }

@@ -52,8 +52,6 @@ namespace UnityEngine
 		public static string EscapeURL(string s) { return System.Net.WebUtility.UrlEncode(s); }
 
 		public bool isDone { get { return m_isDone; } }
-		public string error { get { return m_isDone ? m_error : null; } }
-		public byte[] bytes { get { return m_isDone ? m_bytes : new byte[0]; } }
 		public string text { get { return m_isDone ? Encoding.UTF8.GetString(m_bytes) : string.Empty; } }
 
 		// A blank texture with the image's size (PNG IHDR or JPEG SOF), named after the URL's file name.
@@ -62,7 +60,7 @@ namespace UnityEngine
 			get
 			{
 				int w = 8, h = 8;
-				ImageSize(bytes, ref w, ref h);
+				ImageSize(m_isDone ? m_bytes : new byte[0], ref w, ref h);
 				Texture2D t = new Texture2D(w, h);
 				t.name = Path.GetFileNameWithoutExtension(new Uri(m_url).AbsolutePath);
 				return t;
@@ -100,7 +98,6 @@ namespace UnityEngine
 	public sealed class AssetBundle : Object
 	{
 		readonly string m_manifest;
-		readonly List<Object> m_loaded = new List<Object>();
 
 		internal AssetBundle(string manifest) { m_manifest = manifest; }
 
@@ -117,14 +114,12 @@ namespace UnityEngine
 				t.name = f[0];
 				assets.Add(Sprite.Create(t, new Rect(0, 0, w, h), new Vector2(0.5f, 0.5f), 1f));
 			}
-			m_loaded.AddRange(assets);
 			return assets.ToArray();
 		}
 
-		// Unload(true) also destroys the assets loaded from it.
+		// The game always keeps the loaded assets (Unload(false)).
 		public void Unload(bool unloadAllLoadedObjects)
 		{
-			if (unloadAllLoadedObjects) foreach (Object o in m_loaded) o.m_destroyed = true;
 			m_destroyed = true;
 		}
 	}

@@ -7,7 +7,7 @@ namespace UnityEngine.Purchasing
 
     public enum PurchaseProcessingResult { Complete }
 
-    public enum PurchaseFailureReason { PaymentDeclined, ProductUnavailable }
+    public enum PurchaseFailureReason { PaymentDeclined }
 
     public interface IPurchasingModule { }
 
@@ -24,14 +24,12 @@ namespace UnityEngine.Purchasing
     public class ProductDefinition
     {
         public string id;
-        public ProductType type;
     }
 
     public class Product
     {
         public ProductDefinition definition;
         public bool availableToPurchase = true;
-        public string transactionID;
         public string receipt;
     }
 
@@ -77,7 +75,7 @@ namespace UnityEngine.Purchasing
         {
             if (!m_products.Exists(p => p.id == id))
             {
-                m_products.Add(new ProductDefinition { id = id, type = type });
+                m_products.Add(new ProductDefinition { id = id });
             }
             return this;
         }

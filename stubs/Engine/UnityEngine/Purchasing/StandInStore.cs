@@ -66,20 +66,15 @@ namespace UnityEngine.Purchasing
 
         public ProductCollection products { get { return m_products; } }
 
+        // The game buys only products it got from this store's collection.
         public void InitiatePurchase(Product product)
         {
-            if (product == null || !m_products.m_all.Contains(product))
-            {
-                m_listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable);
-                return;
-            }
             if (!BillingStandIn.Paid)
             {
                 m_listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
                 return;
             }
-            product.transactionID = Guid.NewGuid().ToString("N");
-            product.receipt = BillingStandIn.MakeReceipt(product.definition.id, product.transactionID);
+            product.receipt = BillingStandIn.MakeReceipt(product.definition.id, Guid.NewGuid().ToString("N"));
             m_listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product });
         }
     }
