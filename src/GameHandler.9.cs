@@ -704,6 +704,7 @@ public partial class GameHandler : MonoBehaviour
             Destroy(m_helpMeterBarBG);
             m_helpMeterBarBG = null;
             Destroy(m_helpMeterBtn);
+            m_helpMeterBtn = null;
         }
         if (m_helpMeterBarFG != null)
         {

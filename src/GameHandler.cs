@@ -780,8 +780,6 @@ public partial class GameHandler : MonoBehaviour
 		Vungle.onAdFinishedEvent += OnAdsSuccessV;
 		m_levelUpAnim.GetComponent<GAFMovieClip>().on_stop_play += OnLevelUpAnimStop;
 
-		// The settings load registers the room-unlock products, so PurchaseHandler must exist first.
-		PurchaseHandler purchaseHandler = PurchaseHandler.GetInstance;
 		MsgSettings.GetInstance.LoadXml();
 		GameSettings.GetInstance.LoadXml();
 		StartCoroutine(WaitForSettings());

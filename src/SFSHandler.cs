@@ -380,7 +380,7 @@ public class SFSHandler : MonoBehaviour {
         }
         else if (cmd == SFSConstants.CMD_GAME_END)
         {
-            // Rewards are "seat-amount"; the winners and their hand codes are comma lists.
+            // Rewards are "seat-amount"; the winners are a comma list with one hand code for them all.
             ISFSArray rwds = data.GetSFSArray("rewards");
             for (int i = 0; i < rwds.Size(); i++)
             {

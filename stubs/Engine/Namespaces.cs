@@ -11,3 +11,5 @@ namespace GAF.Object { }
 namespace GAF.Core.Base.Objects { }
 namespace GAFInternal.Core { }
 namespace Facebook.MiniJSON { }
+namespace Sfs2X.Logging { }
+namespace Sfs2X.Util { }

@@ -108,7 +108,8 @@ namespace Servers
 				}
 				else if (path == "/bundles/" + file && file.All(c => char.IsLetterOrDigit(c) || c == '_') && File.Exists(Path.Combine(m_bundleDir, file + ".txt")))
 				{
-					body = File.ReadAllBytes(Path.Combine(m_bundleDir, file + ".txt"));
+					// The manifest without its "//" header comment.
+					body = Encoding.UTF8.GetBytes(string.Join("\n", File.ReadAllLines(Path.Combine(m_bundleDir, file + ".txt")).Where(l => !l.StartsWith("//"))));
 				}
 				else if (file.EndsWith(".png") || file.EndsWith(".jpg"))
 				{

@@ -54,7 +54,7 @@ public static class Harness
 		return SceneBuilder.Build();
 	}
 
-	// A second client of the same game server (its own connection), for other players at the table.
+	// The in-process game server (tests set its Deck).
 	public static GameServer GameServer { get { return s_gameServer; } }
 
 	// Steps frames until the condition holds; downloads in flight are waited for between frames.

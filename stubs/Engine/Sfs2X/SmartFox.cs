@@ -207,7 +207,3 @@ namespace Sfs2X
         }
     }
 }
-
-// Imported by src, nothing used from them.
-namespace Sfs2X.Logging { }
-namespace Sfs2X.Util { }
