@@ -96,9 +96,9 @@ public class StoreTests
 		// Left on the player's turn, while no new hand can start.
 		Harness.StepUntil(() => Harness.Shown("m_foldBtnSpr"), what: "the player's turn at the table");
 		Harness.Click("m_homeBtnSpr");
-		Harness.StepUntil(() => Harness.Shown("Yes") || Harness.Shown("m_specialSaleCloseBtnSpr"), what: "the way back to the lobby");
-		if (Harness.Shown("Yes"))
-			Harness.Click("Yes");
+		// A blind is in on the player's first turn, so leaving asks first.
+		Harness.StepUntil(() => Harness.Shown("Yes"), what: "the question before leaving");
+		Harness.Click("Yes");
 		Harness.StepUntil(() => Harness.Shown("m_specialSaleCloseBtnSpr"), what: "the special sale in the lobby");
 		Assert.Equal(shown, GoogleMobileAds.Api.InterstitialAd.ShownCount);
 		Harness.Click("m_specialSaleCloseBtnSpr");
