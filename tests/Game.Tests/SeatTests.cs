@@ -94,7 +94,9 @@ public class SeatTests
 		// An unread line does not follow us to the lobby.
 		Harness.Click("m_chatBtnDisabledSpr");
 		bob.Say("bye");
-		Harness.StepUntil(() => gh.m_chatIndicator.activeSelf, 30, "the chat indicator again");
+		bob.Plays = true;
+		// Left on our turn: the server waits for us, so nothing is on its way while we leave.
+		Harness.StepUntil(() => gh.m_chatIndicator.activeSelf && Harness.Shown("m_foldBtnSpr"), 30, "the chat indicator on our turn");
 		Harness.Click("m_homeBtnSpr");
 		if (Harness.Showing("Leave the table anyway?")) Harness.Click("Yes");
 		Harness.StepUntil(() => Harness.Shown("m_playNowBtnSpr") && !Harness.Shown("table_green"), 30, "the lobby");
@@ -123,7 +125,8 @@ public class SeatTests
 	public void LeavingWithChipsInThePotAsksFirstAndReturnsToTheLobby()
 	{
 		ToTable();
-		Harness.StepUntil(() => Harness.Seat(p => p.seatNo == Global.mySeatNo).bet > 0, 30, "the blinds");
+		// On our turn with the blind in: the server waits for us, so nothing is on its way while we leave.
+		Harness.StepUntil(() => Harness.Seat(p => p.seatNo == Global.mySeatNo).bet > 0 && Harness.Shown("m_foldBtnSpr"), 30, "our turn with the blind in");
 		Harness.Click("m_homeBtnSpr");
 		Harness.StepUntil(() => Harness.Showing("Leave the table anyway?"), 5, "the question");
 		Harness.Click("No");
@@ -196,6 +199,8 @@ public class SeatTests
 		Harness.StepUntil(() => Harness.Shown("m_foldBtnSpr"), 30, "our turn");
 		Player mine = Harness.Seat(p => p.seatNo == Global.mySeatNo);
 		long chips = Global.chipBalance + mine.bet;
+		// The bot waits, so nothing is on its way to the table while we leave it.
+		Harness.GameServer.BotPause = 2f;
 		Harness.Click(Harness.Shown("m_checkBtnSpr") ? "m_checkBtnSpr" : "m_callBtnSpr");
 		Harness.StepUntil(() => Global.level == 3, 30, "the level up");
 		Assert.Equal(chips + 1000, Global.chipBalance + mine.bet);
