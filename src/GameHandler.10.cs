@@ -128,13 +128,13 @@ public partial class GameHandler : MonoBehaviour
 				}
 			}
 
-			string[] tempArray = {"A", "2", "3", "4", "5", "6", "7", "8", "9", "10", "J", "Q", "K"};
+			string[] tempArray = {"A", "2", "3", "4", "5", "6", "7", "8", "9", "10", "J", "Q", "K", "A"};
 		
 			if(tempInd.Count >= 5) {
 				for(int i = 0; i < tempArray.Length; i++)
 				{
 					if(cardValues.IndexOf(tempArray[i]) > -1) {
-						retVal.Add(cardValues.IndexOf(tempArray[i]));
+						retVal.Add(tempInd[cardValues.IndexOf(tempArray[i])]);
 					} else
 						retVal = new List<int>();
 					if(retVal.Count == 5)
@@ -144,7 +144,7 @@ public partial class GameHandler : MonoBehaviour
 				for(int i = 0; i < tempArray.Length; i++)
 				{
 					if(cardValuesSpade.IndexOf(tempArray[i]) > -1) {
-						retVal.Add(cardValuesSpade.IndexOf(tempArray[i]));
+						retVal.Add(tempIndSpade[cardValuesSpade.IndexOf(tempArray[i])]);
 					} else
 						retVal = new List<int>();
 					if(retVal.Count == 5)
@@ -154,7 +154,7 @@ public partial class GameHandler : MonoBehaviour
 				for(int i = 0; i < tempArray.Length; i++)
 				{
 					if(cardValuesClub.IndexOf(tempArray[i]) > -1) {
-						retVal.Add(cardValuesClub.IndexOf(tempArray[i]));
+						retVal.Add(tempIndClub[cardValuesClub.IndexOf(tempArray[i])]);
 					} else
 						retVal = new List<int>();
 					if(retVal.Count == 5)
@@ -164,7 +164,7 @@ public partial class GameHandler : MonoBehaviour
 				for(int i = 0; i < tempArray.Length; i++)
 				{
 					if(cardValuesDiamond.IndexOf(tempArray[i]) > -1) {
-						retVal.Add(cardValuesDiamond.IndexOf(tempArray[i]));
+						retVal.Add(tempIndDiamond[cardValuesDiamond.IndexOf(tempArray[i])]);
 					} else
 						retVal = new List<int>();
 					if(retVal.Count == 5)
@@ -207,15 +207,18 @@ public partial class GameHandler : MonoBehaviour
 
 			string[] deckCards = {"A", "2", "3", "4", "5", "6", "7", "8", "9", "10", "J", "Q", "K"};
 			List<int> temp1 = new List<int>();
+			// The three of a kind goes first, so the cut to five keeps it; pairs alone are no full house.
+			bool hasThree = false;
 			for(int deckIdx = 0; deckIdx < deckCards.Length; deckIdx++) {
-				if(cardVal.Where(temp => temp.Equals(deckCards[deckIdx])).Count() >= 3) {	
-					temp1.AddRange(Enumerable.Range(0, cardVal.Count).Where(i => cardVal[i] == cardVal.Where(temp => temp.Equals(deckCards[deckIdx])).First()).ToList());						
+				if(!hasThree && cardVal.Where(temp => temp.Equals(deckCards[deckIdx])).Count() >= 3) {	
+					hasThree = true;
+					temp1.InsertRange(0, Enumerable.Range(0, cardVal.Count).Where(i => cardVal[i] == cardVal.Where(temp => temp.Equals(deckCards[deckIdx])).First()).ToList());						
 				} else if(cardVal.Where(temp => temp.Equals(deckCards[deckIdx])).Count() >= 2) {
 					temp1.AddRange(Enumerable.Range(0, cardVal.Count).Where(i => cardVal[i] == cardVal.Where(temp => temp.Equals(deckCards[deckIdx])).First()).ToList());
 				}
 				while(temp1.Count > 5)
 					temp1.RemoveAt(temp1.Count - 1);
-				if(temp1.Count == 5)
+				if(temp1.Count == 5 && hasThree)
 					return temp1;	
 			}
 			return null;

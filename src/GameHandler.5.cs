@@ -401,9 +401,9 @@ public partial class GameHandler : MonoBehaviour
     {
         DisableGamePlayBtns();
 
-        // The raise amount is taken from the bet text, which OnRaiseChangeValue has already
-        // rounded and capped.
-        SFSHandler.GetInstance.DoRaise(m_bet.GetComponent<UIElement>().GetTxtValue());
+        // The raise amount is the one OnRaiseChangeValue rounded and capped; the bet text may
+        // show it abbreviated.
+        SFSHandler.GetInstance.DoRaise(m_raiseChips);
     }
 
     /**
@@ -453,6 +453,7 @@ public partial class GameHandler : MonoBehaviour
             wVal = m_playersInRoom[Global.mySeatNo].GetComponent<Player>().chips;
         }
 
+        m_raiseChips = wVal;
         float chips = float.Parse(wVal.ToString());
         string tempChips = string.Empty;
 
@@ -464,8 +465,6 @@ public partial class GameHandler : MonoBehaviour
         else if (chips < 1e+12f) { tempChips = Mathf.Floor(chips / 1e+09f * 1000f) / 1000f + "B"; }
         else { tempChips = Mathf.Floor(chips / 1e+12f * 1000f) / 1000f + "T"; }
 
-        // The raise sends the value parsed back from this text, so the abbreviation must
-        // round-trip through GetTxtValue.
         m_bet.GetComponent<UIElement>().UpdateTxt(tempChips);
 
         // Raise is enabled only when the new total for this player, the slider amount plus the bet

@@ -241,8 +241,8 @@ public partial class GameHandler : MonoBehaviour
         {
             Global.totalWins++;
 
-            // The winners come as a comma-separated list with one hand code for them all (a split
-            // pot means equal hands), as GameEndAnim reads it.
+            // Winners and hands are parallel comma-separated lists, so the local player's index in
+            // one gives their hand code in the other.
             string[] winners = winnersData.Split(new char[] { Convert.ToChar(",") });
             string[] hands = handsData.Split(new char[] { Convert.ToChar(",") });
             int myIndex = -1;
@@ -256,9 +256,9 @@ public partial class GameHandler : MonoBehaviour
             }
             // A lower hand code counts as a better hand, and -1 means no best hand is recorded
             // yet.
-            if (Global.bestHand == -1 || (Global.bestHand > Int32.Parse(hands[0])))
+            if (Global.bestHand == -1 || (Global.bestHand > Int32.Parse(hands[myIndex])))
             {
-                Global.bestHand = Int32.Parse(hands[0]);
+                Global.bestHand = Int32.Parse(hands[myIndex]);
             }
 
             // Each reward string is "seat-amount", for example "3-500" for 500 chips to seat 3.
@@ -363,7 +363,7 @@ public partial class GameHandler : MonoBehaviour
                     }
                 }
             }
-            HighLightWinningCards(int.Parse(handsData), int.Parse(winners[m_gameEndWinAnimCnt]));
+            HighLightWinningCards(int.Parse(handsData.Split(new char[] { Convert.ToChar(",") })[m_gameEndWinAnimCnt]), int.Parse(winners[m_gameEndWinAnimCnt]));
             m_gameEndWinAnimCnt++;
         }
     }

@@ -408,8 +408,8 @@ public partial class GameHandler: UnityEngine.MonoBehaviour
 					for (var j = 0; j < communityCardNo.Count; j++)
 					{
 						// j + 4 converts a board position into the combined index space used by
-						// activeCombo.
-						if (!activeCombo.Contains(j + 4) && communityCardNo.IndexOf(CardNo[i]) > -1)
+						// activeCombo; each board card of this rank is taken.
+						if (!activeCombo.Contains(j + 4) && communityCardNo[j] == CardNo[i])
 						{
 							activeCombo.Add(j + 4);
 						}

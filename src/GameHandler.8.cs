@@ -349,7 +349,8 @@ public partial class GameHandler : MonoBehaviour
 			string cards = m_playersInRoom[Global.mySeatNo].GetComponent<Player>().cards + 
 				(m_gameCards != string.Empty ? ("," + m_gameCards) : string.Empty);
 
-			if (Global.gameType == "omaha")
+			// Before the flop an Omaha hand is read like any other, from the hole cards alone.
+			if (Global.gameType == "omaha" && m_gameCards != string.Empty)
 			{
 				string[] cardOptions = cards.Split(char.Parse(","));
 				List<string> hands = new List<string>();

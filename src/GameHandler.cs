@@ -100,6 +100,7 @@ public partial class GameHandler : MonoBehaviour
 	private bool m_potChipsSndPlayed;
 	private long m_potValue;
 	private int m_profPicId;
+	private long m_raiseChips;
 	private string m_roomUnlockName;
 	public int m_specialSaleBtnId;
 	private Vector3[] m_specialSaleBuyBtnPos;

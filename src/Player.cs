@@ -351,7 +351,7 @@ public class Player : MonoBehaviour {
     public void EndTimer(bool canAnimate = true) {
         this.m_timer.transform.DOKill(false);
         this.gameObject.transform.DOKill(false);
-        DOTween.Kill(this.m_bg.GetComponent<SpriteRenderer>().color, false);
+        DOTween.Kill(this.m_bg.GetComponent<SpriteRenderer>(), false);
         if (canAnimate) {
             this.gameObject.transform.DOScale(1f, 0.3f).SetEase(Ease.OutBack);
             this.m_bg.GetComponent<SpriteRenderer>().DOFade(0f, 0.3f).OnComplete(() => {

@@ -235,8 +235,8 @@ namespace Servers
         /// <summary>
         /// Splits the pot among the players still in (one left after folds takes it all). Each
         /// side pot goes to the best hand among those who paid into it. cmd_game_end names the
-        /// winners of the main pot ("seat,seat"), their hand code (one code: a split pot means
-        /// equal hands; 0 royal flush ... 9 high card) and every payout as "seat-amount".
+        /// winners of the main pot ("seat,seat"), their hand codes in the same order (0 royal
+        /// flush ... 9 high card) and every payout as "seat-amount".
         /// </summary>
         private void Showdown(Room r)
         {
@@ -270,7 +270,7 @@ namespace Servers
             Broadcast(r, "cmd_game_end", new JsonObject
             {
                 ["winners"] = U(string.Join(",", mainWinners.Select(p => p.No))),
-                ["hands"] = U(HandCode(scores[mainWinners[0]]).ToString()),
+                ["hands"] = U(string.Join(",", mainWinners.Select(p => HandCode(scores[p])))),
                 ["rewards"] = A(rewards.Where(kv => kv.Value > 0).Select(kv => (JsonNode)U(kv.Key.No + "-" + kv.Value))),
             });
             EndHand(r);

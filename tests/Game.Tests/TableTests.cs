@@ -151,6 +151,9 @@ public class TableTests
 		Assert.Equal("80", BetText());
 		Harness.Click("m_raiseBtnSpr");
 		Harness.StepUntil(() => ShowLines("GameCard").Length == 3 && Harness.Shown("m_foldBtnSpr"), 30, "my turn on the flop");
+		// The bot checked at once on the flop: the glow of its short turn brings no timer back.
+		Harness.Run(0.5f);
+		Assert.Single(ShowLines("m_timerSpr"));
 		Assert.Equal(new long[] { 110, 1910 }, new[] { Me().chips, Bot().chips });
 		Assert.True(Harness.Shown("Pot Value $180"));
 		Harness.Click("m_foldBtnSpr");
@@ -243,6 +246,28 @@ public class TableTests
 			new[] { "One Pair", "A-0 A-1 2-1 3-3 | 5-1 6-3 Q-2 2-2 | K-2 J-3 7-0 9-1 4-2" },
 			new[] { "High Card", "A-0 Q-1 2-1 3-3 | 5-1 6-3 8-2 2-2 | K-2 J-3 7-0 9-1 4-2" },
 		});
+	}
+
+	// The board cards of my winning hand rise: a straight flush among other cards, a full house
+	// whose pairs come before its three of a kind, and Omaha's best board cards beside two hole cards.
+	[Fact]
+	public void TheWinningHandsBoardCardsRise()
+	{
+		string[][] hands = {
+			new[] { "texas", "9-0 K-1 | 2-1 3-3 | 8-0 7-0 6-0 5-0 J-2", "8 7 6 5" },
+			new[] { "texas", "K-0 A-1 | 9-1 4-3 | A-0 5-0 5-1 K-1 K-2", "A K K" },
+			new[] { "omaha", "A-0 Q-1 2-1 3-3 | 5-1 6-3 8-2 2-2 | K-2 J-3 7-0 9-1 4-2", "K J 9" },
+		};
+		foreach (string[] hand in hands)
+		{
+			Harness.ToClearLobby(hand[0]);
+			Deal(hand[1]);
+			Join();
+			Harness.GameServer.HandPause = 3600;
+			CallOrCheckUntil(() => Named(WinLabel), "the winning hand");
+			Harness.Run(0.5f);
+			Assert.Equal(hand[2], string.Join(" ", ShowLines("GameCard").Where(l => l.EndsWith(", 10)")).Select(l => l.Split('"')[1])));
+		}
 	}
 
 	[Fact]
