@@ -261,6 +261,8 @@ public partial class GameHandler : MonoBehaviour
         {
             yield return null;
         }
+        // The head entry is taken, so another request of the same kind waits for its own entry.
+        m_phpCallQueue[0] = string.Empty;
 
         WWW server = new WWW(m_phpCallQueueParam[0]);
         yield return server;
@@ -284,7 +286,11 @@ public partial class GameHandler : MonoBehaviour
             LogAnalytics(Global.ANALYTICS_ADS_SUCCESS, "ads", "success_" + r);
         }
 
-        StopCoroutine("UpdateEarnedChips");
+        // Only when no other request of this kind waits: stopping by name stops them all.
+        if (!m_phpCallQueue.Contains("ads"))
+        {
+            StopCoroutine("UpdateEarnedChips");
+        }
         server.Dispose();
     }
 
@@ -318,6 +324,8 @@ public partial class GameHandler : MonoBehaviour
         {
             yield return null;
         }
+        // The head entry is taken, so another request of the same kind waits for its own entry.
+        m_phpCallQueue[0] = string.Empty;
 
         WWW server = new WWW(m_phpCallQueueParam[0]);
         yield return server;
@@ -364,6 +372,8 @@ public partial class GameHandler : MonoBehaviour
         {
             yield return null;
         }
+        // The head entry is taken, so another request of the same kind waits for its own entry.
+        m_phpCallQueue[0] = string.Empty;
 
         WWW server = new WWW(m_phpCallQueueParam[0]);
         yield return server;
@@ -375,7 +385,11 @@ public partial class GameHandler : MonoBehaviour
             HideLoadingPopup();
         }
 
-        StopCoroutine("UpdateProfPicId");
+        // Only when no other request of this kind waits: stopping by name stops them all.
+        if (!m_phpCallQueue.Contains("profPicUpdate"))
+        {
+            StopCoroutine("UpdateProfPicId");
+        }
         server.Dispose();
 
     }
@@ -445,11 +459,17 @@ public partial class GameHandler : MonoBehaviour
         {
             yield return null;
         }
+        // The head entry is taken, so another request of the same kind waits for its own entry.
+        m_phpCallQueue[0] = string.Empty;
 
         WWW server = new WWW(m_phpCallQueueParam[0]);
         yield return server;
 
-        StopCoroutine("UpdateSpinBonusToServer");
+        // Only when no other request of this kind waits: stopping by name stops them all.
+        if (!m_phpCallQueue.Contains("spinBonus"))
+        {
+            StopCoroutine("UpdateSpinBonusToServer");
+        }
         server.Dispose();
 
         m_phpCallQueue.RemoveAt(0);

@@ -195,6 +195,8 @@ public partial class GameHandler : MonoBehaviour
 			Global.canMakeRoomJoin = true;
 			Global.currentRoomIndx = foundRoomIndx;
 			LogAnalytics (Global.ANALYTICS_PLAY_NOW, "data", "play_now");
+			// The balance is taken afresh: the loop left it trimmed by the last room it looked at.
+			totalChips = Global.chipBalance;
 			totalChips -= totalChips % GameSettings.GetInstance.GetMinBetForRoom (foundRoomIndx);
 			MakeSFSJoinRoomReq (totalChips);
 		}

@@ -25,6 +25,12 @@ public partial class GameHandler : MonoBehaviour {
 		WWW buyIn = WWW.LoadFromCacheOrDownload (Global.assetBundlesUrl + "buyinpopup", Global.assetBundleVersion);
 		yield return buyIn;
 		AssetBundle buyInAssetBundle = buyIn.assetBundle;
+		// A failed download leaves no bundle: the loading popup goes and a later click tries again.
+		if (buyInAssetBundle == null) {
+			buyIn.Dispose ();
+			HideLoadingPopup ();
+			yield break;
+		}
 		object[] buyInAssets = buyInAssetBundle.LoadAllAssets ();
 		// Unload(false) frees the bundle but keeps the loaded assets, which the fields below still
 		// hold.
@@ -160,6 +166,12 @@ public partial class GameHandler : MonoBehaviour {
 		WWW profilePopup = WWW.LoadFromCacheOrDownload (Global.assetBundlesUrl + "profilepopup", Global.assetBundleVersion);
 		yield return profilePopup;
 		AssetBundle profilePopupAssetBundle = profilePopup.assetBundle;
+		// A failed download leaves no bundle: the loading popup goes and a later click tries again.
+		if (profilePopupAssetBundle == null) {
+			profilePopup.Dispose ();
+			HideLoadingPopup ();
+			yield break;
+		}
 		object[] profilePopupAssets = profilePopupAssetBundle.LoadAllAssets ();
 		profilePopupAssetBundle.Unload (false);
 		profilePopup.Dispose ();
@@ -232,6 +244,12 @@ public partial class GameHandler : MonoBehaviour {
 		WWW helpPopup = WWW.LoadFromCacheOrDownload (Global.assetBundlesUrl + "helppopup", Global.assetBundleVersion);
 		yield return helpPopup;
 		AssetBundle helpPopupAssetBundle = helpPopup.assetBundle;
+		// A failed download leaves no bundle: the loading popup goes and a later click tries again.
+		if (helpPopupAssetBundle == null) {
+			helpPopup.Dispose ();
+			HideLoadingPopup ();
+			yield break;
+		}
 		object[] helpPopupAssets = helpPopupAssetBundle.LoadAllAssets ();
 		helpPopupAssetBundle.Unload (false);
 		helpPopup.Dispose ();
@@ -271,6 +289,12 @@ public partial class GameHandler : MonoBehaviour {
 		WWW storePopup = WWW.LoadFromCacheOrDownload (Global.assetBundlesUrl + "storepopup", Global.assetBundleVersion);
 		yield return storePopup;
 		AssetBundle storePopupAssetBundle = storePopup.assetBundle;
+		// A failed download leaves no bundle: the loading popup goes and a later click tries again.
+		if (storePopupAssetBundle == null) {
+			storePopup.Dispose ();
+			HideLoadingPopup ();
+			yield break;
+		}
 		object[] storePopupAssets = storePopupAssetBundle.LoadAllAssets ();
 		storePopupAssetBundle.Unload (false);
 		storePopup.Dispose ();

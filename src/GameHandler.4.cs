@@ -81,7 +81,7 @@ public partial class GameHandler : MonoBehaviour {
                    "uid=" + Global.userId +
                    "&dev_id=" + Global.deviceId +
                    "&un=" + WWW.EscapeURL(Global.playerName) +
-                   "&ue=" + Global.playerEmail +
+                   "&ue=" + WWW.EscapeURL(Global.playerEmail) +
                    "&actk=" + (AccessToken.CurrentAccessToken != null
                                    ? AccessToken.CurrentAccessToken.TokenString
                                    : string.Empty) +
@@ -96,9 +96,17 @@ public partial class GameHandler : MonoBehaviour {
         // the current globals and logs in to SmartFox.
         if (userData != null && userData.text != string.Empty && userData.text.IndexOf("Error") == -1)
         {
-            // The reply is one comma-separated record read by fixed position, so a name holding a
-            // comma shifts every later field and makes the parses below throw.
+            // The reply is one comma-separated record read by fixed position.
             string[] data = userData.text.Split(char.Parse(","));
+            // A name holding commas spans several fields; the 19 fields after it are counted from the end.
+            if (data.Length > 21)
+            {
+                string[] fields = new string[21];
+                fields[0] = data[0];
+                fields[1] = string.Join(",", data, 1, data.Length - 20);
+                Array.Copy(data, data.Length - 19, fields, 2, 19);
+                data = fields;
+            }
 
             Global.userId = data[0];
 
@@ -368,7 +376,7 @@ public partial class GameHandler : MonoBehaviour {
             gameObject.transform.DOMoveX(gameObject.transform.localPosition.x, 0.5f)
                 .OnComplete(() =>
                 {
-                    SFSHandler.GetInstance.JoinRoom(GameSettings.GetInstance.GetRoomNameById(Global.currentRoomIndx),
+                    SFSHandler.GetInstance.JoinRoom(GameSettings.GetInstance.GetRoomNameById(Global.currentRoomIndx).Replace(" ", string.Empty),
                                                     Global.currentRoomIndx, buyIn);
                 });
         }
@@ -453,8 +461,8 @@ public partial class GameHandler : MonoBehaviour {
         }
 
         // The win and lose animations are shared by all rooms, so they are loaded once per
-        // session.
-        if (m_winAnimSpr == null)
+        // session; a join cancelled between the two loads both again.
+        if (m_winAnimSpr == null || m_loseAnimSpr == null)
         {
             WWW winAnim = WWW.LoadFromCacheOrDownload(Global.assetBundlesUrl + "winanim", Global.assetBundleVersion);
             yield return winAnim;

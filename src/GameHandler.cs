@@ -300,7 +300,7 @@ public partial class GameHandler : MonoBehaviour
 	IEnumerator LoadInit()
 	{
 		string callData = string.Empty;
-		callData = Global.appUrl + "getInitData.php?uid=" + Global.userId + "&dev_id=" + Global.deviceId + "&un=" + WWW.EscapeURL(Global.playerName) + "&ue=" + Global.playerEmail + "&actk=" + ((AccessToken.CurrentAccessToken != null) ? AccessToken.CurrentAccessToken.TokenString : string.Empty) + "&ptfm=" + Global.platform + "&mac_id=" + Global.macId;
+		callData = Global.appUrl + "getInitData.php?uid=" + Global.userId + "&dev_id=" + Global.deviceId + "&un=" + WWW.EscapeURL(Global.playerName) + "&ue=" + WWW.EscapeURL(Global.playerEmail) + "&actk=" + ((AccessToken.CurrentAccessToken != null) ? AccessToken.CurrentAccessToken.TokenString : string.Empty) + "&ptfm=" + Global.platform + "&mac_id=" + Global.macId;
 		WWW userData = new WWW(callData);
 		yield return userData;
 
@@ -310,6 +310,15 @@ public partial class GameHandler : MonoBehaviour
 			// The reply is positional: fields 0 to 20 must arrive in this exact order, and a short
 			// reply throws on the index.
 			string[] data = userData.text.Split(char.Parse(","));
+			// A name holding commas spans several fields; the 19 fields after it are counted from the end.
+			if (data.Length > 21)
+			{
+				string[] fields = new string[21];
+				fields[0] = data[0];
+				fields[1] = string.Join(",", data, 1, data.Length - 20);
+				Array.Copy(data, data.Length - 19, fields, 2, 19);
+				data = fields;
+			}
 			Global.userId = data[0];
 			// Names over 10 characters are cut to the first word when a space falls before index
 			// 10, otherwise to 10 characters. Example: "Alexander Smith" becomes "Alexander", and
@@ -369,6 +378,7 @@ public partial class GameHandler : MonoBehaviour
 		}
 		else
 		{
+			userData.Dispose();
 			StopCoroutine("LoadInit");
 			yield break;
 		}
@@ -392,6 +402,7 @@ public partial class GameHandler : MonoBehaviour
 		yield return lobbyBG;
 		Texture2D textr = lobbyBG.texture;
 		Sprite spr = Sprite.Create(textr,new Rect(0.0f,0.0f,textr.width,textr.height), new Vector2(0.5f,0.5f), 1.0f);
+		lobbyBG.Dispose();
 
 		m_gameLogoLoader.fillAmount = 0.6f;
 
@@ -445,6 +456,7 @@ public partial class GameHandler : MonoBehaviour
 			Sprite rmIcn = Sprite.Create(texture,new Rect(0.0f, 0.0f,texture.width,texture.height), new Vector2(0.5f,0.5f), 1.0f);
 			m_roomIconsSpr.Add (rmIcn);
 			if(GameSettings.GetInstance.GetIsRoomLockedById(i) == 1){
+				roomIcon.Dispose();
 				roomIcon = new WWW(Global.assetsUrl + GameSettings.GetInstance.GetLockedRoomIconUrlById(i) + "?v=" + Global.assetBundleVersion);
 				yield return roomIcon;
 				texture = roomIcon.texture;
@@ -453,11 +465,13 @@ public partial class GameHandler : MonoBehaviour
 				// An empty chips-button URL means the locked room has neither a chips nor a
 				// purchase button.
 				if(GameSettings.GetInstance.GetLockedRoomChipsBtnUrlById(i) != string.Empty){
+					roomIcon.Dispose();
 					roomIcon = new WWW(Global.assetsUrl + GameSettings.GetInstance.GetLockedRoomChipsBtnUrlById(i) + "?v=" + Global.assetBundleVersion);
 					yield return roomIcon;
 					texture = roomIcon.texture;
 					rmIcn = Sprite.Create(texture,new Rect(0.0f, 0.0f,texture.width,texture.height), new Vector2(0.5f,0.5f), 1.0f);
 					m_lockedRoomChipsBtnSpr.Add (rmIcn);
+					roomIcon.Dispose();
 					roomIcon = new WWW(Global.assetsUrl + GameSettings.GetInstance.GetLockedRoomPurchaseBtnUrlById(i) + "?v=" + Global.assetBundleVersion);
 					yield return roomIcon;
 					texture = roomIcon.texture;
@@ -472,6 +486,7 @@ public partial class GameHandler : MonoBehaviour
 				m_lockedRoomChipsBtnSpr.Add (null);
 				m_lockedRoomPurchaseBtnSpr.Add (null);
 			}
+			roomIcon.Dispose();
 		}
 
 		m_tableSpr = new Sprite[GameSettings.GetInstance.TotalRooms];
@@ -529,16 +544,16 @@ public partial class GameHandler : MonoBehaviour
 			// with n = 2 the product ids are at 6 and the rewards at 7.
 			string[] specsale = server.text.Split(char.Parse(","));
 			string[] pos = specsale[3].Split(char.Parse(":"));	//for special sale close button
-			m_specialSaleCloseBtnPos.x = float.Parse(pos[0]);
-			m_specialSaleCloseBtnPos.y = float.Parse(pos[1]);
-			m_specialSaleCloseBtnPos.z = float.Parse(pos[2]);
+			m_specialSaleCloseBtnPos.x = float.Parse(pos[0], System.Globalization.CultureInfo.InvariantCulture);
+			m_specialSaleCloseBtnPos.y = float.Parse(pos[1], System.Globalization.CultureInfo.InvariantCulture);
+			m_specialSaleCloseBtnPos.z = float.Parse(pos[2], System.Globalization.CultureInfo.InvariantCulture);
 			m_specialSaleBuyBtnPos = new Vector3[int.Parse(specsale[2])];
 
 			for(int i = 0; i < int.Parse(specsale[2]); i++){
 				pos = specsale[i + 4].Split(char.Parse(":"));	//for special sale buy buttons
-				m_specialSaleBuyBtnPos[i].x = float.Parse(pos[0]);
-				m_specialSaleBuyBtnPos[i].y = float.Parse(pos[1]);
-				m_specialSaleBuyBtnPos[i].z = float.Parse(pos[2]);
+				m_specialSaleBuyBtnPos[i].x = float.Parse(pos[0], System.Globalization.CultureInfo.InvariantCulture);
+				m_specialSaleBuyBtnPos[i].y = float.Parse(pos[1], System.Globalization.CultureInfo.InvariantCulture);
+				m_specialSaleBuyBtnPos[i].z = float.Parse(pos[2], System.Globalization.CultureInfo.InvariantCulture);
 			}
 
 			m_specialSaleProductId = specsale[4 + int.Parse(specsale[2])].Split(char.Parse(":"));
@@ -739,6 +754,9 @@ public partial class GameHandler : MonoBehaviour
 			// since only 1 ad will be prepared so preparing for ads on the spot
 			if(m_gad == null || ((m_gad != null ) && !m_gad.IsLoaded()))
 			{
+				if(m_gad != null){
+					m_gad.Destroy();
+				}
 				m_gad = new InterstitialAd(Global.AdmobId);
 				var request = new AdRequest.Builder().Build();
 				m_gad.LoadAd(request);

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System;
 using System.Xml;
+using System.Globalization;
 using System.Collections.Generic;
 /// <summary>
 /// Singleton that downloads the game settings XML once and serves room, level, notification,
@@ -49,10 +50,20 @@ public class GameSettings : MonoBehaviour {
         WWW xmlFile = new WWW(Global.gameSettingsUrl + "?v=" + Global.xmlVersion);
         yield return xmlFile;
 
+        // A failed download is tried again a second later; the game waits for IsLoaded.
+        if (!string.IsNullOrEmpty(xmlFile.error))
+        {
+            xmlFile.Dispose();
+            yield return new WaitForSeconds(1f);
+            StartCoroutine("XmlLoad");
+            yield break;
+        }
+
         XmlDocument xml = new XmlDocument();
         // With no resolver, external entities and DTDs in the downloaded text are not fetched.
         xml.XmlResolver = null;
         xml.LoadXml(xmlFile.text);
+        xmlFile.Dispose();
 
         XmlNode root = xml.DocumentElement;
         //Add Rooms
@@ -280,9 +291,9 @@ public class GameSettings : MonoBehaviour {
     {
         if (id >= m_lvls.Count)
         {
-            return float.Parse(m_lvls[m_lvls.Count-1].Attributes["req_xp"].Value);
+            return float.Parse(m_lvls[m_lvls.Count-1].Attributes["req_xp"].Value, CultureInfo.InvariantCulture);
         }
-        return float.Parse(m_lvls[id-1].Attributes["req_xp"].Value);
+        return float.Parse(m_lvls[id-1].Attributes["req_xp"].Value, CultureInfo.InvariantCulture);
     }
 
     public int GetRwdForLevel(int id)
@@ -296,12 +307,12 @@ public class GameSettings : MonoBehaviour {
 
     public Vector3 GetAvatarPos(int id)
     {
-        return new Vector3(float.Parse(m_avatarPos[id].Attributes["x"].Value), float.Parse(m_avatarPos[id].Attributes["y"].Value), 0);
+        return new Vector3(float.Parse(m_avatarPos[id].Attributes["x"].Value, CultureInfo.InvariantCulture), float.Parse(m_avatarPos[id].Attributes["y"].Value, CultureInfo.InvariantCulture), 0);
     }
 
     public Vector3 GetAvatarScale(int id)
     {
-        float scale = float.Parse(m_avatarPos[id].Attributes["scale"].Value);
+        float scale = float.Parse(m_avatarPos[id].Attributes["scale"].Value, CultureInfo.InvariantCulture);
         return new Vector3(scale, scale, 1.0f);
     }
 

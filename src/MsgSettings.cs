@@ -39,9 +39,19 @@ public class MsgSettings : MonoBehaviour {
         WWW xmlFile = new WWW(Global.msgSettingsUrl + "?v=" + Global.xmlVersion);
         yield return xmlFile;
 
+        // A failed download is tried again a second later; the game waits for IsLoaded.
+        if (!string.IsNullOrEmpty(xmlFile.error))
+        {
+            xmlFile.Dispose();
+            yield return new WaitForSeconds(1f);
+            StartCoroutine("XmlLoad");
+            yield break;
+        }
+
         XmlDocument xml = new XmlDocument();
         xml.XmlResolver = null;
         xml.LoadXml(xmlFile.text);
+        xmlFile.Dispose();
 
         XmlNode root = xml.DocumentElement;
         //Add Messages

@@ -142,7 +142,7 @@ public class SFSHandler : MonoBehaviour {
     {
         Global.currentRoomIndx = roomIndx;
         ISFSObject data = new SFSObject();
-        data.PutUtfString("room", roomName.Replace(" ", string.Empty));
+        data.PutUtfString("room", roomName);
         data.PutUtfString("type", Global.gameType);
         data.PutLong("buyIn", buyIn);
         m_sfs.Send(new ExtensionRequest(SFSConstants.CMD_JOIN_ROOM, data));

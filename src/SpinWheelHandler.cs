@@ -384,6 +384,8 @@ public class SpinWheelHandler : MonoBehaviour {
 		m_wheelPin = null;
 		Destroy(m_spinCounter);
 		m_spinCounter = null;
+		Destroy(m_rwdTxt);
+		m_rwdTxt = null;
 		m_closeCb();
 	}
 }

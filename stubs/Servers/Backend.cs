@@ -214,8 +214,7 @@ namespace Servers
 			if (long.TryParse(uid, out fbId) && fbId > 0)
 			{
 				r = Store.Get(uid) ?? NewRecord(uid, null, now);
-				un = un.Replace(",", " ").Trim();
-				r.Name = un != string.Empty ? un : (r.Name ?? "Player");
+				r.Name = un.Trim() != string.Empty ? un.Trim() : (r.Name ?? "Player");
 				pic = "http://" + host + "/assets/fb_" + uid + ".jpg";
 			}
 			else

@@ -30,6 +30,13 @@ public class LobbyTests
 	public void RoomIconOpensTheBuyInPopupAndTheStoreWhenChipsAreShort()
 	{
 		Harness.ToClearLobby();
+		// When the popup's art cannot be downloaded the loading popup goes; the next click loads it.
+		string bundles = Global.assetBundlesUrl;
+		Global.assetBundlesUrl = Global.appUrl + "missing/";
+		Harness.Click("room_rookie");
+		Harness.StepUntil(() => !Harness.Shown("LoadingPopup"), 10, "the loading popup to go");
+		Assert.False(Harness.Shown("m_buyInBGSpr"));
+		Global.assetBundlesUrl = bundles;
 		Harness.OpenRookieBuyIn();
 		foreach (string label in new[] { "$200", "Buy-In: $200 / $2000", "Min Bet: 20", "m_buyInBGSpr", "m_buyInNavSpr" })
 			Assert.True(Harness.Shown(label), label);

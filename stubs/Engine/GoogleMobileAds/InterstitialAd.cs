@@ -33,6 +33,11 @@ namespace GoogleMobileAds.Api
             return m_loaded;
         }
 
+        public void Destroy()
+        {
+            m_loaded = false;
+        }
+
         // An interstitial is shown once; it must be loaded again for the next show.
         public void Show()
         {

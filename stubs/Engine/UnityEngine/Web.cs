@@ -52,6 +52,7 @@ namespace UnityEngine
 		public static string EscapeURL(string s) { return System.Net.WebUtility.UrlEncode(s); }
 
 		public bool isDone { get { return m_isDone; } }
+		public string error { get { return m_isDone ? m_error : null; } }
 		public string text { get { return m_isDone ? Encoding.UTF8.GetString(m_bytes) : string.Empty; } }
 
 		// A blank texture with the image's size (PNG IHDR or JPEG SOF), named after the URL's file name.
