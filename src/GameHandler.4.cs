@@ -97,16 +97,7 @@ public partial class GameHandler : MonoBehaviour {
         if (userData != null && userData.text != string.Empty && userData.text.IndexOf("Error") == -1)
         {
             // The reply is one comma-separated record read by fixed position.
-            string[] data = userData.text.Split(char.Parse(","));
-            // A name holding commas spans several fields; the 19 fields after it are counted from the end.
-            if (data.Length > 21)
-            {
-                string[] fields = new string[21];
-                fields[0] = data[0];
-                fields[1] = string.Join(",", data, 1, data.Length - 20);
-                Array.Copy(data, data.Length - 19, fields, 2, 19);
-                data = fields;
-            }
+            string[] data = SplitInitData(userData.text);
 
             Global.userId = data[0];
 

@@ -297,6 +297,24 @@ public partial class GameHandler : MonoBehaviour
 	/// then art bundles, then the lobby. Progress is shown by raising the logo loader fill from 0.3
 	/// up to 1.0.
 	/// </summary>
+	/// <summary>
+	/// The sign-in reply's 21 comma-separated fields. A name holding commas spans several fields, so
+	/// the 19 fields after it are counted from the end.
+	/// </summary>
+	private static string[] SplitInitData(string reply)
+	{
+		string[] data = reply.Split(char.Parse(","));
+		if (data.Length > 21)
+		{
+			string[] fields = new string[21];
+			fields[0] = data[0];
+			fields[1] = string.Join(",", data, 1, data.Length - 20);
+			Array.Copy(data, data.Length - 19, fields, 2, 19);
+			data = fields;
+		}
+		return data;
+	}
+
 	IEnumerator LoadInit()
 	{
 		string callData = string.Empty;
@@ -309,16 +327,7 @@ public partial class GameHandler : MonoBehaviour
 		{
 			// The reply is positional: fields 0 to 20 must arrive in this exact order, and a short
 			// reply throws on the index.
-			string[] data = userData.text.Split(char.Parse(","));
-			// A name holding commas spans several fields; the 19 fields after it are counted from the end.
-			if (data.Length > 21)
-			{
-				string[] fields = new string[21];
-				fields[0] = data[0];
-				fields[1] = string.Join(",", data, 1, data.Length - 20);
-				Array.Copy(data, data.Length - 19, fields, 2, 19);
-				data = fields;
-			}
+			string[] data = SplitInitData(userData.text);
 			Global.userId = data[0];
 			// Names over 10 characters are cut to the first word when a space falls before index
 			// 10, otherwise to 10 characters. Example: "Alexander Smith" becomes "Alexander", and
