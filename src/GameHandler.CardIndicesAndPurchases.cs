@@ -14,68 +14,44 @@ public partial class GameHandler : MonoBehaviour
 			string[] temp = cards.Split(char.Parse(","));
 			if (temp.Length < 5)
 				return null;
-			List<int> tempInd = new List<int>();
+			List<int> tempIndHeart = new List<int>();
+			List<int> tempIndDiamond = new List<int>();
 			List<int> tempIndSpade = new List<int>();
 			List<int> tempIndClub = new List<int>();
-			List<int> tempIndDiamond = new List<int>();
 			List<int> retVal = new List<int>();
-			string isSpade = string.Empty;
-			List<string> cardValues = new List<string>{null, null, null, null, null, null, null};
+			string suit = string.Empty;
+			List<string> cardValuesHeart = new List<string>{null, null, null, null, null, null, null};
+			List<string> cardValuesDiamond = new List<string>{null, null, null, null, null, null, null};
 			List<string> cardValuesSpade = new List<string>{null, null, null, null, null, null, null};
 			List<string> cardValuesClub = new List<string>{null, null, null, null, null, null, null};
-			List<string> cardValuesDiamond = new List<string>{null, null, null, null, null, null, null};
 			for(int i = 0; i < temp.Length; i++)
 			{
-				isSpade = temp[i].Split(char.Parse("-"))[1];
-				if(isSpade.Equals("0") || isSpade.Equals("4") || isSpade.Equals("8")) {
-					tempInd.Add(i);
-					cardValues[i] = temp[i].Split(char.Parse("-"))[0];
-				} else if(isSpade.Equals("1") || isSpade.Equals("5") || isSpade.Equals("9")) {
-					tempIndSpade.Add(i);	
-					cardValuesSpade[i] = temp[i].Split(char.Parse("-"))[0];
-				} else if(isSpade.Equals("2") || isSpade.Equals("6") || isSpade.Equals("10")) {
-					tempIndClub.Add(i);	
-					cardValuesClub[i] = temp[i].Split(char.Parse("-"))[0];
-				} else if(isSpade.Equals("3") || isSpade.Equals("7") || isSpade.Equals("11")) {
+				suit = temp[i].Split(char.Parse("-"))[1];
+				if(suit.Equals("0") || suit.Equals("4") || suit.Equals("8")) {
+					tempIndHeart.Add(i);
+					cardValuesHeart[i] = temp[i].Split(char.Parse("-"))[0];
+				} else if(suit.Equals("1") || suit.Equals("5") || suit.Equals("9")) {
 					tempIndDiamond.Add(i);	
 					cardValuesDiamond[i] = temp[i].Split(char.Parse("-"))[0];
+				} else if(suit.Equals("2") || suit.Equals("6") || suit.Equals("10")) {
+					tempIndSpade.Add(i);	
+					cardValuesSpade[i] = temp[i].Split(char.Parse("-"))[0];
+				} else if(suit.Equals("3") || suit.Equals("7") || suit.Equals("11")) {
+					tempIndClub.Add(i);	
+					cardValuesClub[i] = temp[i].Split(char.Parse("-"))[0];
 				}
 			}		
-			if(tempInd.Count >= 5) {
-				if(cardValues.IndexOf("A") > -1) {
-					retVal.Add(cardValues.IndexOf("A"));
-				} if(cardValues.IndexOf("K") > -1) {
-					retVal.Add(cardValues.IndexOf("K"));
-				} if(cardValues.IndexOf("Q") > -1) {
-					retVal.Add(cardValues.IndexOf("Q"));
-				} if(cardValues.IndexOf("J") > -1) {
-					retVal.Add(cardValues.IndexOf("J"));
-				} if(cardValues.IndexOf("10") > -1) {
-					retVal.Add(cardValues.IndexOf("10"));
-				} 			
-			} else if(tempIndSpade.Count >= 5) {
-				if(cardValuesSpade.IndexOf("A") > -1) {
-					retVal.Add(cardValuesSpade.IndexOf("A"));
-				} if(cardValuesSpade.IndexOf("K") > -1) {
-					retVal.Add(cardValuesSpade.IndexOf("K"));
-				} if(cardValuesSpade.IndexOf("Q") > -1) {
-					retVal.Add(cardValuesSpade.IndexOf("Q"));
-				} if(cardValuesSpade.IndexOf("J") > -1) {
-					retVal.Add(cardValuesSpade.IndexOf("J"));
-				} if(cardValuesSpade.IndexOf("10") > -1) {
-					retVal.Add(cardValuesSpade.IndexOf("10"));
-				} 		
-			} else if(tempIndClub.Count >= 5) {
-				if(cardValuesClub.IndexOf("A") > -1) {
-					retVal.Add(cardValuesClub.IndexOf("A"));
-				} if(cardValuesClub.IndexOf("K") > -1) {
-					retVal.Add(cardValuesClub.IndexOf("K"));
-				} if(cardValuesClub.IndexOf("Q") > -1) {
-					retVal.Add(cardValuesClub.IndexOf("Q"));
-				} if(cardValuesClub.IndexOf("J") > -1) {
-					retVal.Add(cardValuesClub.IndexOf("J"));
-				} if(cardValuesClub.IndexOf("10") > -1) {
-					retVal.Add(cardValuesClub.IndexOf("10"));
+			if(tempIndHeart.Count >= 5) {
+				if(cardValuesHeart.IndexOf("A") > -1) {
+					retVal.Add(cardValuesHeart.IndexOf("A"));
+				} if(cardValuesHeart.IndexOf("K") > -1) {
+					retVal.Add(cardValuesHeart.IndexOf("K"));
+				} if(cardValuesHeart.IndexOf("Q") > -1) {
+					retVal.Add(cardValuesHeart.IndexOf("Q"));
+				} if(cardValuesHeart.IndexOf("J") > -1) {
+					retVal.Add(cardValuesHeart.IndexOf("J"));
+				} if(cardValuesHeart.IndexOf("10") > -1) {
+					retVal.Add(cardValuesHeart.IndexOf("10"));
 				} 			
 			} else if(tempIndDiamond.Count >= 5) {
 				if(cardValuesDiamond.IndexOf("A") > -1) {
@@ -89,6 +65,30 @@ public partial class GameHandler : MonoBehaviour
 				} if(cardValuesDiamond.IndexOf("10") > -1) {
 					retVal.Add(cardValuesDiamond.IndexOf("10"));
 				} 		
+			} else if(tempIndSpade.Count >= 5) {
+				if(cardValuesSpade.IndexOf("A") > -1) {
+					retVal.Add(cardValuesSpade.IndexOf("A"));
+				} if(cardValuesSpade.IndexOf("K") > -1) {
+					retVal.Add(cardValuesSpade.IndexOf("K"));
+				} if(cardValuesSpade.IndexOf("Q") > -1) {
+					retVal.Add(cardValuesSpade.IndexOf("Q"));
+				} if(cardValuesSpade.IndexOf("J") > -1) {
+					retVal.Add(cardValuesSpade.IndexOf("J"));
+				} if(cardValuesSpade.IndexOf("10") > -1) {
+					retVal.Add(cardValuesSpade.IndexOf("10"));
+				} 			
+			} else if(tempIndClub.Count >= 5) {
+				if(cardValuesClub.IndexOf("A") > -1) {
+					retVal.Add(cardValuesClub.IndexOf("A"));
+				} if(cardValuesClub.IndexOf("K") > -1) {
+					retVal.Add(cardValuesClub.IndexOf("K"));
+				} if(cardValuesClub.IndexOf("Q") > -1) {
+					retVal.Add(cardValuesClub.IndexOf("Q"));
+				} if(cardValuesClub.IndexOf("J") > -1) {
+					retVal.Add(cardValuesClub.IndexOf("J"));
+				} if(cardValuesClub.IndexOf("10") > -1) {
+					retVal.Add(cardValuesClub.IndexOf("10"));
+				} 		
 			}
 			if(retVal.Count == 5)
 				return retVal;			
@@ -100,41 +100,51 @@ public partial class GameHandler : MonoBehaviour
 			string[] temp = cards.Split(char.Parse(","));
 			if (temp.Length < 5)
 				return null;
-			List<int> tempInd = new List<int>();
+			List<int> tempIndHeart = new List<int>();
+			List<int> tempIndDiamond = new List<int>();
 			List<int> tempIndSpade = new List<int>();
 			List<int> tempIndClub = new List<int>();
-			List<int> tempIndDiamond = new List<int>();
-			string isSpade = string.Empty;
-			List<string> cardValues = new List<string>();
+			string suit = string.Empty;
+			List<string> cardValuesHeart = new List<string>();
+			List<string> cardValuesDiamond = new List<string>();
 			List<string> cardValuesSpade = new List<string>();
 			List<string> cardValuesClub = new List<string>();
-			List<string> cardValuesDiamond = new List<string>();
 			List<int> retVal = new List<int>();
 			for(int i = 0; i < temp.Length; i++)
 			{
-				isSpade = temp[i].Split(char.Parse("-"))[1];
-				if(isSpade.Equals("0") || isSpade.Equals("4") || isSpade.Equals("8")) {
-					tempInd.Add(i);
-					cardValues.Add(temp[i].Split(char.Parse("-"))[0]);
-				} else if(isSpade.Equals("1") || isSpade.Equals("5") || isSpade.Equals("9")) {
-					tempIndSpade.Add(i);	
-					cardValuesSpade.Add(temp[i].Split(char.Parse("-"))[0]);
-				} else if(isSpade.Equals("2") || isSpade.Equals("6") || isSpade.Equals("10")) {
-					tempIndClub.Add(i);	
-					cardValuesClub.Add(temp[i].Split(char.Parse("-"))[0]);
-				} else if(isSpade.Equals("3") || isSpade.Equals("7") || isSpade.Equals("11")) {
+				suit = temp[i].Split(char.Parse("-"))[1];
+				if(suit.Equals("0") || suit.Equals("4") || suit.Equals("8")) {
+					tempIndHeart.Add(i);
+					cardValuesHeart.Add(temp[i].Split(char.Parse("-"))[0]);
+				} else if(suit.Equals("1") || suit.Equals("5") || suit.Equals("9")) {
 					tempIndDiamond.Add(i);	
 					cardValuesDiamond.Add(temp[i].Split(char.Parse("-"))[0]);
+				} else if(suit.Equals("2") || suit.Equals("6") || suit.Equals("10")) {
+					tempIndSpade.Add(i);	
+					cardValuesSpade.Add(temp[i].Split(char.Parse("-"))[0]);
+				} else if(suit.Equals("3") || suit.Equals("7") || suit.Equals("11")) {
+					tempIndClub.Add(i);	
+					cardValuesClub.Add(temp[i].Split(char.Parse("-"))[0]);
 				}
 			}
 
 			string[] tempArray = {"A", "2", "3", "4", "5", "6", "7", "8", "9", "10", "J", "Q", "K", "A"};
 		
-			if(tempInd.Count >= 5) {
+			if(tempIndHeart.Count >= 5) {
 				for(int i = 0; i < tempArray.Length; i++)
 				{
-					if(cardValues.IndexOf(tempArray[i]) > -1) {
-						retVal.Add(tempInd[cardValues.IndexOf(tempArray[i])]);
+					if(cardValuesHeart.IndexOf(tempArray[i]) > -1) {
+						retVal.Add(tempIndHeart[cardValuesHeart.IndexOf(tempArray[i])]);
+					} else
+						retVal = new List<int>();
+					if(retVal.Count == 5)
+						return retVal;
+				}
+			} else if(tempIndDiamond.Count >= 5) {
+				for(int i = 0; i < tempArray.Length; i++)
+				{
+					if(cardValuesDiamond.IndexOf(tempArray[i]) > -1) {
+						retVal.Add(tempIndDiamond[cardValuesDiamond.IndexOf(tempArray[i])]);
 					} else
 						retVal = new List<int>();
 					if(retVal.Count == 5)
@@ -155,16 +165,6 @@ public partial class GameHandler : MonoBehaviour
 				{
 					if(cardValuesClub.IndexOf(tempArray[i]) > -1) {
 						retVal.Add(tempIndClub[cardValuesClub.IndexOf(tempArray[i])]);
-					} else
-						retVal = new List<int>();
-					if(retVal.Count == 5)
-						return retVal;
-				}
-			} else if(tempIndDiamond.Count >= 5) {
-				for(int i = 0; i < tempArray.Length; i++)
-				{
-					if(cardValuesDiamond.IndexOf(tempArray[i]) > -1) {
-						retVal.Add(tempIndDiamond[cardValuesDiamond.IndexOf(tempArray[i])]);
 					} else
 						retVal = new List<int>();
 					if(retVal.Count == 5)
@@ -229,31 +229,31 @@ public partial class GameHandler : MonoBehaviour
 			string[] temp = cards.Split(char.Parse(","));
 			if (temp.Length < 5)
 				return null;
-			List<int> tempInd = new List<int>();
+			List<int> tempIndHeart = new List<int>();
+			List<int> tempIndDiamond = new List<int>();
 			List<int> tempIndSpade = new List<int>();
 			List<int> tempIndClub = new List<int>();
-			List<int> tempIndDiamond = new List<int>();
-			string isSpade = string.Empty;
+			string suit = string.Empty;
 			for(int i = 0; i < temp.Length; i++)
 			{
-				isSpade = temp[i].Split(char.Parse("-"))[1];
-				if(isSpade.Equals("0") || isSpade.Equals("4") || isSpade.Equals("8")) {
-					tempInd.Add(i);
-				} else if(isSpade.Equals("1") || isSpade.Equals("5") || isSpade.Equals("9")) {
-					tempIndSpade.Add(i);	
-				} else if(isSpade.Equals("2") || isSpade.Equals("6") || isSpade.Equals("10")) {
-					tempIndClub.Add(i);	
-				} else if(isSpade.Equals("3") || isSpade.Equals("7") || isSpade.Equals("11")) {
+				suit = temp[i].Split(char.Parse("-"))[1];
+				if(suit.Equals("0") || suit.Equals("4") || suit.Equals("8")) {
+					tempIndHeart.Add(i);
+				} else if(suit.Equals("1") || suit.Equals("5") || suit.Equals("9")) {
 					tempIndDiamond.Add(i);	
+				} else if(suit.Equals("2") || suit.Equals("6") || suit.Equals("10")) {
+					tempIndSpade.Add(i);	
+				} else if(suit.Equals("3") || suit.Equals("7") || suit.Equals("11")) {
+					tempIndClub.Add(i);	
 				}		
-				if(tempInd.Count == 5)
-					return tempInd;
+				if(tempIndHeart.Count == 5)
+					return tempIndHeart;
+				if(tempIndDiamond.Count == 5)
+					return tempIndDiamond;
 				if(tempIndSpade.Count == 5)
 					return tempIndSpade;
 				if(tempIndClub.Count == 5)
-					return tempIndClub;
-				if(tempIndDiamond.Count == 5)
-					return tempIndDiamond;	
+					return tempIndClub;	
 			}
 			
 			return null;

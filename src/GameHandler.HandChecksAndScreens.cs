@@ -32,10 +32,10 @@ public partial class GameHandler : MonoBehaviour
             return false;
         }
         string suit = string.Empty;
-        List<string> filter1 = new List<string>();
-        List<string> filter2 = new List<string>();
-        List<string> filter3 = new List<string>();
-        List<string> filter4 = new List<string>();
+        List<string> heartRanks = new List<string>();
+        List<string> diamondRanks = new List<string>();
+        List<string> spadeRanks = new List<string>();
+        List<string> clubRanks = new List<string>();
 
         for (int i = 0; i < cardsArr.Length; i++)
         {
@@ -43,49 +43,49 @@ public partial class GameHandler : MonoBehaviour
             suit = cardsArr[i].Split(char.Parse("-"))[1];
             if (suit == "0" || suit == "4" || suit == "8")
             {
-                filter1.Add(cardsArr[i].Split(char.Parse("-"))[0]);
+                heartRanks.Add(cardsArr[i].Split(char.Parse("-"))[0]);
             }
             else if (suit == "1" || suit == "5" || suit == "9")
             {
-                filter2.Add(cardsArr[i].Split(char.Parse("-"))[0]);
+                diamondRanks.Add(cardsArr[i].Split(char.Parse("-"))[0]);
             }
             else if (suit == "2" || suit == "6" || suit == "10")
             {
-                filter3.Add(cardsArr[i].Split(char.Parse("-"))[0]);
+                spadeRanks.Add(cardsArr[i].Split(char.Parse("-"))[0]);
             }
             else if (suit == "3" || suit == "7" || suit == "11")
             {
-                filter4.Add(cardsArr[i].Split(char.Parse("-"))[0]);
+                clubRanks.Add(cardsArr[i].Split(char.Parse("-"))[0]);
             }
         }
         // The else-if chain examines only the first suit group holding five or more cards. Other
         // groups are never checked, even if they also reach five.
-        if (filter1.Count >= 5)
+        if (heartRanks.Count >= 5)
         {
             // Each of A, K, Q, J and 10 must appear at least once in that one suit group. Extra
             // cards in the group are ignored.
-            if (filter1.IndexOf("A") > -1 && filter1.IndexOf("K") > -1 && filter1.IndexOf("Q") > -1 && filter1.IndexOf("J") > -1 && filter1.IndexOf("10") > -1)
+            if (heartRanks.IndexOf("A") > -1 && heartRanks.IndexOf("K") > -1 && heartRanks.IndexOf("Q") > -1 && heartRanks.IndexOf("J") > -1 && heartRanks.IndexOf("10") > -1)
             {
                 return true;
             }
         }
-        else if (filter2.Count >= 5)
+        else if (diamondRanks.Count >= 5)
         {
-            if (filter2.IndexOf("A") > -1 && filter2.IndexOf("K") > -1 && filter2.IndexOf("Q") > -1 && filter2.IndexOf("J") > -1 && filter2.IndexOf("10") > -1)
+            if (diamondRanks.IndexOf("A") > -1 && diamondRanks.IndexOf("K") > -1 && diamondRanks.IndexOf("Q") > -1 && diamondRanks.IndexOf("J") > -1 && diamondRanks.IndexOf("10") > -1)
             {
                 return true;
             }
         }
-        else if (filter3.Count >= 5)
+        else if (spadeRanks.Count >= 5)
         {
-            if (filter3.IndexOf("A") > -1 && filter3.IndexOf("K") > -1 && filter3.IndexOf("Q") > -1 && filter3.IndexOf("J") > -1 && filter3.IndexOf("10") > -1)
+            if (spadeRanks.IndexOf("A") > -1 && spadeRanks.IndexOf("K") > -1 && spadeRanks.IndexOf("Q") > -1 && spadeRanks.IndexOf("J") > -1 && spadeRanks.IndexOf("10") > -1)
             {
                 return true;
             }
         }
-        else if (filter4.Count >= 5)
+        else if (clubRanks.Count >= 5)
         {
-            if (filter4.IndexOf("A") > -1 && filter4.IndexOf("K") > -1 && filter4.IndexOf("Q") > -1 && filter4.IndexOf("J") > -1 && filter4.IndexOf("10") > -1)
+            if (clubRanks.IndexOf("A") > -1 && clubRanks.IndexOf("K") > -1 && clubRanks.IndexOf("Q") > -1 && clubRanks.IndexOf("J") > -1 && clubRanks.IndexOf("10") > -1)
             {
                 return true;
             }
@@ -105,29 +105,29 @@ public partial class GameHandler : MonoBehaviour
             return false;
         }
         string suit = string.Empty;
-        List<string> filter1 = new List<string>();
-        List<string> filter2 = new List<string>();
-        List<string> filter3 = new List<string>();
-        List<string> filter4 = new List<string>();
+        List<string> heartRanks = new List<string>();
+        List<string> diamondRanks = new List<string>();
+        List<string> spadeRanks = new List<string>();
+        List<string> clubRanks = new List<string>();
 
         for (int i = 0; i < cardsArr.Length; i++)
         {
             suit = cardsArr[i].Split(char.Parse("-"))[1];
             if (suit == "0" || suit == "4" || suit == "8")
             {
-                filter1.Add(cardsArr[i].Split(char.Parse("-"))[0]);
+                heartRanks.Add(cardsArr[i].Split(char.Parse("-"))[0]);
             }
             else if (suit == "1" || suit == "5" || suit == "9")
             {
-                filter2.Add(cardsArr[i].Split(char.Parse("-"))[0]);
+                diamondRanks.Add(cardsArr[i].Split(char.Parse("-"))[0]);
             }
             else if (suit == "2" || suit == "6" || suit == "10")
             {
-                filter3.Add(cardsArr[i].Split(char.Parse("-"))[0]);
+                spadeRanks.Add(cardsArr[i].Split(char.Parse("-"))[0]);
             }
             else if (suit == "3" || suit == "7" || suit == "11")
             {
-                filter4.Add(cardsArr[i].Split(char.Parse("-"))[0]);
+                clubRanks.Add(cardsArr[i].Split(char.Parse("-"))[0]);
             }
         }
 
@@ -139,11 +139,11 @@ public partial class GameHandler : MonoBehaviour
         int cnt = 0;
 
         // As in isRoyalFlush, only the first suit group with five or more cards is scanned.
-        if (filter1.Count >= 5)
+        if (heartRanks.Count >= 5)
         {
             for (int i = 0; i < deckCards.Length; i++)
             {
-                if (filter1.IndexOf(deckCards[i]) > -1)
+                if (heartRanks.IndexOf(deckCards[i]) > -1)
                 {
                     cnt++;
                 }
@@ -159,11 +159,11 @@ public partial class GameHandler : MonoBehaviour
                 }
             }
         }
-        else if (filter2.Count >= 5)
+        else if (diamondRanks.Count >= 5)
         {
             for (int i = 0; i < deckCards.Length; i++)
             {
-                if (filter2.IndexOf(deckCards[i]) > -1)
+                if (diamondRanks.IndexOf(deckCards[i]) > -1)
                 {
                     cnt++;
                 }
@@ -177,11 +177,11 @@ public partial class GameHandler : MonoBehaviour
                 }
             }
         }
-        else if (filter3.Count >= 5)
+        else if (spadeRanks.Count >= 5)
         {
             for (int i = 0; i < deckCards.Length; i++)
             {
-                if (filter3.IndexOf(deckCards[i]) > -1)
+                if (spadeRanks.IndexOf(deckCards[i]) > -1)
                 {
                     cnt++;
                 }
@@ -195,11 +195,11 @@ public partial class GameHandler : MonoBehaviour
                 }
             }
         }
-        else if (filter4.Count >= 5)
+        else if (clubRanks.Count >= 5)
         {
             for (int i = 0; i < deckCards.Length; i++)
             {
-                if (filter4.IndexOf(deckCards[i]) > -1)
+                if (clubRanks.IndexOf(deckCards[i]) > -1)
                 {
                     cnt++;
                 }
@@ -297,8 +297,8 @@ public partial class GameHandler : MonoBehaviour
         {
             return false;
         }
-        int spadeCnt = 0;
         int heartsCnt = 0;
+        int spadesCnt = 0;
         int diamondsCnt = 0;
         int clubsCnt = 0;
 
@@ -310,7 +310,7 @@ public partial class GameHandler : MonoBehaviour
             suit = suitArr[i].Split(char.Parse("-"))[1];
             if (suit == "0" || suit == "4" || suit == "8")
             {
-                spadeCnt++;
+                heartsCnt++;
             }
             else if (suit == "1" || suit == "5" || suit == "9")
             {
@@ -318,13 +318,13 @@ public partial class GameHandler : MonoBehaviour
             }
             else if (suit == "2" || suit == "6" || suit == "10")
             {
-                heartsCnt++;
+                spadesCnt++;
             }
             else if (suit == "3" || suit == "7" || suit == "11")
             {
                 clubsCnt++;
             }
-            if (spadeCnt == 5 || diamondsCnt == 5 || heartsCnt == 5 || clubsCnt == 5)
+            if (heartsCnt == 5 || diamondsCnt == 5 || spadesCnt == 5 || clubsCnt == 5)
             {
                 return true;
             }
