@@ -18,32 +18,32 @@ public partial class GameHandler : MonoBehaviour
     //Public Methods.-----------------------------------------------------------------------
     public void UpdateChipBalance(long chips)
     {
-        float p = float.Parse(chips.ToString());
-        string s = string.Empty;
-        if (p < 10000)
+        float chp = chips;
+        string chipsStr = string.Empty;
+        if (chp < 10000)
         {
-            s = p.ToString();
+            chipsStr = chp.ToString();
         }
-        else if (p < 1000000)
+        else if (chp < 1000000)
         {
-            s = (Mathf.Floor(p / 1000 * 10) / 10).ToString()+"K";
+            chipsStr = (Mathf.Floor(chp / 1000 * 10) / 10).ToString()+"K";
         }
-        else if (p < 1000000000)
+        else if (chp < 1000000000)
         {
-            s = (Mathf.Floor(p / 1000000 * 1000) / 1000).ToString() + "M";
+            chipsStr = (Mathf.Floor(chp / 1000000 * 1000) / 1000).ToString() + "M";
         }
-        else if (p < 1000000000000)
+        else if (chp < 1000000000000)
         {
-            s = (Mathf.Floor(p / 1000000000 * 1000) / 1000).ToString() + "B";
+            chipsStr = (Mathf.Floor(chp / 1000000000 * 1000) / 1000).ToString() + "B";
         }
         else
         {
-            s = (Mathf.Floor(p / 1000000000000 * 1000) / 1000).ToString() + "T";
+            chipsStr = (Mathf.Floor(chp / 1000000000000 * 1000) / 1000).ToString() + "T";
         }
 
         if (m_chips != null)
         {
-            m_chips.GetComponent<ButtonHandler>().UpdateTxt(s);
+            m_chips.GetComponent<ButtonHandler>().UpdateTxt(chipsStr);
         }
     }
 
@@ -87,32 +87,32 @@ public partial class GameHandler : MonoBehaviour
 
     private void UpdatePotChips()
     {
-        float p = float.Parse(m_potValue.ToString());
-        string s = string.Empty;
-        if (p < 10000)
+        float chp = m_potValue;
+        string chipsStr = string.Empty;
+        if (chp < 10000)
         {
-            s = p.ToString();
+            chipsStr = chp.ToString();
         }
-        else if (p < 1000000)
+        else if (chp < 1000000)
         {
-            s = (Mathf.Floor(p / 1000 * 10) / 10).ToString() + "K";
+            chipsStr = (Mathf.Floor(chp / 1000 * 10) / 10).ToString() + "K";
         }
-        else if (p < 1000000000)
+        else if (chp < 1000000000)
         {
-            s = (Mathf.Floor(p / 1000000 * 1000) / 1000).ToString() + "M";
+            chipsStr = (Mathf.Floor(chp / 1000000 * 1000) / 1000).ToString() + "M";
         }
-        else if (p < 1000000000000)
+        else if (chp < 1000000000000)
         {
-            s = (Mathf.Floor(p / 1000000000 * 1000) / 1000).ToString() + "B";
+            chipsStr = (Mathf.Floor(chp / 1000000000 * 1000) / 1000).ToString() + "B";
         }
         else
         {
-            s = (Mathf.Floor(p / 1000000000000 * 1000) / 1000).ToString() + "T";
+            chipsStr = (Mathf.Floor(chp / 1000000000000 * 1000) / 1000).ToString() + "T";
         }
 
         if (m_potChips != null)
         {
-            m_potChips.GetComponent<UIElement>().UpdateTxt(MsgSettings.GetInstance.GetMsgById("25") + s);
+            m_potChips.GetComponent<UIElement>().UpdateTxt(MsgSettings.GetInstance.GetMsgById("25") + chipsStr);
         }
     }
 
@@ -269,7 +269,7 @@ public partial class GameHandler : MonoBehaviour
 
         m_phpCallQueue.RemoveAt(0);
         m_phpCallQueueParam.RemoveAt(0);
-        if (m_phpCallQueue.ToArray().Length == 0 && m_loadingPopup.activeSelf)
+        if (m_phpCallQueue.Count == 0 && m_loadingPopup.activeSelf)
         {
             HideLoadingPopup();
         }
@@ -280,10 +280,10 @@ public partial class GameHandler : MonoBehaviour
         }
         else
         {
-            int r = GameSettings.GetInstance.GetAdsRwd;
-            Global.chipBalance += r;
-            ShowInfoPopup(MsgSettings.GetInstance.GetMsgById("62").Replace("%n%", r.ToString()), CloseInfoPopup, MsgSettings.GetInstance.GetMsgById("52"), true, null);
-            LogAnalytics(Global.ANALYTICS_ADS_SUCCESS, "ads", "success_" + r);
+            int rwd = GameSettings.GetInstance.GetAdsRwd;
+            Global.chipBalance += rwd;
+            ShowInfoPopup(MsgSettings.GetInstance.GetMsgById("62").Replace("%n%", rwd.ToString()), CloseInfoPopup, MsgSettings.GetInstance.GetMsgById("52"), true, null);
+            LogAnalytics(Global.ANALYTICS_ADS_SUCCESS, "ads", "success_" + rwd);
         }
 
         // Only when no other request of this kind waits: stopping by name stops them all.
@@ -332,7 +332,7 @@ public partial class GameHandler : MonoBehaviour
 
         m_phpCallQueue.RemoveAt(0);
         m_phpCallQueueParam.RemoveAt(0);
-        if (m_phpCallQueue.ToArray().Length == 0 && m_loadingPopup.activeSelf)
+        if (m_phpCallQueue.Count == 0 && m_loadingPopup.activeSelf)
         {
             HideLoadingPopup();
         }
@@ -380,7 +380,7 @@ public partial class GameHandler : MonoBehaviour
 
         m_phpCallQueue.RemoveAt(0);
         m_phpCallQueueParam.RemoveAt(0);
-        if (m_phpCallQueue.ToArray().Length == 0 && m_loadingPopup.activeSelf)
+        if (m_phpCallQueue.Count == 0 && m_loadingPopup.activeSelf)
         {
             HideLoadingPopup();
         }
@@ -474,7 +474,7 @@ public partial class GameHandler : MonoBehaviour
 
         m_phpCallQueue.RemoveAt(0);
         m_phpCallQueueParam.RemoveAt(0);
-        if (m_phpCallQueue.ToArray().Length == 0 && m_loadingPopup.activeSelf)
+        if (m_phpCallQueue.Count == 0 && m_loadingPopup.activeSelf)
         {
             HideLoadingPopup();
         }

@@ -556,10 +556,10 @@ public partial class GameHandler : MonoBehaviour
 		}
 
 		public void PurchaseSuccess(string recpt, string category) {
-			IDictionary<string, object> m_receipt = (IDictionary<string, object>)JsonOwn.Deserialize(recpt);		
-			string purchaseStore = m_receipt["Store"].ToString();
-			IDictionary<string, object> m_payLoad = (IDictionary<string, object>)JsonOwn.Deserialize(m_receipt["Payload"].ToString());		
-			IDictionary<string, object> m_payLoadJson = (IDictionary<string, object>)JsonOwn.Deserialize(m_payLoad["json"].ToString());
+			IDictionary<string, object> receipt = (IDictionary<string, object>)JsonOwn.Deserialize(recpt);		
+			string purchaseStore = receipt["Store"].ToString();
+			IDictionary<string, object> payLoad = (IDictionary<string, object>)JsonOwn.Deserialize(receipt["Payload"].ToString());		
+			IDictionary<string, object> payLoadJson = (IDictionary<string, object>)JsonOwn.Deserialize(payLoad["json"].ToString());
 			m_phpCallQueue.Add("purchase");
             if (m_storeBtnId == -1 && m_specialSaleBtnId == -1)
             {
@@ -567,12 +567,12 @@ public partial class GameHandler : MonoBehaviour
 				Global.appUrl + "processPurchase.php?pltfm=" + Global.platform + 
 				"&uid=" + Global.userId +
 				"&store=" + EscapeQueryValue(purchaseStore) +
-				"&pkgName=" + EscapeQueryValue(m_payLoadJson["packageName"]) +
-				"&sku=" + EscapeQueryValue(m_payLoadJson["productId"]) +
-				"&pTime=" + EscapeQueryValue(m_payLoadJson["purchaseTime"]) +
-				"&pState=" + EscapeQueryValue(m_payLoadJson["purchaseState"]) +
-				"&pToken=" + EscapeQueryValue(m_payLoadJson["purchaseToken"]) +
-				"&sig=" + EscapeQueryValue(m_payLoad["signature"]) + 
+				"&pkgName=" + EscapeQueryValue(payLoadJson["packageName"]) +
+				"&sku=" + EscapeQueryValue(payLoadJson["productId"]) +
+				"&pTime=" + EscapeQueryValue(payLoadJson["purchaseTime"]) +
+				"&pState=" + EscapeQueryValue(payLoadJson["purchaseState"]) +
+				"&pToken=" + EscapeQueryValue(payLoadJson["purchaseToken"]) +
+				"&sig=" + EscapeQueryValue(payLoad["signature"]) + 
 				"&cat=" + EscapeQueryValue(category) +
 				"&roomName=" + WWW.EscapeURL(m_roomUnlockName)
 			);
@@ -583,12 +583,12 @@ public partial class GameHandler : MonoBehaviour
                 Global.appUrl + "processPurchase.php?pltfm=" + Global.platform +
                 "&uid=" + Global.userId +
                 "&store=" + EscapeQueryValue(purchaseStore) +
-                "&pkgName=" + EscapeQueryValue(m_payLoadJson["packageName"]) +
-                "&sku=" + EscapeQueryValue(m_payLoadJson["productId"]) +
-                "&pTime=" + EscapeQueryValue(m_payLoadJson["purchaseTime"]) +
-                "&pState=" + EscapeQueryValue(m_payLoadJson["purchaseState"]) +
-                "&pToken=" + EscapeQueryValue(m_payLoadJson["purchaseToken"]) +
-                "&sig=" + EscapeQueryValue(m_payLoad["signature"]) +
+                "&pkgName=" + EscapeQueryValue(payLoadJson["packageName"]) +
+                "&sku=" + EscapeQueryValue(payLoadJson["productId"]) +
+                "&pTime=" + EscapeQueryValue(payLoadJson["purchaseTime"]) +
+                "&pState=" + EscapeQueryValue(payLoadJson["purchaseState"]) +
+                "&pToken=" + EscapeQueryValue(payLoadJson["purchaseToken"]) +
+                "&sig=" + EscapeQueryValue(payLoad["signature"]) +
                 "&cat=" + EscapeQueryValue(category)
             );
             }
@@ -608,7 +608,7 @@ public partial class GameHandler : MonoBehaviour
 			yield return urlAccess;
 			m_phpCallQueue.RemoveAt(0);
 			m_phpCallQueueParam.RemoveAt(0);
-			if(m_phpCallQueue.ToArray().Length == 0) {
+			if(m_phpCallQueue.Count == 0) {
 				HideLoadingPopup();
 			}
 			if(urlAccess.text.IndexOf("Error") > -1 || urlAccess.text == string.Empty) {
@@ -617,8 +617,8 @@ public partial class GameHandler : MonoBehaviour
 			} else {
 				//PURCHASE SUCCESSFUL
 				if(m_storeBtnId == -1 && m_specialSaleBtnId == -1) {
-					long chipBalance = GameSettings.GetInstance.GetRoomUnlockRwdByName(m_roomUnlockName);
-					Global.chipBalance += chipBalance;
+					long unlockRwd = GameSettings.GetInstance.GetRoomUnlockRwdByName(m_roomUnlockName);
+					Global.chipBalance += unlockRwd;
 					Global.userUnlockedRooms.Add(m_roomUnlockName);										
 					int buttonId = GameSettings.GetInstance.GetRoomIdByName(m_roomUnlockName);
 					m_roomIcons[buttonId].GetComponent<ButtonHandler>().SetBtn(m_roomIconsSpr[buttonId], false, ShowBuyInPopup);
@@ -626,7 +626,7 @@ public partial class GameHandler : MonoBehaviour
 					m_lockedRoomChipsBtn[buttonId] = null;
 					GameObject.Destroy(m_lockedRoomPurchaseBtn[buttonId]);
 					m_lockedRoomPurchaseBtn[buttonId] = null;
-					ShowInfoPopup(MsgSettings.GetInstance.GetMsgById("74").Replace("%r%", m_roomUnlockName).Replace("%n%", chipBalance.ToString()), CloseInfoPopup, MsgSettings.GetInstance.GetMsgById("52"), true);
+					ShowInfoPopup(MsgSettings.GetInstance.GetMsgById("74").Replace("%r%", m_roomUnlockName).Replace("%n%", unlockRwd.ToString()), CloseInfoPopup, MsgSettings.GetInstance.GetMsgById("52"), true);
                     LogAnalytics(Global.ANALYTICS_UNLOCK_ROOM, "room", Global.userUnlockedRooms[Global.userUnlockedRooms.Count - 1] + "_Purchase");
 				} else if (m_storeBtnId > -1){
 					Global.chipBalance += int.Parse(m_storeRwds[m_storeBtnId]);				
@@ -649,7 +649,7 @@ public partial class GameHandler : MonoBehaviour
 			m_storeBtnId = -1;
             m_specialSaleBtnId = -1;
 			m_roomUnlockName = string.Empty;
-			if(m_phpCallQueue.ToArray().Length == 0) {
+			if(m_phpCallQueue.Count == 0) {
 				HideLoadingPopup();
 			}
 			ShowInfoPopup(MsgSettings.GetInstance.GetMsgById("65"), CloseInfoPopup, MsgSettings.GetInstance.GetMsgById("52"), true);				
@@ -666,7 +666,7 @@ public partial class GameHandler : MonoBehaviour
 			urlAccess.Dispose();
 			m_phpCallQueue.RemoveAt(0);
 			m_phpCallQueueParam.RemoveAt(0);
-			if(m_phpCallQueue.ToArray().Length == 0 && m_loadingPopup.activeSelf) {
+			if(m_phpCallQueue.Count == 0 && m_loadingPopup.activeSelf) {
 				HideLoadingPopup();
 			}
 		}

@@ -147,44 +147,44 @@ public partial class GameHandler : MonoBehaviour
 		}
 	}
 	
-	public void Flop(string str)
+	public void Flop(string cards)
 	{
 		Global.isPreFlopBettingRound = false;
 
-		m_gameCards = str;
+		m_gameCards = cards;
 
 		// The flop starts a fresh list holding cards 0-2. Turn and River append to it and address
 		// indices 3 and 4, so they depend on Flop having run first in the same hand.
 		m_cards = new List<GameObject>();
 
-		string[] arr = str.Split(char.Parse(","));
+		string[] arr = cards.Split(char.Parse(","));
 
 		Sprite spr = new Sprite();
 		for (int i = 0; i < arr.Length; i++)
 		{
-			string[] arr1 = arr[i].Split(char.Parse("-"));
+			string[] card = arr[i].Split(char.Parse("-"));
 			// Suit codes are grouped by remainder mod 4: 0/4/8 hearts, 1/5/9 diamonds, 2/6/10
 			// spades, 3/7/11 clubs. Omaha tables use their own sprite set.
-			if (arr1[1] == "0" || arr1[1] == "4" || arr1[1] == "8")
+			if (card[1] == "0" || card[1] == "4" || card[1] == "8")
 			{
 				spr = Global.gameType == "omaha" ? m_cardHeartSprOmaha : m_cardHeartSpr;
 			}
-			else if (arr1[1] == "1" || arr1[1] == "5" || arr1[1] == "9")
+			else if (card[1] == "1" || card[1] == "5" || card[1] == "9")
 			{
 				spr = Global.gameType == "omaha" ? m_cardDiamondSprOmaha : m_cardDiamondSpr;
 			}
-			else if (arr1[1] == "2" || arr1[1] == "6" || arr1[1] == "10")
+			else if (card[1] == "2" || card[1] == "6" || card[1] == "10")
 			{
 				spr = Global.gameType == "omaha" ? m_cardSpadeSprOmaha : m_cardSpadeSpr;
 			}
-			else if (arr1[1] == "3" || arr1[1] == "7" || arr1[1] == "11")
+			else if (card[1] == "3" || card[1] == "7" || card[1] == "11")
 			{
 				spr = Global.gameType == "omaha" ? m_cardClubSprOmaha : m_cardClubSpr;
 			}
 
-			m_cards.Add((GameObject)Instantiate(m_cardPrefab, new Vector3(0f, 140f, 0f), Quaternion.identity));
+			m_cards.Add(Instantiate(m_cardPrefab, new Vector3(0f, 140f, 0f), Quaternion.identity));
 			// Each flop card is staggered by 0.1 s; the three cards start at 0, 0.1 and 0.2 s.
-			m_cards[i].GetComponent<Card>().SetCard(spr, arr1[0], null, int.Parse(arr1[1]), 1f, 2, i * 0.1f, true, "GameCard");
+			m_cards[i].GetComponent<Card>().SetCard(spr, card[0], null, int.Parse(card[1]), 1f, 2, i * 0.1f, true, "GameCard");
 			m_cards[i].transform.DOMove(Settings.GetInstance.GetGameCardsPos(i), 0.5f).SetDelay(i * 0.1f);
 		}
 
@@ -221,15 +221,15 @@ public partial class GameHandler : MonoBehaviour
 		Global.roundRaise = 0;
 	}
 
-	public void Turn(string str)
+	public void Turn(string card)
 	{
 		// The board string grows one entry per street, "flop,turn,river", matching the layout
 		// UpdateHelpMeter expects.
-		m_gameCards += "," + str;
+		m_gameCards += "," + card;
 		
 		Sprite spr = new Sprite();
 
-		string[] arr = str.Split(char.Parse("-"));
+		string[] arr = card.Split(char.Parse("-"));
 		if (arr[1] == "0" || arr[1] == "4" || arr[1] == "8")
 		{
 			spr = Global.gameType == "omaha" ? m_cardHeartSprOmaha : m_cardHeartSpr;
@@ -247,7 +247,7 @@ public partial class GameHandler : MonoBehaviour
 			spr = Global.gameType == "omaha" ? m_cardClubSprOmaha : m_cardClubSpr;
 		}
 
-		m_cards.Add((GameObject)Instantiate(m_cardPrefab, new Vector3(0f, 140f, 0f), Quaternion.identity));
+		m_cards.Add(Instantiate(m_cardPrefab, new Vector3(0f, 140f, 0f), Quaternion.identity));
 		m_cards[3].GetComponent<Card>().SetCard(spr, arr[0], null, int.Parse(arr[1]), 1f, 2, 0f, true, "GameCard");
 		m_cards[3].transform.DOMove(Settings.GetInstance.GetGameCardsPos(3), 0.5f);
 
@@ -280,13 +280,13 @@ public partial class GameHandler : MonoBehaviour
 		Global.roundRaise = 0;
 	}
 
-	public void River(string str)
+	public void River(string card)
 	{
-		m_gameCards += "," + str;
+		m_gameCards += "," + card;
 		
 		Sprite spr = new Sprite();
 
-		string[] arr = str.Split(char.Parse("-"));
+		string[] arr = card.Split(char.Parse("-"));
 		if (arr[1] == "0" || arr[1] == "4" || arr[1] == "8")
 		{
 			spr = Global.gameType == "omaha" ? m_cardHeartSprOmaha : m_cardHeartSpr;
@@ -304,7 +304,7 @@ public partial class GameHandler : MonoBehaviour
 			spr = Global.gameType == "omaha" ? m_cardClubSprOmaha : m_cardClubSpr;
 		}
 
-		m_cards.Add((GameObject)Instantiate(m_cardPrefab, new Vector3(0f, 140f, 0f), Quaternion.identity));
+		m_cards.Add(Instantiate(m_cardPrefab, new Vector3(0f, 140f, 0f), Quaternion.identity));
 		m_cards[4].GetComponent<Card>().SetCard(spr, arr[0], null, int.Parse(arr[1]), 1f, 2, 0f, true, "GameCard");
 		m_cards[4].transform.DOMove(Settings.GetInstance.GetGameCardsPos(4), 0.5f);
 		

@@ -8,7 +8,7 @@ public partial class GameHandler: UnityEngine.MonoBehaviour
 {
  private void HighLightWinningCards(int hand, int seatNo)
  {
-	 string ehand = "";
+	 string handName = "";
 	 if (Global.gameType == "omaha")
      {
         // Cards are joined as "player hole cards,community cards", so indices 0-3 are the four
@@ -387,7 +387,7 @@ public partial class GameHandler: UnityEngine.MonoBehaviour
             }
         }
         // Hand codes map to message ids by offset. Hand 0 reads id "40" and hand 9 reads id "49".
-        ehand = MsgSettings.GetInstance.GetMsgById((40 + hand).ToString());
+        handName = MsgSettings.GetInstance.GetMsgById((40 + hand).ToString());
 		// Board indices are added, offset by 4, until five cards are active. This only runs when
 		// the chosen combo has fewer than five, which includes the high-card case.
 		if (m_gameCards != string.Empty && activeCombo.Count < 5)
@@ -501,7 +501,7 @@ public partial class GameHandler: UnityEngine.MonoBehaviour
         {
             return;
         }
-        ehand = MsgSettings.GetInstance.GetMsgById((40 + hand).ToString());
+        handName = MsgSettings.GetInstance.GetMsgById((40 + hand).ToString());
         var playerUnFmtCrdsArr = playerUnFmtCrds.Split(char.Parse(","));
         var playerCardNo = new List<string>();
         for (var i = 0; i < playerUnFmtCrdsArr.Length; i++)
@@ -584,14 +584,14 @@ public partial class GameHandler: UnityEngine.MonoBehaviour
         m_gameWinningHand = Instantiate(m_uiElementPrefab, new Vector3(0, 
         m_potChips.transform.localPosition.y -  45
         , 0),
-        Quaternion.identity) as GameObject;
+        Quaternion.identity);
 
         m_gameWinningHand.GetComponent<UIElement>().SetUI(null/* atlas */, " " /* txt */ , 
         new Vector3(0f, 0f, -1f) /* pos */, m_font, 
         m_fontMat, Color.white, 26, "center", 10
         );
      }
-     m_gameWinningHand.GetComponent<UIElement>().UpdateTxt(ehand);
+     m_gameWinningHand.GetComponent<UIElement>().UpdateTxt(handName);
 
      // The tween's completion, one second later, is what starts the chip move to the winner's
      // profile.

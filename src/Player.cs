@@ -499,11 +499,11 @@ public class Player : MonoBehaviour {
     }
 
     /// <summary>
-    /// A non-empty sp is put in front of the amount on the label, and the label is raised by 10.
+    /// A non-empty prefix is put in front of the amount on the label, and the label is raised by 10.
     /// Reset moves it back.
     /// </summary>
-    public void InitRwd(long rwd, string sp) {
-        if (sp != string.Empty) {
+    public void InitRwd(long rwd, string prefix) {
+        if (prefix != string.Empty) {
             this.m_betChipsTxt.transform.GetChild(0).localPosition = new Vector3(0, 10, -1);
         }
         this.chips += rwd;
@@ -511,7 +511,7 @@ public class Player : MonoBehaviour {
             Global.chipBalance += rwd;
         }
         UpdateChipBalance();
-        UpdateBetChips(rwd, sp);
+        UpdateBetChips(rwd, prefix);
         if (!this.m_betChips.activeSelf) {
             this.m_betChips.SetActive(true);
         }
@@ -671,7 +671,7 @@ public class Player : MonoBehaviour {
     /// digits before formatting.
     /// </summary>
     void UpdateChipBalance() {
-        float chp = float.Parse(chips.ToString());
+        float chp = chips;
         string chipsStr = string.Empty;
         if (chp < 10000f) {
             chipsStr = chp.ToString();
@@ -689,10 +689,10 @@ public class Player : MonoBehaviour {
         }
     }
     /// <summary>
-    /// Uses the same short form as the chip balance, with sp in front.
+    /// Uses the same short form as the chip balance, with prefix in front.
     /// </summary>
-    void UpdateBetChips(long chps, string sp = "") {
-        float chp = float.Parse(chps.ToString());
+    void UpdateBetChips(long chps, string prefix = "") {
+        float chp = chps;
         string chipsStr = string.Empty;
         if (chp < 10000f) {
             chipsStr = chp.ToString();
@@ -706,7 +706,7 @@ public class Player : MonoBehaviour {
             chipsStr = Mathf.Floor(chp / 1000000000000f * 1000f) / 1000f + "T";
         }
         if (this.m_betChipsTxt != null) {
-            this.m_betChipsTxt.GetComponent<UIElement>().UpdateTxt(sp + chipsStr);
+            this.m_betChipsTxt.GetComponent<UIElement>().UpdateTxt(prefix + chipsStr);
         }
     }
 

@@ -28,7 +28,7 @@ public class SpinWheelHandler : MonoBehaviour {
 	private int m_rwdIndx;
 	private TimeSpan m_remTime;
 	private float m_rotationAngle;
-	private int m_frameRate;
+	private int m_frameCnt;
 	private Action m_closeCb;
 
 	/// <summary>
@@ -114,7 +114,7 @@ public class SpinWheelHandler : MonoBehaviour {
 		m_timer.GetComponent<SpriteRenderer>().sortingLayerName = this.gameObject.GetComponent<SpriteRenderer>().sortingLayerName;
 		m_timer.GetComponent<SpriteRenderer>().sortingOrder = 32;
 
-		for(int i = 0; i < 7; i++) {
+		for(int i = 0; i < m_dayIndicator.Length; i++) {
 			m_dayIndicator[i] = Instantiate(uiElementPrefab, new Vector3(m_dayIndicatorPos[i], i < 4 ? 170f : 0f, 0f), Quaternion.identity);
 			// Global.spinCollectedDays counts from 1. The current day and later days get the plain
 			// sprite with the desaturating material; earlier days get the done sprite. Day 1 reads
@@ -208,7 +208,7 @@ public class SpinWheelHandler : MonoBehaviour {
 	/// open.
 	/// </summary>
 	public void UpdatePopup() {
-		for(int i = 0; i < 7; i++) {
+		for(int i = 0; i < m_dayIndicator.Length; i++) {
 			if(Global.spinCollectedDays <= i+1) {
 				m_dayIndicator[i].GetComponent<UIElement>().SetUI(m_dayIndicatorSpr, (i+1) + " Free\nSpin" + (i > 0 ? "s" : string.Empty) + "\n\nDay " + (i+1), new Vector3(0f, -30f, -1f), m_fnt, m_fntMat, new Color(1f, 1f, 1f, 1f), 26, "center", 10);
 				m_dayIndicator[i].GetComponent<SpriteRenderer>().material = m_desatBtnMat;
@@ -269,14 +269,12 @@ public class SpinWheelHandler : MonoBehaviour {
 		}
 		m_spinBtn.GetComponent<ButtonHandler>().Desaturate();
 		m_closeBtn.GetComponent<ButtonHandler>().DisableBtn();
-		m_frameRate = 0;
-		m_rotationAngle = 0f;
 		// The prize is fixed here, and the wheel animation only lands on it afterwards.
 		m_rwdIndx = UnityEngine.Random.Range(0, m_rwds.Length);
 		m_rwd = m_rwds[m_rwdIndx];
 		// The speed-up runs from frame 25 to 75, which is 50 steps. The angle per tick goes from
 		// -3.25 to -3.25 - 0.01*(26+...+75) = -28.5, the speed StopWheel starts from.
-		m_frameRate = 25;
+		m_frameCnt = 25;
 		m_rotationAngle = -3.25f;
 		m_isWheelSpinning = true;
 		// A no-op 10 s tween on this transform acts as a per-frame ticker. OnComplete calls
@@ -285,12 +283,12 @@ public class SpinWheelHandler : MonoBehaviour {
 			this.gameObject.transform.localPosition.x,
 			10f
 		).OnUpdate(() => {
-			if(m_frameRate < 75){
-				m_frameRate++;
-				m_rotationAngle = m_rotationAngle - (0.01f * m_frameRate);
+			if(m_frameCnt < 75){
+				m_frameCnt++;
+				m_rotationAngle = m_rotationAngle - (0.01f * m_frameCnt);
 			}
 			m_wheel.transform.Rotate(0f, 0f, m_rotationAngle);
-			if(m_frameRate == 75) {
+			if(m_frameCnt == 75) {
 				// Killing with complete=false skips OnComplete, so StopWheel runs once rather than
 				// twice.
 				DOTween.Kill(this.gameObject.transform, false);
@@ -306,7 +304,7 @@ public class SpinWheelHandler : MonoBehaviour {
 	/// from 28.5 degrees per tick by 0.01*frame each tick over 75 ticks.
 	/// </summary>
 	private void StopWheel() {
-		m_frameRate = 75;
+		m_frameCnt = 75;
 		m_rotationAngle = -28.5f;
 		Quaternion wheelRot = m_wheel.transform.rotation;
 		Vector3 eulerAngles = wheelRot.eulerAngles;
@@ -317,11 +315,11 @@ public class SpinWheelHandler : MonoBehaviour {
 			this.gameObject.transform.localPosition.x,
 			10f
 		).OnUpdate(() => {
-			if(m_frameRate > 0){
-				m_frameRate--;
-				m_rotationAngle = m_rotationAngle + (0.01f * m_frameRate);
+			if(m_frameCnt > 0){
+				m_frameCnt--;
+				m_rotationAngle = m_rotationAngle + (0.01f * m_frameCnt);
 				m_wheel.transform.Rotate(0f, 0f, m_rotationAngle);
-				if(m_frameRate == 0) {
+				if(m_frameCnt == 0) {
 					// Same single-call rule as the speed-up: the kill suppresses the OnComplete
 					// ShowRwd.
 					DOTween.Kill(this.gameObject.transform, false);
@@ -336,7 +334,7 @@ public class SpinWheelHandler : MonoBehaviour {
 	/// whatever the deceleration left.
 	/// </summary>
 	private void ShowRwd() {
-		m_frameRate = 0;
+		m_frameCnt = 0;
 		m_rotationAngle = 0f;
 		Quaternion wheelRot = m_wheel.transform.rotation;
 		Vector3 eulerAngles = wheelRot.eulerAngles;
@@ -376,7 +374,7 @@ public class SpinWheelHandler : MonoBehaviour {
 		m_wheel = null;
 		Destroy(m_timer);
 		m_timer = null;
-		for(int i = 0; i < 7; i++) {
+		for(int i = 0; i < m_dayIndicator.Length; i++) {
 			Destroy(m_dayIndicator[i]);
 			m_dayIndicator[i] = null;
 		}
