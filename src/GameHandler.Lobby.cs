@@ -157,7 +157,6 @@ public partial class GameHandler : MonoBehaviour
 		m_gameLogoAnim.transform.DOMove (new Vector3 (200f, -100f, 0f), .6f);
 		m_gameLogoAnim.transform.DOMove (new Vector3 (-(m_stageDimensions.x - 108.8f), m_stageDimensions.y - 92.16f, 0f), .7f).SetDelay (.6f).OnComplete (() => {
 			Destroy (m_gameLogoAnim);
-			m_gameLogoAnim = null;
 			m_gameLogoAnim = Instantiate (m_btnPrefab, new Vector3 (- (m_stageDimensions.x - 108.8f), m_stageDimensions.y - 92.16f, -1f), Quaternion.identity);
 			m_gameLogoAnim.GetComponent<ButtonHandler> ().SetBtn (m_gameLogoSpr, false, ShowProfile, null, 0, 1f, string.Empty, null, null, default(Color), 20, 0f, 1f, null, 0f, 0f, 0f);
 			m_gameLogoAnim.transform.localScale = new Vector3 (0.63f, 0.63f, 1f);
@@ -274,7 +273,7 @@ public partial class GameHandler : MonoBehaviour
 		
 		m_phpCallQueue.RemoveAt (0);
 		m_phpCallQueueParam.RemoveAt (0);
-		if (m_phpCallQueue.ToArray ().Length == 0) {
+		if (m_phpCallQueue.Count == 0) {
 			if (m_loadingPopup.activeSelf) {
 				HideLoadingPopup ();
 			}

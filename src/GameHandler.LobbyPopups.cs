@@ -6,15 +6,15 @@ using System.Collections.Generic;
 
 public partial class GameHandler : MonoBehaviour {
 	private void ShowPlayerStatsLobby(){
-		m_lobbyPlayerStatsBG = (GameObject)Instantiate (m_uiElementPrefab, new Vector3 (m_gameLogoAnim.transform.localPosition.x+160f, m_gameLogoAnim.transform.localPosition.y+7f, -1f), Quaternion.identity);
+		m_lobbyPlayerStatsBG = Instantiate (m_uiElementPrefab, new Vector3 (m_gameLogoAnim.transform.localPosition.x+160f, m_gameLogoAnim.transform.localPosition.y+7f, -1f), Quaternion.identity);
 		m_lobbyPlayerStatsBG.GetComponent<UIElement> ().SetUI(m_lobbyPlayerStatsBGSpr, Global.playerName, new Vector3(-64f, 23f, -2f), m_font, m_fontMat, new Color(0.36f, 0.86f, 0.74f, 1f), 20, "left", 10);
-		m_lobbyLevelBar = (GameObject)Instantiate (m_uiElementPrefab, new Vector3(m_lobbyPlayerStatsBG.transform.localPosition.x-(m_lobbyPlayerStatsBGSpr.bounds.size.x/2f)+10f, m_lobbyPlayerStatsBG.transform.localPosition.y-12f, -1f), Quaternion.identity);
+		m_lobbyLevelBar = Instantiate (m_uiElementPrefab, new Vector3(m_lobbyPlayerStatsBG.transform.localPosition.x-(m_lobbyPlayerStatsBGSpr.bounds.size.x/2f)+10f, m_lobbyPlayerStatsBG.transform.localPosition.y-12f, -1f), Quaternion.identity);
 		m_lobbyLevelBar.GetComponent<UIElement> ().SetUI(m_lobbyLevelBarSpr, string.Empty, new Vector3(), null, null, default(Color), 20, "center", 10);
 		// The bar's x scale is the fraction of XP gained toward the current level, for example 300
 		// of 1200 gives 0.25. The bar is offset from the left edge of the stats background by half
 		// the sprite width.
-		m_lobbyLevelBar.transform.localScale = new Vector3((float)Global.xp/(float)GameSettings.GetInstance.GetReqXPForLevel(Global.level),1f,1f);
-		m_lobbyLevelTxt = (GameObject)Instantiate (m_uiElementPrefab, new Vector3 (m_lobbyLevelBar.transform.localPosition.x + 126f, m_lobbyLevelBar.transform.localPosition.y + 10f, -2f), Quaternion.identity);
+		m_lobbyLevelBar.transform.localScale = new Vector3(Global.xp / GameSettings.GetInstance.GetReqXPForLevel(Global.level),1f,1f);
+		m_lobbyLevelTxt = Instantiate (m_uiElementPrefab, new Vector3 (m_lobbyLevelBar.transform.localPosition.x + 126f, m_lobbyLevelBar.transform.localPosition.y + 10f, -2f), Quaternion.identity);
 		m_lobbyLevelTxt.GetComponent<UIElement> ().SetUI(null, Global.level.ToString(), new Vector3(0f, 0f, -2f), m_font, m_fontMat, new Color(0.92f, 0.93f, 0.61f, 1f), 20, "left", 10);
 	}
 
@@ -82,7 +82,7 @@ public partial class GameHandler : MonoBehaviour {
 				// m_buyInPopup null and pushes no value.
 				m_buyInSlider.value = 0f;
 				m_buyInSlider.gameObject.SetActive (true);
-				m_buyInPopup = (GameObject)Instantiate (m_buyInPopupPrefab, Vector3.zero, Quaternion.identity);
+				m_buyInPopup = Instantiate (m_buyInPopupPrefab, Vector3.zero, Quaternion.identity);
 				m_buyInPopup.GetComponent<BuyInPopupHandler>().Init (() => {
 					PlayFromBuyIn ();
 				}, () => {
@@ -202,7 +202,7 @@ public partial class GameHandler : MonoBehaviour {
 				StartCoroutine ("LoadProfilePopup");
 			} else  {
 				m_popupOpenCnt++;
-				m_profilePopup = (GameObject)Instantiate (m_profilePopupPrefab, Vector3.zero, Quaternion.identity);
+				m_profilePopup = Instantiate (m_profilePopupPrefab, Vector3.zero, Quaternion.identity);
 				m_profilePopup.GetComponent<ProfilePopupHandler>().Init (m_profilePopupSpr, m_profilePopupCloseBtnSpr, m_btnPrefab, m_uiElementPrefab, () => {
 					CloseProfilePopup ();
 				}, m_font, m_fontMat, m_supportBtnSpr, m_cardPrefab, m_cardHeartSpr, m_cardDiamondSpr, m_cardSpadeSpr, m_cardClubSpr, m_profileTitleBtnSpr, m_profileTitleBtnDisSpr, m_supportTitleBtnSpr, m_supportTitleBtnDisSpr, m_profilePopupLevelBarBGSpr, m_profilePopupLevelBarFGSpr, m_editAvatarBtnSpr);
@@ -225,7 +225,7 @@ public partial class GameHandler : MonoBehaviour {
 	/// already counted.
 	/// </summary>
 	public void ShowAvatarPopup(){
-		m_avatarPopup = (GameObject)Instantiate (m_avatarPopupPrefab, new Vector3(200f, 0f, 0f), Quaternion.identity);
+		m_avatarPopup = Instantiate (m_avatarPopupPrefab, new Vector3(200f, 0f, 0f), Quaternion.identity);
 		m_avatarPopup.GetComponent<AvatarPopupHandler> ().Init (m_avatarPopupSpr, m_avatarPopupCloseBtnSpr, m_guestProfPics, m_avatarPopupPicBorderSpr, m_btnPrefab, m_uiElementPrefab, () => {
 			CloseAvatarPopup ();
 		}, m_profPicId);
@@ -270,7 +270,7 @@ public partial class GameHandler : MonoBehaviour {
 				StartCoroutine ("LoadHelpPopup");
 			} else  {
 				m_popupOpenCnt++;
-				m_helpPopup = (GameObject)Instantiate (m_helpPopupPrefab, Vector3.zero, Quaternion.identity);
+				m_helpPopup = Instantiate (m_helpPopupPrefab, Vector3.zero, Quaternion.identity);
 				m_helpPopup.GetComponent<HelpPopupHandler>().Init (m_helpPopupSpr, m_helpPopupCloseBtnSpr, m_btnPrefab, () => {
 					CloseHelpPopup ();
 				}, m_uiElementPrefab, m_font, m_fontMat);
@@ -316,7 +316,7 @@ public partial class GameHandler : MonoBehaviour {
 				StartCoroutine ("LoadStorePopup");
 			} else  {
 				m_popupOpenCnt++;
-				m_storePopup = (GameObject)Instantiate (m_storePopupPrefab, Vector3.zero, Quaternion.identity);
+				m_storePopup = Instantiate (m_storePopupPrefab, Vector3.zero, Quaternion.identity);
 				m_storePopup.GetComponent<StorePopupHandler>().Init (m_storePopupSpr, m_storePopupCloseBtnSpr, m_uiElementPrefab, m_btnPrefab, () => {
 					CloseStorePopup ();
 				}, m_storePopupBuyBtnSpr, m_font, m_fontMat);
@@ -336,12 +336,12 @@ public partial class GameHandler : MonoBehaviour {
 	private void ShowSettings(){
 		// The music and sound buttons are built once, hidden, and then only toggled and moved.
 		if (m_musicBtn == null) {
-			m_musicBtn = (GameObject)Instantiate (m_btnPrefab, m_settingsBtn.transform.localPosition, Quaternion.identity);
+			m_musicBtn = Instantiate (m_btnPrefab, m_settingsBtn.transform.localPosition, Quaternion.identity);
 			m_musicBtn.GetComponent<ButtonHandler> ().SetBtn (Global.bgMute == 0 ? m_musicBtnSpr : m_musicBtnDisSpr, false, () => {
 				ToggleMusic ();
 			});
 			m_musicBtn.SetActive (false);
-			m_soundBtn = (GameObject)Instantiate (m_btnPrefab, new Vector3(m_settingsBtn.transform.localPosition.x, m_settingsBtn.transform.localPosition.y-m_musicBtnSpr.bounds.size.y), Quaternion.identity);
+			m_soundBtn = Instantiate (m_btnPrefab, new Vector3(m_settingsBtn.transform.localPosition.x, m_settingsBtn.transform.localPosition.y-m_musicBtnSpr.bounds.size.y), Quaternion.identity);
 			m_soundBtn.GetComponent<ButtonHandler> ().SetBtn (Global.sfxMute == 0 ? m_soundBtnSpr : m_soundBtnDisSpr, false, () => {
 				ToggleSound ();
 			});

@@ -61,12 +61,12 @@ public partial class GameHandler : MonoBehaviour
                     if (Global.gameType == "omaha")
                     {
                         m_playersInRoom[i].GetComponent<Player>().DealCards(m_cardPrefab, m_cardHeartSprOmaha, m_cardDiamondSprOmaha, m_cardSpadeSprOmaha, m_cardClubSprOmaha, m_cardBackSpr,
-                        1.0f / (float)(data.Count) * (float)dealPlayerCnt);
+                        1.0f / data.Count * dealPlayerCnt);
                     }
                     else
                     {
                         m_playersInRoom[i].GetComponent<Player>().DealCards(m_cardPrefab, m_cardHeartSpr, m_cardDiamondSpr, m_cardSpadeSpr, m_cardClubSpr, m_cardBackSpr,
-                        1.0f / (float)(data.Count) * (float)dealPlayerCnt);
+                        1.0f / data.Count * dealPlayerCnt);
                     }
                 }
             }
@@ -75,17 +75,17 @@ public partial class GameHandler : MonoBehaviour
         // Markers are created once and reused across hands; later hands only move them.
         if (m_smallBlind == null)
         {
-            m_smallBlind = (GameObject)Instantiate(m_uiElementPrefab, new Vector3(), Quaternion.identity);
+            m_smallBlind = Instantiate(m_uiElementPrefab, new Vector3(), Quaternion.identity);
             m_smallBlind.GetComponent<UIElement>().SetUI(m_smallBlindSpr, string.Empty, new Vector3(), null, null, new Color(), 20, "center", 10);
         }
         if (m_bigBlind == null)
         {
-            m_bigBlind = (GameObject)Instantiate(m_uiElementPrefab, new Vector3(), Quaternion.identity);
+            m_bigBlind = Instantiate(m_uiElementPrefab, new Vector3(), Quaternion.identity);
             m_bigBlind.GetComponent<UIElement>().SetUI(m_bigBlindSpr, string.Empty, new Vector3(), null, null, new Color(), 20, "center", 10);
         }
         if (m_dealer == null)
         {
-            m_dealer = (GameObject)Instantiate(m_uiElementPrefab, new Vector3(), Quaternion.identity);
+            m_dealer = Instantiate(m_uiElementPrefab, new Vector3(), Quaternion.identity);
             m_dealer.GetComponent<UIElement>().SetUI(m_dealerSpr, string.Empty, new Vector3(), null, null, new Color(), 20, "center", 10);
         }
 
@@ -118,7 +118,7 @@ public partial class GameHandler : MonoBehaviour
         {
             // Tweening the object to its own x is a two-second delay; the first player's timer and
             // the local buttons start only after the dealing animation has had time to play.
-            transform.gameObject.transform.DOMoveX(transform.gameObject.transform.localPosition.x, 2.0f)
+            transform.DOMoveX(transform.localPosition.x, 2.0f)
                 .OnComplete(() =>
                 {
                     m_playersInRoom[startSeatNo].GetComponent<Player>().StartTimer();
@@ -232,7 +232,7 @@ public partial class GameHandler : MonoBehaviour
             && m_playersInRoom[Global.mySeatNo].GetComponent<Player>().status > -1
             && m_playersInRoom[Global.mySeatNo].GetComponent<Player>().status < 3)
         {
-            m_loseAnim = (GameObject)Instantiate(m_animPrefab, m_playersInRoom[Global.mySeatNo].transform.localPosition, Quaternion.identity);
+            m_loseAnim = Instantiate(m_animPrefab, m_playersInRoom[Global.mySeatNo].transform.localPosition, Quaternion.identity);
             m_loseAnim.GetComponent<SpriteSheetAnimHandler>().SetAnim(m_loseAnimCntrl, RemoveLoseAnim,
             null, null, null, m_loseAnimSpr, null, null, false, true);
         }
@@ -243,8 +243,8 @@ public partial class GameHandler : MonoBehaviour
 
             // Winners and hands are parallel comma-separated lists, so the local player's index in
             // one gives their hand code in the other.
-            string[] winners = winnersData.Split(new char[] { Convert.ToChar(",") });
-            string[] hands = handsData.Split(new char[] { Convert.ToChar(",") });
+            string[] winners = winnersData.Split(char.Parse(","));
+            string[] hands = handsData.Split(char.Parse(","));
             int myIndex = -1;
             for (int i = 0; i < winners.Length; i++)
             {
@@ -264,9 +264,9 @@ public partial class GameHandler : MonoBehaviour
             // Each reward string is "seat-amount", for example "3-500" for 500 chips to seat 3.
             for (int i = 0; i < rwds.Size(); i++)
             {
-                if (int.Parse(rwds.GetUtfString(i).Split(new char[] { Convert.ToChar("-") })[0]) == Global.mySeatNo)
+                if (int.Parse(rwds.GetUtfString(i).Split(char.Parse("-"))[0]) == Global.mySeatNo)
                 {
-                    long winAmount = long.Parse(rwds.GetUtfString(i).Split(new char[] { Convert.ToChar("-") })[1]);
+                    long winAmount = long.Parse(rwds.GetUtfString(i).Split(char.Parse("-"))[1]);
                     if (Global.bestWin < winAmount)
                     {
                         Global.bestWin = winAmount;
@@ -327,7 +327,7 @@ public partial class GameHandler : MonoBehaviour
     /// </summary>
     private void GameEndAnim(string winnersData, string handsData, ISFSArray rwds = null)
     {
-        string[] winners = winnersData.Split(new char[] { Convert.ToChar(",") });
+        string[] winners = winnersData.Split(char.Parse(","));
         if (winners.Length > m_gameEndWinAnimCnt)
         {
             // An empty seat skips its animation but still advances the counter and the follow-up,
@@ -338,7 +338,7 @@ public partial class GameHandler : MonoBehaviour
                 AfterWinAnim(winnersData, handsData, winners.Length);
                 return;
             }
-            m_winAnim = (GameObject)Instantiate(m_animPrefab, m_playersInRoom[int.Parse(winners[m_gameEndWinAnimCnt])].transform.localPosition, Quaternion.identity);
+            m_winAnim = Instantiate(m_animPrefab, m_playersInRoom[int.Parse(winners[m_gameEndWinAnimCnt])].transform.localPosition, Quaternion.identity);
             m_winAnim.GetComponent<SpriteSheetAnimHandler>().SetAnim(m_winAnimCntrl, () => { AfterWinAnim(winnersData, handsData, winners.Length); },
             null, m_winSnd, null, m_winAnimSpr, null, null, false, true);
             // In texas the local winner's cards are already face up, so only other winners' cards
@@ -354,16 +354,16 @@ public partial class GameHandler : MonoBehaviour
                 {
                     // A reward whose seat is missing from winnersData is labelled with message 30;
                     // winners get no label.
-                    if (m_playersInRoom[int.Parse(rwds.GetUtfString(i).Split(new char[] { Convert.ToChar("-") })[0])] != null)
+                    if (m_playersInRoom[int.Parse(rwds.GetUtfString(i).Split(char.Parse("-"))[0])] != null)
                     {
-                        m_playersInRoom[int.Parse(rwds.GetUtfString(i).Split(new char[] { Convert.ToChar("-") })[0])].GetComponent<Player>()
-                           .InitRwd(long.Parse(rwds.GetUtfString(i).Split(new char[] { Convert.ToChar("-") })[1]),
-                           winnersData.IndexOf(rwds.GetUtfString(i).Split(new char[] { Convert.ToChar("-") })[0]) == -1 ? MsgSettings.GetInstance.GetMsgById("30") : string.Empty);
+                        m_playersInRoom[int.Parse(rwds.GetUtfString(i).Split(char.Parse("-"))[0])].GetComponent<Player>()
+                           .InitRwd(long.Parse(rwds.GetUtfString(i).Split(char.Parse("-"))[1]),
+                           winnersData.IndexOf(rwds.GetUtfString(i).Split(char.Parse("-"))[0]) == -1 ? MsgSettings.GetInstance.GetMsgById("30") : string.Empty);
 
                     }
                 }
             }
-            HighLightWinningCards(int.Parse(handsData.Split(new char[] { Convert.ToChar(",") })[m_gameEndWinAnimCnt]), int.Parse(winners[m_gameEndWinAnimCnt]));
+            HighLightWinningCards(int.Parse(handsData.Split(char.Parse(","))[m_gameEndWinAnimCnt]), int.Parse(winners[m_gameEndWinAnimCnt]));
             m_gameEndWinAnimCnt++;
         }
     }

@@ -76,8 +76,7 @@ public partial class GameHandler : MonoBehaviour {
             SFSHandler.GetInstance.DisconnectUser(false);
         }
 
-        string callData = string.Empty;
-        callData = Global.appUrl + "getInitData.php?" +
+        string callData = Global.appUrl + "getInitData.php?" +
                    "uid=" + Global.userId +
                    "&dev_id=" + Global.deviceId +
                    "&un=" + WWW.EscapeURL(Global.playerName) +
@@ -404,17 +403,17 @@ public partial class GameHandler : MonoBehaviour {
         }
     }
 
-    public void EnterRoom(string str)
+    public void EnterRoom(string roomName)
     {
         CreateGameScreen();
     }
 
-    private IEnumerator LoadRoomAssets(string str, int id, long buyIn)
+    private IEnumerator LoadRoomAssets(string roomName, int id, long buyIn)
     {
         // All spaces are stripped from the room name before it is passed to JoinRoom.
-        while (str.IndexOf(" ") > -1)
+        while (roomName.IndexOf(" ") > -1)
         {
-            str = str.Remove(str.IndexOf(" "), 1);
+            roomName = roomName.Remove(roomName.IndexOf(" "), 1);
         }
 
         WWW bg = new WWW(Global.assetsUrl + GameSettings.GetInstance.GetRoomBGUrlById(id) +
@@ -474,7 +473,7 @@ public partial class GameHandler : MonoBehaviour {
             winAnim.Dispose();
             m_winAnimSpr = new Sprite[40];
 
-            for (int i = 0; i < 40; i++)
+            for (int i = 0; i < m_winAnimSpr.Length; i++)
             {
                 // Asset 0 of the bundle is skipped, and frames start at index 1. The bundle must
                 // hold at least 41 assets, and 30 for the lose animation below.
@@ -498,7 +497,7 @@ public partial class GameHandler : MonoBehaviour {
             loseAnim.Dispose();
             m_loseAnimSpr = new Sprite[29];
 
-            for (int i = 0; i < 29; i++)
+            for (int i = 0; i < m_loseAnimSpr.Length; i++)
             {
                 m_loseAnimSpr[i] = (Sprite)loseAnimAssets[i + 1];
             }
@@ -514,6 +513,6 @@ public partial class GameHandler : MonoBehaviour {
             yield break;
         }
 
-        SFSHandler.GetInstance.JoinRoom(str, id, buyIn);
+        SFSHandler.GetInstance.JoinRoom(roomName, id, buyIn);
     }
 }

@@ -163,7 +163,7 @@ public partial class GameHandler : MonoBehaviour
         int wPlayerIndx = -1;
         // Seats 0 to 6 are scanned. A seat with no player is stored as null, and every handler
         // checks for null before use.
-        for (int i = 0; i < 7; i++)
+        for (int i = 0; i < m_playersInRoom.Count; i++)
         {
             wPlayerIndx = SFSHandler.GetInstance.GetPlayerIndxBySeatNo(i);
 
@@ -454,7 +454,7 @@ public partial class GameHandler : MonoBehaviour
         }
 
         m_raiseChips = wVal;
-        float chips = float.Parse(wVal.ToString());
+        float chips = wVal;
         string tempChips = string.Empty;
 
         // These are display abbreviations only. Each tier floors to a fixed number of decimals, so

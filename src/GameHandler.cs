@@ -293,11 +293,6 @@ public partial class GameHandler : MonoBehaviour
 	#endregion
 
 	/// <summary>
-	/// Startup loader, run as a coroutine. Steps run in order: server sign-in data, SmartFox init,
-	/// then art bundles, then the lobby. Progress is shown by raising the logo loader fill from 0.3
-	/// up to 1.0.
-	/// </summary>
-	/// <summary>
 	/// The sign-in reply's 21 comma-separated fields. A name holding commas spans several fields, so
 	/// the 19 fields after it are counted from the end.
 	/// </summary>
@@ -315,10 +310,14 @@ public partial class GameHandler : MonoBehaviour
 		return data;
 	}
 
+	/// <summary>
+	/// Startup loader, run as a coroutine. Steps run in order: server sign-in data, SmartFox init,
+	/// then art bundles, then the lobby. Progress is shown by raising the logo loader fill from 0.3
+	/// up to 1.0.
+	/// </summary>
 	IEnumerator LoadInit()
 	{
-		string callData = string.Empty;
-		callData = Global.appUrl + "getInitData.php?uid=" + Global.userId + "&dev_id=" + Global.deviceId + "&un=" + WWW.EscapeURL(Global.playerName) + "&ue=" + WWW.EscapeURL(Global.playerEmail) + "&actk=" + ((AccessToken.CurrentAccessToken != null) ? AccessToken.CurrentAccessToken.TokenString : string.Empty) + "&ptfm=" + Global.platform + "&mac_id=" + Global.macId;
+		string callData = Global.appUrl + "getInitData.php?uid=" + Global.userId + "&dev_id=" + Global.deviceId + "&un=" + WWW.EscapeURL(Global.playerName) + "&ue=" + WWW.EscapeURL(Global.playerEmail) + "&actk=" + ((AccessToken.CurrentAccessToken != null) ? AccessToken.CurrentAccessToken.TokenString : string.Empty) + "&ptfm=" + Global.platform + "&mac_id=" + Global.macId;
 		WWW userData = new WWW(callData);
 		yield return userData;
 
@@ -511,7 +510,7 @@ public partial class GameHandler : MonoBehaviour
 		// The 14 animation frames sit at positions 1 to 14 of the bundle.
 		m_specialSaleChipAnimSpr = new Sprite[14];
 
-		for(int i = 0; i < 14; i++){
+		for(int i = 0; i < m_specialSaleChipAnimSpr.Length; i++){
 			m_specialSaleChipAnimSpr[i] = (Sprite)chipAssets[i + 1];
 		}
 
@@ -734,7 +733,7 @@ public partial class GameHandler : MonoBehaviour
 		}
 		m_popupOpenCnt ++;
 
-		m_specialSalePopup = Instantiate(m_specialSalePopupPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+		m_specialSalePopup = Instantiate(m_specialSalePopupPrefab, Vector3.zero, Quaternion.identity);
 		m_specialSalePopup.GetComponent<SpecialSaleHandler>().SetPopup(m_specialSaleSpr, m_btnPrefab, new Action<bool>(CloseSpecialSalePopup), m_specialSaleCloseBtnSpr, m_specialSaleBuyBtnSpr, m_specialSaleCloseBtnPos, m_specialSaleBuyBtnPos, m_canShowAd);
 	
 		LogAnalytics(Global.ANALYTICS_SPECIAL_SALE_CLICK, "data", "special_sale");

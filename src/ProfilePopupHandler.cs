@@ -100,13 +100,13 @@ public class ProfilePopupHandler : MonoBehaviour {
 		m_closeCallBack = closeCB;
 
 		// close btn
-		m_closeBtn = (GameObject)Instantiate(btnPrefab, new Vector3(495, 276, 0), Quaternion.identity);
+		m_closeBtn = Instantiate(btnPrefab, new Vector3(495, 276, 0), Quaternion.identity);
 		m_closeBtn.GetComponent<SpriteRenderer> ().sortingLayerName = "Popups";
 		m_closeBtn.GetComponent<SpriteRenderer> ().sortingOrder = 2;
 		m_closeBtn.GetComponent<ButtonHandler>().SetBtn(closeBtnSpr, false, Kill);
 
 		// profile btn
-		m_profileBtn = (GameObject)Instantiate(btnPrefab, new Vector3(-417, 260, 0), Quaternion.identity);
+		m_profileBtn = Instantiate(btnPrefab, new Vector3(-417, 260, 0), Quaternion.identity);
 		m_profileBtn.GetComponent<SpriteRenderer> ().sortingLayerName = "Popups";
 		m_profileBtn.GetComponent<SpriteRenderer> ().sortingOrder = 2;
 		// The profile tab is the one shown first, so it starts with its disabled sprite and cannot
@@ -114,38 +114,38 @@ public class ProfilePopupHandler : MonoBehaviour {
 		m_profileBtn.GetComponent<ButtonHandler>().SetBtn(m_profileTitleBtnDisSpr, false, ShowProfile);
 		m_profileBtn.GetComponent<ButtonHandler>().DisableBtn();
 		// support btn
-		m_supportBtn = (GameObject)Instantiate(btnPrefab, new Vector3(-200, 260, 0), Quaternion.identity);
+		m_supportBtn = Instantiate(btnPrefab, new Vector3(-200, 260, 0), Quaternion.identity);
 		m_supportBtn.GetComponent<SpriteRenderer> ().sortingLayerName = "Popups";
 		m_supportBtn.GetComponent<SpriteRenderer> ().sortingOrder = 2;
 		m_supportBtn.GetComponent<ButtonHandler>().SetBtn(m_supportTitleBtnSpr, false, ShowSupport);
 		
 		// Name
-		m_name = (GameObject)Instantiate(uiElementPrefab, new Vector3(-350, 180, 0), Quaternion.identity);
+		m_name = Instantiate(uiElementPrefab, new Vector3(-350, 180, 0), Quaternion.identity);
 		m_name.GetComponent<SpriteRenderer> ().sortingLayerName = "Popups";
 		m_name.GetComponent<SpriteRenderer> ().sortingOrder = 2;
 		m_name.GetComponent<UIElement>().SetUI(null,Global.playerName,new Vector3(0f,0f,-1f),fnt,fntMat,new Color(107f/255f, 111f/255f, 1,1),20,"center",15);
 
 		// edit avatar btn
 		if(!FB.IsLoggedIn){
-			m_editAvatarBtn = (GameObject)Instantiate(btnPrefab, new Vector3(-270, -50, 0), Quaternion.identity);
+			m_editAvatarBtn = Instantiate(btnPrefab, new Vector3(-270, -50, 0), Quaternion.identity);
 			m_editAvatarBtn.GetComponent<SpriteRenderer> ().sortingLayerName = "Popups";
 			m_editAvatarBtn.GetComponent<SpriteRenderer> ().sortingOrder = 3;
 			m_editAvatarBtn.GetComponent<ButtonHandler>().SetBtn(editBtnSpr, false, ShowAvatarPopup);
 		}
 
 		// level
-		m_levelTxt = (GameObject)Instantiate(uiElementPrefab, new Vector3(-350, -105, 0), Quaternion.identity);
+		m_levelTxt = Instantiate(uiElementPrefab, new Vector3(-350, -105, 0), Quaternion.identity);
 		m_levelTxt.GetComponent<SpriteRenderer> ().sortingLayerName = "Popups";
 		m_levelTxt.GetComponent<SpriteRenderer> ().sortingOrder = 2;
 		m_levelTxt.GetComponent<UIElement>().SetUI(null,MsgSettings.GetInstance.GetMsgById("38") + Global.level.ToString(),new Vector3(0f,0f,-1f),fnt,fntMat,new Color(107f/255f, 111f/255f, 1,1),20,"center",12);
 
 		// level progress bar bg
-		m_levelBarBG = (GameObject)Instantiate(uiElementPrefab, new Vector3(-430, -135, 0), Quaternion.identity);
+		m_levelBarBG = Instantiate(uiElementPrefab, new Vector3(-430, -135, 0), Quaternion.identity);
 		m_levelBarBG.GetComponent<SpriteRenderer> ().sortingLayerName = "Popups";
 		m_levelBarBG.GetComponent<SpriteRenderer> ().sortingOrder = 2;
 		m_levelBarBG.GetComponent<UIElement>().SetUI(levelBarBGSpr,string.Empty,new Vector3(),null,null,new Color(),20,"center", 10);
 		// level progress bar fg
-		m_levelBarFG = (GameObject)Instantiate(uiElementPrefab, new Vector3(-430, -135, -1), Quaternion.identity);
+		m_levelBarFG = Instantiate(uiElementPrefab, new Vector3(-430, -135, -1), Quaternion.identity);
 		m_levelBarFG.GetComponent<SpriteRenderer> ().sortingLayerName = "Popups";
 		m_levelBarFG.GetComponent<SpriteRenderer> ().sortingOrder = 2;
 		m_levelBarFG.GetComponent<UIElement>().SetUI(levelBarSpr,string.Empty,new Vector3(),null,null,new Color(),20,"center", 10);
@@ -153,12 +153,12 @@ public class ProfilePopupHandler : MonoBehaviour {
 		m_levelBarFG.transform.localScale = new Vector3( Global.xp / GameSettings.GetInstance.GetReqXPForLevel( Global.level ), 1f,1f);
 
 		// chip count
-		m_chipBalance = (GameObject)Instantiate(uiElementPrefab, new Vector3(-350, -170, 0), Quaternion.identity);
+		m_chipBalance = Instantiate(uiElementPrefab, new Vector3(-350, -170, 0), Quaternion.identity);
 		m_chipBalance.GetComponent<SpriteRenderer> ().sortingLayerName = "Popups";
 		m_chipBalance.GetComponent<SpriteRenderer> ().sortingOrder = 2;
 		m_chipBalance.GetComponent<UIElement>().SetUI(null," ",new Vector3(0f,0f,-1f),fnt,fntMat,new Color(107f/255f, 111f/255f, 1,1),20,"center",12);
 		// chip balance add KMBT
-		float availableCoins = float.Parse(Global.chipBalance.ToString());
+		float availableCoins = Global.chipBalance;
 		string coins;
 		if (availableCoins < 10000) {
 			coins = availableCoins.ToString();
@@ -174,12 +174,12 @@ public class ProfilePopupHandler : MonoBehaviour {
 		m_chipBalance.GetComponent<UIElement>().UpdateTxt(MsgSettings.GetInstance.GetMsgById("39") + coins);
 
 		// best hand label
-		m_bestHand = (GameObject)Instantiate(uiElementPrefab, new Vector3(-100, 120, 0), Quaternion.identity);
+		m_bestHand = Instantiate(uiElementPrefab, new Vector3(-100, 120, 0), Quaternion.identity);
 		m_bestHand.GetComponent<SpriteRenderer> ().sortingLayerName = "Popups";
 		m_bestHand.GetComponent<SpriteRenderer> ().sortingOrder = 2;
 		m_bestHand.GetComponent<UIElement>().SetUI(null,MsgSettings.GetInstance.GetMsgById("31"),new Vector3(0f,0f,-1f),fnt,fntMat,new Color(107f/255f, 111f/255f, 1,1),20,"left",15);
 		// best hand name
-		m_handName = (GameObject)Instantiate(uiElementPrefab, new Vector3(320, 160, 0), Quaternion.identity);
+		m_handName = Instantiate(uiElementPrefab, new Vector3(320, 160, 0), Quaternion.identity);
 		m_handName.GetComponent<SpriteRenderer> ().sortingLayerName = "Popups";
 		m_handName.GetComponent<SpriteRenderer> ().sortingOrder = 2;
 
@@ -193,9 +193,9 @@ public class ProfilePopupHandler : MonoBehaviour {
 				new Color (107f / 255f, 111f / 255f, 1, 1), 
 				20, "center", 15);
 			// best hand cards
-			for (int i = 0; i < 5; i++) {
+			for (int i = 0; i < m_cards.Length; i++) {
 				// Cards sit 60 units apart, so they land at x = 200, 260, 320, 380 and 440.
-				m_cards [i] = (GameObject)Instantiate (cardPrefab, new Vector3 (i * 60 + 200, 100, 0), Quaternion.identity);
+				m_cards [i] = Instantiate (cardPrefab, new Vector3 (i * 60 + 200, 100, 0), Quaternion.identity);
 				m_cards [i].GetComponent<SpriteRenderer> ().sortingLayerName = "Popups";
 				m_cards [i].GetComponent<SpriteRenderer> ().sortingOrder = 2;
 				// The same suit code picks the sprite and is also passed to SetCard.
@@ -220,26 +220,26 @@ public class ProfilePopupHandler : MonoBehaviour {
 		}
 
 		// total hands played
-		m_totalHands = (GameObject)Instantiate(uiElementPrefab, new Vector3(-100, 50, 0), Quaternion.identity);
+		m_totalHands = Instantiate(uiElementPrefab, new Vector3(-100, 50, 0), Quaternion.identity);
 		m_totalHands.GetComponent<SpriteRenderer> ().sortingLayerName = "Popups";
 		m_totalHands.GetComponent<SpriteRenderer> ().sortingOrder = 2;
 		m_totalHands.GetComponent<UIElement>().SetUI(null,MsgSettings.GetInstance.GetMsgById("32") + Global.totalHands,new Vector3(0f,0f,-1f),fnt,fntMat,new Color(107f/255f, 111f/255f, 1,1),20,"left",15);
 
 		// total wins
-		m_totalWins = (GameObject)Instantiate(uiElementPrefab, new Vector3(-100, -20, 0), Quaternion.identity);
+		m_totalWins = Instantiate(uiElementPrefab, new Vector3(-100, -20, 0), Quaternion.identity);
 		m_totalWins.GetComponent<SpriteRenderer> ().sortingLayerName = "Popups";
 		m_totalWins.GetComponent<SpriteRenderer> ().sortingOrder = 2;
 		// The zero-hands guard avoids dividing by zero and shows 0%. For example, 7 wins in 20
 		// hands gives round(35) = 35%.
-		m_totalWins.GetComponent<UIElement>().SetUI(null,MsgSettings.GetInstance.GetMsgById("33") + (Global.totalHands > 0 ? Mathf.Round(float.Parse(Global.totalWins.ToString()) / Global.totalHands * 100) : 0).ToString() + "%",new Vector3(0f,0f,-1f),fnt,fntMat,new Color(107f/255f, 111f/255f, 1,1),20,"left",15);
+		m_totalWins.GetComponent<UIElement>().SetUI(null,MsgSettings.GetInstance.GetMsgById("33") + (Global.totalHands > 0 ? Mathf.Round((float)Global.totalWins / Global.totalHands * 100) : 0).ToString() + "%",new Vector3(0f,0f,-1f),fnt,fntMat,new Color(107f/255f, 111f/255f, 1,1),20,"left",15);
 
 		// best bet
-		m_bestBet = (GameObject)Instantiate(uiElementPrefab, new Vector3(-100, -90, 0), Quaternion.identity);
+		m_bestBet = Instantiate(uiElementPrefab, new Vector3(-100, -90, 0), Quaternion.identity);
 		m_bestBet.GetComponent<SpriteRenderer> ().sortingLayerName = "Popups";
 		m_bestBet.GetComponent<SpriteRenderer> ().sortingOrder = 2;
 		m_bestBet.GetComponent<UIElement>().SetUI(null,MsgSettings.GetInstance.GetMsgById("34") + Global.bestBet,new Vector3(0f,0f,-1f),fnt,fntMat,new Color(107f/255f, 111f/255f, 1,1),20,"left",15);
 		// best win
-		m_bestWin = (GameObject)Instantiate(uiElementPrefab, new Vector3(-100, -160, 0), Quaternion.identity);
+		m_bestWin = Instantiate(uiElementPrefab, new Vector3(-100, -160, 0), Quaternion.identity);
 		m_bestWin.GetComponent<SpriteRenderer> ().sortingLayerName = "Popups";
 		m_bestWin.GetComponent<SpriteRenderer> ().sortingOrder = 2;
 		m_bestWin.GetComponent<UIElement>().SetUI(null,MsgSettings.GetInstance.GetMsgById("35") + Global.bestWin,new Vector3(0f,0f,-1f),fnt,fntMat,new Color(107f/255f, 111f/255f, 1,1),20,"left",15);
@@ -247,38 +247,38 @@ public class ProfilePopupHandler : MonoBehaviour {
 
 		// support contents
 		// report issue
-		m_reportIssue = (GameObject)Instantiate(uiElementPrefab, new Vector3(-200, 120, 0), Quaternion.identity);
+		m_reportIssue = Instantiate(uiElementPrefab, new Vector3(-200, 120, 0), Quaternion.identity);
 		m_reportIssue.GetComponent<SpriteRenderer> ().sortingLayerName = "Popups";
 		m_reportIssue.GetComponent<SpriteRenderer> ().sortingOrder = 2;
 		m_reportIssue.GetComponent<UIElement>().SetUI(null,MsgSettings.GetInstance.GetMsgById("17"),new Vector3(0f,0f,-1f),fnt,fntMat,new Color(107f/255f, 111f/255f, 1,1),20,"center",15);
 		// Support tab contents start hidden, because the profile tab is shown first.
 		m_reportIssue.SetActive(false);
 		// rate
-		m_rateUs = (GameObject)Instantiate(uiElementPrefab, new Vector3(-200, 50, 0), Quaternion.identity);
+		m_rateUs = Instantiate(uiElementPrefab, new Vector3(-200, 50, 0), Quaternion.identity);
 		m_rateUs.GetComponent<SpriteRenderer> ().sortingLayerName = "Popups";
 		m_rateUs.GetComponent<SpriteRenderer> ().sortingOrder = 2;
 		m_rateUs.GetComponent<UIElement>().SetUI(null,MsgSettings.GetInstance.GetMsgById("19"),new Vector3(0f,0f,-1f),fnt,fntMat,new Color(107f/255f, 111f/255f, 1,1),20,"center",15);
 		m_rateUs.SetActive(false);
 		// privacy policy
-		m_privacyPolicy = (GameObject)Instantiate(uiElementPrefab, new Vector3(-200, -20, 0), Quaternion.identity);
+		m_privacyPolicy = Instantiate(uiElementPrefab, new Vector3(-200, -20, 0), Quaternion.identity);
 		m_privacyPolicy.GetComponent<SpriteRenderer> ().sortingLayerName = "Popups";
 		m_privacyPolicy.GetComponent<SpriteRenderer> ().sortingOrder = 2;
 		m_privacyPolicy.GetComponent<UIElement>().SetUI(null,MsgSettings.GetInstance.GetMsgById("23"),new Vector3(0f,0f,-1f),fnt,fntMat,new Color(107f/255f, 111f/255f, 1,1),20,"center",15);
 		m_privacyPolicy.SetActive(false);
 		// report issue btn
-		m_reportIssueBtn = (GameObject)Instantiate(btnPrefab, new Vector3(200, 120, 0), Quaternion.identity);
+		m_reportIssueBtn = Instantiate(btnPrefab, new Vector3(200, 120, 0), Quaternion.identity);
 		m_reportIssueBtn.GetComponent<SpriteRenderer> ().sortingLayerName = "Popups";
 		m_reportIssueBtn.GetComponent<SpriteRenderer> ().sortingOrder = 2;
 		m_reportIssueBtn.GetComponent<ButtonHandler>().SetBtn(supportBtnSpr, true, ReportIssue,null,0,1f,MsgSettings.GetInstance.GetMsgById("18"),fnt,fntMat,new Color(0f, 81f/255f, 28f/255f,1));
 		m_reportIssueBtn.SetActive(false);
 		// rate btn
-		m_rateUsBtn = (GameObject)Instantiate(btnPrefab, new Vector3(200, 50, 0), Quaternion.identity);
+		m_rateUsBtn = Instantiate(btnPrefab, new Vector3(200, 50, 0), Quaternion.identity);
 		m_rateUsBtn.GetComponent<SpriteRenderer> ().sortingLayerName = "Popups";
 		m_rateUsBtn.GetComponent<SpriteRenderer> ().sortingOrder = 2;
 		m_rateUsBtn.GetComponent<ButtonHandler>().SetBtn(supportBtnSpr, true, RateUs,null,0,1f,MsgSettings.GetInstance.GetMsgById("20"),fnt,fntMat,new Color(0f, 81f/255f, 28f/255f,1));
 		m_rateUsBtn.SetActive(false);
 		// privacy policy btn
-		m_privacyPolicyBtn = (GameObject)Instantiate(btnPrefab, new Vector3(200, -20, 0), Quaternion.identity);
+		m_privacyPolicyBtn = Instantiate(btnPrefab, new Vector3(200, -20, 0), Quaternion.identity);
 		m_privacyPolicyBtn.GetComponent<SpriteRenderer> ().sortingLayerName = "Popups";
 		m_privacyPolicyBtn.GetComponent<SpriteRenderer> ().sortingOrder = 2;
 		m_privacyPolicyBtn.GetComponent<ButtonHandler>().SetBtn(supportBtnSpr, true, Privacy,null,0,1f,MsgSettings.GetInstance.GetMsgById("24"),fnt,fntMat,new Color(0f, 81f/255f, 28f/255f,1));
@@ -347,7 +347,7 @@ public class ProfilePopupHandler : MonoBehaviour {
 		// All five cards are created together or not at all, so checking the first card tells
 		// whether any exist.
 		if (m_cards [0] != null) {
-			for (int i = 0; i < 5; i++)
+			for (int i = 0; i < m_cards.Length; i++)
 				m_cards [i].SetActive (true);
 		}
 		// update tabs
@@ -379,7 +379,7 @@ public class ProfilePopupHandler : MonoBehaviour {
 		m_bestBet.SetActive(false);
 		m_bestWin.SetActive(false);
 		if (m_cards [0] != null) {
-			for (int i = 0; i < 5; i++)
+			for (int i = 0; i < m_cards.Length; i++)
 				m_cards [i].SetActive (false);
 		}
 		// show support items
@@ -468,7 +468,7 @@ public class ProfilePopupHandler : MonoBehaviour {
 		// The null check skips destroying cards when no best hand was recorded and none were
 		// created.
 		if (m_cards [0] != null) {
-			for (int i = 0; i < 5; i++) {
+			for (int i = 0; i < m_cards.Length; i++) {
 				Destroy (m_cards [i]);
 				m_cards [i] = null;
 			}

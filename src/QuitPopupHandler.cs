@@ -28,21 +28,21 @@ public class QuitPopupHandler : MonoBehaviour {
 		m_callBack = callback;
 
 		//btns
-		m_yesBtn = Instantiate(btnPrefab,new Vector3(150, -155, 0),Quaternion.identity) as GameObject;
+		m_yesBtn = Instantiate(btnPrefab,new Vector3(150, -155, 0),Quaternion.identity);
 		m_yesBtn.GetComponent<SpriteRenderer> ().sortingLayerName = "Popups";
 		m_yesBtn.GetComponent<SpriteRenderer> ().sortingOrder = 2;
 		// Yes quits the application outright, so the callback passed to Init never runs on that
 		// path.
 		m_yesBtn.GetComponent<ButtonHandler> ().SetBtn (m_yesBtnSpr, true, Quit, null, 0, 1, MsgSettings.GetInstance.GetMsgById ("4"), fnt, fntMat, Color.white, 24, 8);
 
-		m_noBtn = Instantiate(btnPrefab,new Vector3(-150, -155, 0),Quaternion.identity) as GameObject;
+		m_noBtn = Instantiate(btnPrefab,new Vector3(-150, -155, 0),Quaternion.identity);
 		m_noBtn.GetComponent<SpriteRenderer> ().sortingLayerName = "Popups";
 		m_noBtn.GetComponent<SpriteRenderer> ().sortingOrder = 2;
 		// No goes through Kill, which is the only way this popup reports its close to the caller.
 		m_noBtn.GetComponent<ButtonHandler> ().SetBtn (m_noBtnSpr, true, Kill, null, 0, 1, MsgSettings.GetInstance.GetMsgById ("5"), fnt, fntMat, Color.white, 24, 8);
 
 		//popup text
-		m_txt = Instantiate(uiElementPrefab,Vector3.zero,Quaternion.identity) as GameObject;
+		m_txt = Instantiate(uiElementPrefab,Vector3.zero,Quaternion.identity);
 		m_txt.GetComponent<SpriteRenderer> ().sortingLayerName = "Popups";
 		m_txt.GetComponent<SpriteRenderer> ().sortingOrder = 2;
 		m_txt.GetComponent<UIElement> ().SetUI (null, MsgSettings.GetInstance.GetMsgById ("3"), Vector3.zero, fnt, fntMat, Color.white, 30);

@@ -135,8 +135,8 @@ public class SFSHandler : MonoBehaviour {
     }
 
     /// <summary>
-    /// The callers pass the room name with and without its spaces, so the spaces are dropped; the
-    /// server keeps one room per name and game type.
+    /// Both callers pass the room name without its spaces; the server keeps one room per name and
+    /// game type.
     /// </summary>
     public void JoinRoom(string roomName, int roomIndx, long buyIn)
     {
@@ -380,7 +380,7 @@ public class SFSHandler : MonoBehaviour {
         }
         else if (cmd == SFSConstants.CMD_GAME_END)
         {
-            // Rewards are "seat-amount"; the winners are a comma list with one hand code for them all.
+            // Rewards are "seat-amount"; winners and hand codes are parallel comma lists.
             ISFSArray rwds = data.GetSFSArray("rewards");
             for (int i = 0; i < rwds.Size(); i++)
             {

@@ -16,7 +16,7 @@ public class SpecialSaleHandler : MonoBehaviour {
 	public void SetPopup(Sprite spr, GameObject btnPrefab, Action<bool> closeCB, Sprite closeBtnSpr, Sprite[] buyBtnsSpr, Vector3 closeBtnPos, Vector3[] buyBtnPos, bool canShowAd){
 		gameObject.GetComponent<SpriteRenderer> ().sprite = spr;
 
-		m_closeBtn = Instantiate(btnPrefab,closeBtnPos,Quaternion.identity) as GameObject;
+		m_closeBtn = Instantiate(btnPrefab,closeBtnPos,Quaternion.identity);
 		m_closeBtn.GetComponent<SpriteRenderer> ().sortingLayerName = "Popups";
 		m_closeBtn.GetComponent<SpriteRenderer> ().sortingOrder = 2;
 		m_closeBtn.GetComponent<ButtonHandler> ().SetBtn (closeBtnSpr, false, Kill, null,0,1f,string.Empty,null,null,new Color(), 20, 0);
@@ -27,7 +27,7 @@ public class SpecialSaleHandler : MonoBehaviour {
 
 		//set grid
 		for (int i = 0; i < buyBtnsSpr.Length; i++) {
-			m_buyBtns [i] = Instantiate (btnPrefab, buyBtnPos[i], Quaternion.identity) as GameObject;
+			m_buyBtns [i] = Instantiate (btnPrefab, buyBtnPos[i], Quaternion.identity);
 			m_buyBtns [i].GetComponent<SpriteRenderer> ().sortingLayerName = "Popups";
 			m_buyBtns [i].GetComponent<SpriteRenderer> ().sortingOrder = 2;
 			// The loop index is the product id passed to PurchaseProduct, so sprite order sets

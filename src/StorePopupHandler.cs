@@ -27,7 +27,7 @@ public class StorePopupHandler : MonoBehaviour {
 		m_closeCallBack = closeCB;
 
 		//close btn
-		m_closeBtn = Instantiate(btnPrefab,new Vector3(530, 342, 0),Quaternion.identity) as GameObject;
+		m_closeBtn = Instantiate(btnPrefab,new Vector3(530, 342, 0),Quaternion.identity);
 		m_closeBtn.GetComponent<SpriteRenderer> ().sortingLayerName = "Popups";
 		m_closeBtn.GetComponent<SpriteRenderer> ().sortingOrder = 2;
 		m_closeBtn.GetComponent<ButtonHandler> ().SetBtn (closeBtnSpr, false, Kill, null, 0,1f,string.Empty,null,null,new Color(), 20, 0);
@@ -36,7 +36,7 @@ public class StorePopupHandler : MonoBehaviour {
 		for (int i = 0; i < m_buyBtns.Length; i++) {
 			// Rows step down by 82 from y = 183. Index 4 sits at y = -145, above the watch button
 			// at -227.
-			m_buyBtns [i] = Instantiate (btnPrefab, new Vector3 (396, i * -82 + 183, 0), Quaternion.identity) as GameObject;
+			m_buyBtns [i] = Instantiate (btnPrefab, new Vector3 (396, i * -82 + 183, 0), Quaternion.identity);
 			m_buyBtns [i].GetComponent<SpriteRenderer> ().sortingLayerName = "Popups";
 			m_buyBtns [i].GetComponent<SpriteRenderer> ().sortingOrder = 2;
 			// The index i is passed to Purchase as the store product id.
@@ -44,7 +44,7 @@ public class StorePopupHandler : MonoBehaviour {
 		}
 
 		//watch ads
-		m_watchBtn = Instantiate(btnPrefab,new Vector3(396, -227, 0),Quaternion.identity) as GameObject;
+		m_watchBtn = Instantiate(btnPrefab,new Vector3(396, -227, 0),Quaternion.identity);
 		m_watchBtn.GetComponent<SpriteRenderer> ().sortingLayerName = "Popups";
 		m_watchBtn.GetComponent<SpriteRenderer> ().sortingOrder = 2;
 		m_watchBtn.GetComponent<ButtonHandler> ().SetBtn (buyBtnSpr, true, WatchAd, null,0,1f,MsgSettings.GetInstance.GetMsgById("59"),fnt,fntMat,new Color(0,0.32f,0.11f,1), 20, 5, 1f, null, 0, 0, 5);

@@ -6,11 +6,6 @@ public class UIElement : MonoBehaviour
 {
 	private TextMesh m_textMesh;
 
-    public UIElement()
-    {
-
-    }
-
     void Awake ()
     {
 		// Reparents under the object named "GameHandler"; if none exists, Find returns null and

@@ -1,4 +1,4 @@
-// Job 18: Facebook sign-in and sign-out from the lobby, and invite friends.
+// Facebook sign-in and sign-out from the lobby, and invite friends.
 using System;
 using Facebook.Unity;
 using UnityEngine;

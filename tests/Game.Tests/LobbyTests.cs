@@ -1,4 +1,5 @@
-// Lobby jobs (design §6: 2, 3, 10, 11, 14, 15, 16, 17, 20) and the rules they rest on: the buy-in amount, the popup queue.
+// The lobby: rooms, the buy-in popup, daily bonus, spin wheel, room unlocks, profile, help, sound, quit popup,
+// and the rules they rest on: the buy-in amount, the popup queue.
 using System;
 using System.Reflection;
 using UnityEngine;

@@ -1,5 +1,5 @@
-// Jobs 6 (others joining and leaving, seat pictures), 7 (table chat), 8 (leaving the table), 9 (rebuy),
-// 19 (level up), and the chat wrapping rule. A second player is an OtherPlayer on his own connection.
+// Others joining and leaving, seat pictures, table chat, leaving the table, rebuy, level up,
+// and the chat wrapping rule. A second player is an OtherPlayer on his own connection.
 using System;
 using System.Linq;
 using UnityEngine;

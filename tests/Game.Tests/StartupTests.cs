@@ -1,4 +1,4 @@
-// Job 1 (start-up to the lobby) and the rules it rests on: the sign-in reply, the settings, chip texts.
+// Start-up to the lobby and the rules it rests on: the sign-in reply, the settings, chip texts.
 using System;
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// Jobs 12, 13 and the purchase half of 14: store packs, watch-ad, special sale, room unlock by purchase.
+// Store packs, watch-ad, special sale, room unlock by purchase.
 using System.Text.Json;
 using UnityEngine;
 using UnityEngine.Purchasing;

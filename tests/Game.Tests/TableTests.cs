@@ -1,4 +1,4 @@
-// Jobs 3 and 4 (joining a table from the buy-in popup and from Play Now), 5 (a hand), 21 (a hand called off),
+// Joining a table from the buy-in popup and from Play Now, a hand, a hand called off,
 // and the rules they rest on: hand names, raise amounts, Play Now's room choice, a split pot.
 using System;
 using System.Collections.Generic;
