@@ -55,7 +55,7 @@ public static class Program
 				break;
 			Engine.Step(FrameTime);
 			frame++;
-			long ahead = frame * 40 - clock.ElapsedMilliseconds;
+			long ahead = frame * (long)(FrameTime * 1000) - clock.ElapsedMilliseconds;
 			if (ahead > 0)
 				Thread.Sleep((int)ahead);
 		}

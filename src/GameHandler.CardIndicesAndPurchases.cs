@@ -206,20 +206,20 @@ public partial class GameHandler : MonoBehaviour
 			}
 
 			string[] deckCards = {"A", "2", "3", "4", "5", "6", "7", "8", "9", "10", "J", "Q", "K"};
-			List<int> temp1 = new List<int>();
+			List<int> cardIdx = new List<int>();
 			// The three of a kind goes first, so the cut to five keeps it; pairs alone are no full house.
 			bool hasThree = false;
 			for(int deckIdx = 0; deckIdx < deckCards.Length; deckIdx++) {
 				if(!hasThree && cardVal.Where(temp => temp.Equals(deckCards[deckIdx])).Count() >= 3) {	
 					hasThree = true;
-					temp1.InsertRange(0, Enumerable.Range(0, cardVal.Count).Where(i => cardVal[i] == cardVal.Where(temp => temp.Equals(deckCards[deckIdx])).First()).ToList());						
+					cardIdx.InsertRange(0, Enumerable.Range(0, cardVal.Count).Where(i => cardVal[i] == cardVal.Where(temp => temp.Equals(deckCards[deckIdx])).First()).ToList());						
 				} else if(cardVal.Where(temp => temp.Equals(deckCards[deckIdx])).Count() >= 2) {
-					temp1.AddRange(Enumerable.Range(0, cardVal.Count).Where(i => cardVal[i] == cardVal.Where(temp => temp.Equals(deckCards[deckIdx])).First()).ToList());
+					cardIdx.AddRange(Enumerable.Range(0, cardVal.Count).Where(i => cardVal[i] == cardVal.Where(temp => temp.Equals(deckCards[deckIdx])).First()).ToList());
 				}
-				while(temp1.Count > 5)
-					temp1.RemoveAt(temp1.Count - 1);
-				if(temp1.Count == 5 && hasThree)
-					return temp1;	
+				while(cardIdx.Count > 5)
+					cardIdx.RemoveAt(cardIdx.Count - 1);
+				if(cardIdx.Count == 5 && hasThree)
+					return cardIdx;	
 			}
 			return null;
 		}
@@ -317,12 +317,12 @@ public partial class GameHandler : MonoBehaviour
 			}
 
 			string[] deckCards = {"A", "2", "3", "4", "5", "6", "7", "8", "9", "10", "J", "Q", "K"};
-			List<int> temp1 = new List<int>();
+			List<int> cardIdx = new List<int>();
 			for(int deckIdx = 0; deckIdx < deckCards.Length; deckIdx++) {
 				if(cardVal.Where(temp => temp.Equals(deckCards[deckIdx])).Count() == 2) {	
-					temp1.AddRange(Enumerable.Range(0, cardVal.Count).Where(i => cardVal[i] == cardVal.Where(temp => temp.Equals(deckCards[deckIdx])).First()).ToList());		
-					if(temp1.Count == 4) {
-						return temp1;
+					cardIdx.AddRange(Enumerable.Range(0, cardVal.Count).Where(i => cardVal[i] == cardVal.Where(temp => temp.Equals(deckCards[deckIdx])).First()).ToList());		
+					if(cardIdx.Count == 4) {
+						return cardIdx;
 					}	
 				}
 			}

@@ -222,23 +222,23 @@ public partial class GameHandler : MonoBehaviour
     /// </summary>
     bool isFourOfAKind(string cards)
     {
-        string[] cardsArr1 = cards.Split(char.Parse(","));
-        if(cardsArr1.Length < 5)
+        string[] cardsArr = cards.Split(char.Parse(","));
+        if(cardsArr.Length < 5)
         {
             return false;
         }
-        List<string> cardsArr = new List<string>();
-        for (int i = 0; i < cardsArr1.Length; i++)
+        List<string> ranks = new List<string>();
+        for (int i = 0; i < cardsArr.Length; i++)
         {
             // The rank is the text before "-". An entry without "-" still yields the whole entry
             // as its rank.
-            cardsArr.Add(cardsArr1[i].Split(char.Parse("-"))[0]);
+            ranks.Add(cardsArr[i].Split(char.Parse("-"))[0]);
         }
 
         string[] deckCards = new string[] { "A", "2", "3", "4", "5", "6", "7", "8", "9", "10", "J", "Q", "K" };
         for (int i = 0; i < deckCards.Length; i++)
         {
-            if (cardsArr.Where(temp => temp.Equals(deckCards[i])).Count() >= 4)
+            if (ranks.Where(temp => temp.Equals(deckCards[i])).Count() >= 4)
             {
                 return true;
             }
@@ -253,15 +253,15 @@ public partial class GameHandler : MonoBehaviour
     /// </summary>
     bool isFullHouse(string cards)
     {
-        string[] cardsArr1 = cards.Split(char.Parse(","));
-        if(cardsArr1.Length < 5)
+        string[] cardsArr = cards.Split(char.Parse(","));
+        if(cardsArr.Length < 5)
         {
             return false;
         }
-        List<string> cardsArr = new List<string>();
-        for (int i = 0; i < cardsArr1.Length; i++)
+        List<string> ranks = new List<string>();
+        for (int i = 0; i < cardsArr.Length; i++)
         {
-            cardsArr.Add(cardsArr1[i].Split(char.Parse("-"))[0]);
+            ranks.Add(cardsArr[i].Split(char.Parse("-"))[0]);
         }
 
         string[] deckCards = new string[] { "A", "2", "3", "4", "5", "6", "7", "8", "9", "10", "J", "Q", "K" };
@@ -271,11 +271,11 @@ public partial class GameHandler : MonoBehaviour
         {
             // Ranks are scanned in A..K order, so the first rank with three or more cards becomes
             // the triple, whatever the other ranks hold.
-            if (firstThree == false && cardsArr.Where(temp => temp.Equals(deckCards[i])).Count() >= 3)
+            if (firstThree == false && ranks.Where(temp => temp.Equals(deckCards[i])).Count() >= 3)
             {
                 firstThree = true;
             }
-            else if (firstTwo == false && cardsArr.Where(temp => temp.Equals(deckCards[i])).Count() >= 2)
+            else if (firstTwo == false && ranks.Where(temp => temp.Equals(deckCards[i])).Count() >= 2)
             {
                 firstTwo = true;
             }
@@ -292,8 +292,8 @@ public partial class GameHandler : MonoBehaviour
     /// </summary>
     bool isFlush(string cards)
     {
-        string[] suitArr = cards.Split(char.Parse(","));
-        if(suitArr.Length < 5)
+        string[] cardsArr = cards.Split(char.Parse(","));
+        if(cardsArr.Length < 5)
         {
             return false;
         }
@@ -303,11 +303,11 @@ public partial class GameHandler : MonoBehaviour
         int clubsCnt = 0;
 
         string suit = string.Empty;
-        for (int i = 0; i < suitArr.Length; i++)
+        for (int i = 0; i < cardsArr.Length; i++)
         {
 
 
-            suit = suitArr[i].Split(char.Parse("-"))[1];
+            suit = cardsArr[i].Split(char.Parse("-"))[1];
             if (suit == "0" || suit == "4" || suit == "8")
             {
                 heartsCnt++;
@@ -375,21 +375,21 @@ public partial class GameHandler : MonoBehaviour
     /// </summary>
     bool isThreeOfAKind(string cards)
     {
-        string[] cardsArr1 = cards.Split(char.Parse(","));
-        if(cardsArr1.Length < 5)
+        string[] cardsArr = cards.Split(char.Parse(","));
+        if(cardsArr.Length < 5)
         {
             return false;
         }
-        List<string> cardsArr = new List<string>();
-        for (int i = 0; i < cardsArr1.Length; i++)
+        List<string> ranks = new List<string>();
+        for (int i = 0; i < cardsArr.Length; i++)
         {
-            cardsArr.Add(cardsArr1[i].Split(char.Parse("-"))[0]);
+            ranks.Add(cardsArr[i].Split(char.Parse("-"))[0]);
         }
 
         string[] deckCards = new string[] { "A", "2", "3", "4", "5", "6", "7", "8", "9", "10", "J", "Q", "K" };
         for (int i = 0; i < deckCards.Length; i++)
         {
-            if (cardsArr.Where(temp => temp.Equals(deckCards[i])).Count() >= 3)
+            if (ranks.Where(temp => temp.Equals(deckCards[i])).Count() >= 3)
             {
                 return true;
             }
@@ -405,15 +405,15 @@ public partial class GameHandler : MonoBehaviour
     bool isTwoPair(string cards)
     {
 
-        string[] cardsArr1 = cards.Split(char.Parse(","));
-        if(cardsArr1.Length < 5)
+        string[] cardsArr = cards.Split(char.Parse(","));
+        if(cardsArr.Length < 5)
         {
             return false;
         }
-        List<string> cardsArr = new List<string>();
-        for (int i = 0; i < cardsArr1.Length; i++)
+        List<string> ranks = new List<string>();
+        for (int i = 0; i < cardsArr.Length; i++)
         {
-            cardsArr.Add(cardsArr1[i].Split(char.Parse("-"))[0]);
+            ranks.Add(cardsArr[i].Split(char.Parse("-"))[0]);
         }
 
         string[] deckCards = new string[] { "A", "2", "3", "4", "5", "6", "7", "8", "9", "10", "J", "Q", "K" };
@@ -421,7 +421,7 @@ public partial class GameHandler : MonoBehaviour
         bool secondPair = false;
         for (int i = 0; i < deckCards.Length; i++)
         {
-            if (cardsArr.Where(temp => temp.Equals(deckCards[i])).Count() == 2)
+            if (ranks.Where(temp => temp.Equals(deckCards[i])).Count() == 2)
             {
                 if (!firstPair)
                 {
@@ -446,18 +446,18 @@ public partial class GameHandler : MonoBehaviour
     /// </summary>
     bool isOnePair(string cards)
     {
-        string[] cardsArr1 = cards.Split(char.Parse(","));
-        List<string> cardsArr = new List<string>();
+        string[] cardsArr = cards.Split(char.Parse(","));
+        List<string> ranks = new List<string>();
         {
-            for (int i = 0; i < cardsArr1.Length; i++)
+            for (int i = 0; i < cardsArr.Length; i++)
             {
-                cardsArr.Add(cardsArr1[i].Split(char.Parse("-"))[0]);
+                ranks.Add(cardsArr[i].Split(char.Parse("-"))[0]);
             }
 
             string[] deckCards = new string[] { "A", "2", "3", "4", "5", "6", "7", "8", "9", "10", "J", "Q", "K" };
             for (int i = 0; i < deckCards.Length; i++)
             {
-                if (cardsArr.Where(temp => temp.Equals(deckCards[i])).Count() >= 2)
+                if (ranks.Where(temp => temp.Equals(deckCards[i])).Count() >= 2)
                 {
                     return true;
 

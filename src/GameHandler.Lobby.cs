@@ -26,9 +26,9 @@ public partial class GameHandler : MonoBehaviour
 		m_lobbyTopBar.GetComponent<SpriteRenderer> ().color = invisCol;
 		m_lobbyTopBar.GetComponent<SpriteRenderer> ().DOFade (1f, 0.5f);
 
-		Vector3 ss1 = Camera.allCameras [0].ScreenToWorldPoint (new Vector3 (Screen.width, Screen.height, 0f));
-		Vector3 ss2 = Camera.allCameras [1].ScreenToWorldPoint (new Vector3 (Screen.width, Screen.height, 0f));
-		m_lobbyTopBar.transform.localScale = new Vector3 (ss2.x / ss1.x, ss2.y / ss1.y, 1f);
+		Vector3 bgCamCorner = Camera.allCameras [0].ScreenToWorldPoint (new Vector3 (Screen.width, Screen.height, 0f));
+		Vector3 guiCamCorner = Camera.allCameras [1].ScreenToWorldPoint (new Vector3 (Screen.width, Screen.height, 0f));
+		m_lobbyTopBar.transform.localScale = new Vector3 (guiCamCorner.x / bgCamCorner.x, guiCamCorner.y / bgCamCorner.y, 1f);
 
 		m_lobbyCharacter = Instantiate (m_uiElementPrefab, new Vector3 (-(m_stageDimensions.x - m_lobbyCharacterSpr.bounds.size.x / 2f), -(m_stageDimensions.y - m_lobbyCharacterSpr.bounds.size.y / 2f), -1f), Quaternion.identity);
 		m_lobbyCharacter.GetComponent<UIElement> ().SetUI (m_lobbyCharacterSpr, string.Empty, new Vector3 (), null, null, default(Color), 20, "center", 10);

@@ -136,11 +136,11 @@ public class SpinWheelHandler : MonoBehaviour {
 		// The X tween targets the marker's own x, so it only serves as a 0.3 s per-frame ticker.
 		// Saturation steps through 0.25, 0.5 and 0.75 and never reaches 1. spinCollectedDays must
 		// be 1 to 7 or these indices fall outside the array.
-		float lt = 0f;
+		float saturation = 0f;
 		m_dayIndicator[Global.spinCollectedDays-1].transform.DOMoveX(m_dayIndicator[Global.spinCollectedDays-1].transform.localPosition.x, 0.3f).OnUpdate(() => {
-			lt += 0.25f;
-			if(lt < 1f)
-				m_dayIndicator[Global.spinCollectedDays-1].GetComponent<SpriteRenderer>().material.SetFloat("_Sat", lt);
+			saturation += 0.25f;
+			if(saturation < 1f)
+				m_dayIndicator[Global.spinCollectedDays-1].GetComponent<SpriteRenderer>().material.SetFloat("_Sat", saturation);
 		});
 		m_dayIndicator[Global.spinCollectedDays-1].transform.DOScale(1.1f, 0.2f).OnComplete(() => {
 			m_dayIndicator[Global.spinCollectedDays-1].transform.DOScale(1f, 0.2f);
@@ -223,11 +223,11 @@ public class SpinWheelHandler : MonoBehaviour {
 			m_dayIndicator[i].GetComponent<SpriteRenderer>().sortingLayerName = this.gameObject.GetComponent<SpriteRenderer>().sortingLayerName;
 			m_dayIndicator[i].GetComponent<SpriteRenderer>().sortingOrder = 32;
 		}
-		float lt = 0f;
+		float saturation = 0f;
 		m_dayIndicator[Global.spinCollectedDays-1].transform.DOMoveX(m_dayIndicator[Global.spinCollectedDays-1].transform.localPosition.x, 0.3f).OnUpdate(() => {
-			lt += 0.25f;
-			if(lt < 1f)
-				m_dayIndicator[Global.spinCollectedDays-1].GetComponent<SpriteRenderer>().material.SetFloat("_Sat", lt);
+			saturation += 0.25f;
+			if(saturation < 1f)
+				m_dayIndicator[Global.spinCollectedDays-1].GetComponent<SpriteRenderer>().material.SetFloat("_Sat", saturation);
 		});
 		m_dayIndicator[Global.spinCollectedDays-1].transform.DOScale(1.1f, 0.2f).OnComplete(() => {
 			m_dayIndicator[Global.spinCollectedDays-1].transform.DOScale(1f, 0.2f);
